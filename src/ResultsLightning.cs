@@ -52,7 +52,7 @@ public class ResultsLightning : MonoBehaviour
         // two.
         var lifeTime = Mathf.Max(minLifetime, boltLifetime / boltCt); // calculate single bolt lifetime
         // spawn lightning
-        while (boltCt-- > 0)
+        for (int i = 0; i < boltCt; i++)
         {
             // propeties of the bolt
             var parameters =
@@ -61,7 +61,7 @@ public class ResultsLightning : MonoBehaviour
                 Start = startPos,
                 End = endPos,
                 Generations = generations,
-                LifeTime = (boltCt == 1) ?
+                LifeTime = (i == 0) ?
                     lifeTime :                // first bolt has the specified livetime, for defined start-crack-sync
                     lifeTime   // all other bolts will be shortened for audtitive effect
                         *

@@ -176,13 +176,12 @@ namespace Echo
 		{
 			int waveStartIndex = GetWaveStartIndexBasedOnExperience();
 			
-			int waveRampIndex = 0;
+			int waveRampIndex = m_waveSets.Count - 1;
 		
 			float totalTime = 0f;
 			// Adds up set durations from the starting set until the run time falls inside one. For
 			// example, with times 30 and 60 from the start index, a run time of 45 picks the
-			// second set. If the run time is past them all, the index stays at 0, not at the start
-			// index.
+			// second set. If the run time is past them all, the last set is kept.
 			for (int i=waveStartIndex; i < m_waveSets.Count; i++)
 			{
 				WaveSet waveSet = m_waveSets[i];

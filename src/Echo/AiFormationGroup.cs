@@ -87,9 +87,8 @@ namespace Echo
         /// </summary>
         private void Update()
         {
-            // m_fCars is indexed by m_wakeUpIndex, so SpawnGroup must run before Update reaches a
-            // car, or m_fCars[m_wakeUpIndex] throws.
-            if (m_wakeUpIndex >= m_carFormations.Count) {
+            // Bounded by the cars still alive, since m_fCars shrinks when a formation car dies.
+            if (m_wakeUpIndex >= m_fCars.Count) {
                 return;
             }
 

@@ -27,7 +27,7 @@ public class BossSpawner : MonoBehaviour
     private bool                            m_endless                   = true;
     private GameObject                      m_smartAi                   = null;
     private float                           m_chaseFodderModeZAdjust    = 0;
-    private float                           m_smartAiRespawnTimer       = 0;
+    private float                           m_smartAiRespawnTimer       = 2;
     private float                           m_smartAiTimeSinceLastSpawn = 0;
 
     void Awake()
@@ -125,7 +125,7 @@ public class BossSpawner : MonoBehaviour
                 m_smartAiTimeSinceLastSpawn = 0;
                 createBoss                  = true;
             } else if( m_smartAiRespawnTimer <= 1 && m_smartAiSpawnLane == -1 ) {
-                m_smartAiSpawnLane  = Random.Range(0,4);
+                m_smartAiSpawnLane  = Random.Range(0,5);
             }
         } 
         else 

@@ -112,9 +112,9 @@ namespace Echo
 		
 		void UpdateShake()
 		{
-			// The magnitude grows with elapsed time. shakeTime must be non-zero, otherwise this
-			// divides by zero.
-			float shakeMag = m_maxShakeMag * m_camShakeMagScalar * m_camShakeTimer / m_maxShakeTime;
+			// The magnitude fades with the time remaining. shakeTime must be non-zero, otherwise
+			// this divides by zero.
+			float shakeMag = m_maxShakeMag * m_camShakeMagScalar * m_camShakeRemainingTimer / m_maxShakeTime;
 			m_camShakeTimer+=Time.deltaTime;
 			// The two axes use different periods, so the offset traces a Lissajous-like path
 			// rather than a line.

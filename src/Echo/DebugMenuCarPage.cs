@@ -92,6 +92,16 @@ namespace Echo
 			GUILayout.Label ( "Current XP Level: " + iLevel.ToString ( ) );
 			
 			GUILayout.Label ( "Current XP Points: " + xpForLevel.ToString ( ) );
+
+			// Weapon editor: one fire manager of the car at a time; its button steps to the next.
+			FireManager[] fireManagers = m_carScript.GetComponentsInChildren<FireManager> ( );
+			if ( fireManagers.Length > 0 && GUILayout.Button ( "Fire Manager: " + fireManagers[m_fireManagerIndex % fireManagers.Length].name ) )
+			{
+				m_fireManagerIndex++;
+				m_managedShotIndex = 0;
+			}
+			if ( fireManagers.Length > 0 )
+				FireManagerGUI ( fireManagers[m_fireManagerIndex % fireManagers.Length] );
 									
 			GUILayout.EndScrollView ( );
 		}
@@ -195,16 +205,6 @@ namespace Echo
 							burstFireManager.BurstInterval = -1000;
 				 		GUILayout.EndHorizontal ( );
 
-						GUILayout.BeginHorizontal ( );
- 		GUILayout.Label ( "m_cooldown" );
- 		string cooldown = doubleTapFireManager.m_cooldown == -1000 ? string.Empty : doubleTapFireManager.m_cooldown.ToString ( );
-		cooldown = GUILayout.TextField ( cooldown );
- 		float fCooldown;
-		if ( float.TryParse ( cooldown, out fCooldown ) )
- 			doubleTapFireManager.m_cooldown = fCooldown;
-		else
-  			doubleTapFireManager.m_cooldown = -1000;
- 		GUILayout.EndHorizontal ( );
 					}
 					
 					GUILayout.BeginHorizontal ( );

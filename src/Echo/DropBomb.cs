@@ -90,6 +90,7 @@ namespace Echo
 
 					RaycastHit hit = new RaycastHit();
 					hit.point = transform.position;
+					health.TakeDamage(m_damage, hit, null, "Drop Bomb");
 				}
         	}
 			// The bomb is removed on the first frame after it detonates, so this sweep runs only

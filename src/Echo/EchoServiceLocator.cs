@@ -350,6 +350,7 @@ namespace Echo
 
 			//signals
 			EchoSignalManager.Instance.SubscribeToSignal<string>("LoadLevel", LoadLevel);
+			m_stateMachine = gameObject.AddComponent<EchoStateMachine>();
 			// Emitted only once all managers are created, so listeners of this trigger can use any
 			// accessor here.
 			EchoSignalManager.Instance.EmitSignal<string>("SetStateTrigger", "Initialization Complete");

@@ -165,9 +165,7 @@ namespace Echo
 
 		private void ShootFodderLeft( SKCmd cmd )
 		{
-			// The check is on the main left manager, yet the left fodder manager is the one used
-			// below.
-			if( m_leftFireManager != null )
+			if( m_leftFodderFireManager != null )
 			{
 				GameObject target = FindClosetFodder(true);
 				if( target != null )
@@ -185,9 +183,7 @@ namespace Echo
 
 		private void ShootFodderRight( SKCmd cmd )
 		{
-			// The check is on the main right manager, yet the right fodder manager is the one used
-			// below.
-			if( m_rightFireManager != null )
+			if( m_rightFodderFireManager != null )
 			{
 				GameObject target = FindClosetFodder(false);
 				if( target != null )

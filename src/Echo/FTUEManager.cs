@@ -56,11 +56,22 @@ namespace Echo
 			}
 
 			EchoSignalManager.Instance.SubscribeToSignal( "StartGame", OnStartGame );
+			EchoSignalManager.Instance.SubscribeToSignal( "StopGame", OnStopGame );
 		}
 
 		private void OnDestroy()
 		{
 			EchoSignalManager.Instance.UnsubscribeToSignal( "StartGame", OnStartGame );
+			EchoSignalManager.Instance.UnsubscribeToSignal( "StopGame", OnStopGame );
+		}
+
+		// The first run is the game tutorial; its end completes it.
+		private void OnStopGame()
+		{
+			if( !hasSeenGameFTUE )
+			{
+				CompleteGameFTUE();
+			}
 		}
 
 		private void OnStartGame()

@@ -473,7 +473,7 @@ namespace Echo
 		{
 			if (gpData.generalInventory.ContainsKey(category))
 			{
-				return gpData.generalInventory.Keys.Count;
+				return gpData.generalInventory[category].Count;
 			}
 			
 			// A return of -1 tells a missing category apart from an existing empty one.

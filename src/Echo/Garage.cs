@@ -305,8 +305,7 @@ namespace Echo
 
         public void    SetupScrollViewContent()
         {
-            // Called on every OnShow. Only the old cells and m_carPrototypes are cleared, m_cars
-            // is not, while later code indexes m_cars from 0.
+            // Called on every OnShow. The old cells, m_carPrototypes and m_cars are cleared first.
             ClearScrollViewContent();
 
             m_carManifests = EchoServiceLocator.singleton.InventoryManager.GetListOfAvailableCarManifests();
@@ -491,10 +490,11 @@ namespace Echo
 
             for(int b = 0; b < transforms.Count; b++)
             {
-                Destroy(transforms[b]);
+                Destroy(transforms[b].gameObject);
             }
 
             m_carPrototypes.Clear();
+            m_cars.Clear();
         }
 
         public void UpdateCustomizePanel()

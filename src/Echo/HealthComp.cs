@@ -196,9 +196,8 @@ namespace Echo
             for (int i = m_dpsEntries.Count - 1; i >= 0; --i)
             {
                 float damage = m_dpsEntries[i].DPS * Time.deltaTime;
-                // The delta is added as given, so a positive dps heals and a negative one deals
-                // damage.
-                AddDelta(damage, transform.position, m_dpsEntries[i].FromCar, m_dpsEntries[i].HitByType);
+                // Subtracted like the TakeDamage twins, so a positive dps deals damage.
+                AddDelta(-damage, transform.position, m_dpsEntries[i].FromCar, m_dpsEntries[i].HitByType);
                 m_dpsEntries[i].DPSTimer -= Time.deltaTime;
                 if (m_dpsEntries[i].DPSTimer <= 0f)
                 {

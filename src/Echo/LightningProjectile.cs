@@ -167,13 +167,13 @@ namespace Echo
                     level = m_fireManager.TuneLevel;
                 }
 
-                // Asks for ChainNumber + 1 objects because the list includes the player, as the
-                // jump radius is measured from it.
-                List<GameObject> targets = m_targetCone.GetClosestXAiInCone(manifest.Levels[level].ChainNumber + 1, manifest.Levels[level].MaxRange);                                   // +1 because it includes the player, since the jump radius works off the player.
+                // The list holds only AI cars; the chain starts at the firing car, so the jump
+                // radius is measured from it to the first target.
+                List<GameObject> targets = m_targetCone.GetClosestXAiInCone(manifest.Levels[level].ChainNumber, manifest.Levels[level].MaxRange);
                 // Chain distance check, manually clear out far away targets
-                for (int i = 1; i < targets.Count; ++i)
+                for (int i = 0; i < targets.Count; ++i)
                 {
-                    float distance = Vector3.Distance(targets[i - 1].transform.position, targets[i].transform.position);
+                    float distance = Vector3.Distance((i == 0 ? m_fireManager.Car.gameObject : targets[i - 1]).transform.position, targets[i].transform.position);
                     if (distance > manifest.Levels[level].JumpRadius)
                     {
                         targets.RemoveRange(i, targets.Count - i);

@@ -176,9 +176,10 @@ namespace Echo
 
             // Check the current progress
             TimeSpan timeDif = DateTime.Now - refreshTime;
-            // The integer division truncates RefreshTimeInMinutes. With 5 minutes and 12 elapsed
-            // minutes this gives 2, plus 1 makes 3 missions allowed.
-            int numToRefresh = timeDif.Minutes / (int) RefreshTimeInMinutes;
+            // Whole periods in the elapsed minutes (TotalMinutes, not the minutes part of the span),
+            // at most one per slot, as with no timer (zero ticks) the span is ages. With 5 minutes
+            // and 12 elapsed minutes this gives 2, plus 1 makes 3 missions allowed.
+            int numToRefresh = (int) Math.Min(timeDif.TotalMinutes / RefreshTimeInMinutes, kMaxNumActiveMissions);
             numToRefresh += 1;
 
             // Get the remainder time span which we'll use to wait for more missions
@@ -307,8 +308,8 @@ namespace Echo
             {
                 TimeSpan refreshSpan = refreshTime - DateTime.Now;
 
-                // Check indices before
-                if (index > 0)
+                // Check the slot and the slots before it (-1 asks for the timer alone)
+                if (index >= 0)
                 {
                     List<MissionManifest> activeList = GetActiveManifests();
 

@@ -228,16 +228,15 @@ namespace Echo
                         if (launcherCarScriptRef != null)
                         {
                             float upgradePercentage = launcherCarScriptRef.GetWeaponUpgradePercentage(m_weaponUpgradeCategory);
-                            // Overwritten below when a weapon id is set, so the upgrade percentage
-                            // applies only to projectiles without one.
+                            // The launcher's weapon level; the weapon's modifiers below stack on it.
                             computedDamage = m_damage * (1 + upgradePercentage);
                         }
                         if (!string.IsNullOrEmpty(m_weaponId))
                         {
                             float damageMod = EchoServiceLocator.singleton.GameInfo.GetWeaponDamageModifier(m_weaponId);
-                            // Starts again from base damage, e.g. 10 base with modifier 1.5 gives
-                            // 15, then the consecutive-hit multiplier applies.
-                            computedDamage = m_damage * damageMod;
+                            // Stacks on the upgraded damage, e.g. 10 base, no upgrade and modifier
+                            // 1.5 give 15, then the consecutive-hit multiplier applies.
+                            computedDamage *= damageMod;
                             if (launcherCarScript != null)
                             {
                                 PlayerWeaponManager weaponMan = launcherCarScript.GetComponent<PlayerWeaponManager>();

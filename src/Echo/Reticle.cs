@@ -96,10 +96,9 @@ namespace Echo
                 // Revert to previous state if we can.
                 if (m_currStage > 0 && m_stageTimer == 0)
                 {
-                    // Reverting refills the timer with the duration of the stage being left, not
-                    // the one being entered.
-                    m_stageTimer = m_stages[m_currStage].duration;
+                    // Reverting refills the timer with the duration of the stage being entered.
                     --m_currStage;
+                    m_stageTimer = m_stages[m_currStage].duration;
                     GetComponent<Image>().sprite = m_stages[m_currStage].sprite;
                 }
             }

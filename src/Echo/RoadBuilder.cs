@@ -210,13 +210,12 @@ namespace Echo
 					}
 					else if (prevTileData.MyTileStage == RoadTileScript.TileStage.Mid)
 					{
-						// At exactly level 14 neither of the first two branches can run, so the
-						// tunnel goes to forest or ends.
+						// Below level 14 the tunnel may go on; from 14 on it may turn to hills.
 						if (rndInt < 50 && levelProgBarValue < 14)
 						{
 							roadSegment = CreateTunnelMid(prevTileData, position, rotation);
 						}
-						else if (rndInt < 70 && prevTileData.MyLaneRestriction == RoadTileScript.LaneRestriction.None && levelProgBarValue > 14)
+						else if (rndInt < 70 && prevTileData.MyLaneRestriction == RoadTileScript.LaneRestriction.None && levelProgBarValue >= 14)
 						{
 							roadSegment = CreateHillsBlock("Start", position, rotation);
 						}
@@ -324,6 +323,10 @@ namespace Echo
 				if (currTileData.MyTileType != RoadTileScript.TileType.Hills)
 				{
 					m_numHillBlocksInRow = 0;
+				}
+				if (currTileData.MyTileType != RoadTileScript.TileType.Forest)
+				{
+					m_numForestBlocksInRow = 0;
 				}
 				if (currTileData.MyLaneRestriction != RoadTileScript.LaneRestriction.CenterBlocked)
 				{

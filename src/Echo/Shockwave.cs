@@ -58,9 +58,9 @@ namespace Echo
 				if (healthComp != null) // check it is a breakable
 				{
 					float	distanceFromCenter = Vector3.Distance(transform.position, hitObj.transform.position);
-					// Damage scales with distance over that tenth of start size, so a target at
-					// the centre takes none and one at the edge takes the full DamageAtCenter.
-					float	adjustmentRatio = distanceFromCenter / startingScale;
+					// Damage falls off with distance over that tenth of start size, so a target at
+					// the centre takes the full DamageAtCenter and one at the edge none.
+					float	adjustmentRatio = Mathf.Clamp01(1f - distanceFromCenter / startingScale);
 
 					RaycastHit	hitInfo = new RaycastHit();
 					hitInfo.point = hitObj.transform.position;

@@ -297,10 +297,8 @@ namespace Echo
                 WeaponInfoBacking.SetActive(false);
                 WeaponMoreGameObject.SetActive(true);
 
-                // The loop is bounded by the dictionary's Count and indexes by weapon index. If
-                // some weapons have no 3D icon, the keys skip those numbers, so later ones can be
-                // missed or looked up under a key that does not exist.
-                for (int i = 0; i < inventoryManager.GetWeaponCount() && i < weaponImage3DObjects.Count; ++i)
+                // The dictionary is keyed by weapon index; weapons without a 3D icon have no key.
+                for (int i = 0; i < inventoryManager.GetWeaponCount(); ++i)
                 {
                     WeaponManifest weapon = inventoryManager.GetWeaponManifest(i);
                     if (weapon.Icon3D != null)
@@ -330,7 +328,7 @@ namespace Echo
             }
 
             //Enable the correct 3d weapon display given the selected weapon
-            for (int i = 0; i < inventoryManager.GetWeaponCount() && i < weaponImage3DObjects.Count; ++i)
+            for (int i = 0; i < inventoryManager.GetWeaponCount(); ++i)
             {
                 WeaponManifest weapon = inventoryManager.GetWeaponManifest(i);
                 if (weapon.Icon3D != null)

@@ -59,7 +59,7 @@ namespace VelvaLia {
                                 {
                                                 // force instantiation when there is no instance
                                                 if(s_instance == null) {
-                                                                s_instance = new TaldevanSignalManager();
+                                                                s_instance = new Echo.EchoSignalManager();
                                                 }
                                                     
                                                 return s_instance; 

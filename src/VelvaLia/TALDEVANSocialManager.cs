@@ -3,6 +3,7 @@ using UnityEngine.SocialPlatforms;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using Range = UnityEngine.SocialPlatforms.Range;
 
 namespace VelvaLia {
 

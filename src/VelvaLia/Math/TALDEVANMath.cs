@@ -118,12 +118,12 @@ namespace VelvaLia.Math {
         //----------------------------------------------
         public static Quaternion SmoothEasyInAngle(Quaternion currentValue, Quaternion targetValue, float percent, float tolerance)
         {
-            // Each Euler axis is eased separately, and the rotation is rebuilt with
-            // Quaternion.Euler.
+            // Each Euler axis is eased separately in radians, as the float version works, and the
+            // rotation is rebuilt with Quaternion.Euler from degrees.
             Vector3 result = Vector3.zero;
-            result.x = SmoothEasyInAngle(currentValue.eulerAngles.x, targetValue.eulerAngles.x, percent, tolerance);
-            result.y = SmoothEasyInAngle(currentValue.eulerAngles.y, targetValue.eulerAngles.y, percent, tolerance);
-            result.z = SmoothEasyInAngle(currentValue.eulerAngles.z, targetValue.eulerAngles.z, percent, tolerance);
+            result.x = Mathf.Rad2Deg * SmoothEasyInAngle(currentValue.eulerAngles.x * Mathf.Deg2Rad, targetValue.eulerAngles.x * Mathf.Deg2Rad, percent, tolerance);
+            result.y = Mathf.Rad2Deg * SmoothEasyInAngle(currentValue.eulerAngles.y * Mathf.Deg2Rad, targetValue.eulerAngles.y * Mathf.Deg2Rad, percent, tolerance);
+            result.z = Mathf.Rad2Deg * SmoothEasyInAngle(currentValue.eulerAngles.z * Mathf.Deg2Rad, targetValue.eulerAngles.z * Mathf.Deg2Rad, percent, tolerance);
             return Quaternion.Euler(result);
         }
 
@@ -217,9 +217,9 @@ namespace VelvaLia.Math {
         public static Quaternion SmoothEasyInAngleTC(Quaternion currentValue, Quaternion targetValue, float percent, float tolerance)
         {
             Vector3 result = Vector3.zero;
-            result.x = SmoothEasyInAngleTC(currentValue.eulerAngles.x, targetValue.eulerAngles.x, percent, tolerance);
-            result.y = SmoothEasyInAngleTC(currentValue.eulerAngles.y, targetValue.eulerAngles.y, percent, tolerance);
-            result.z = SmoothEasyInAngleTC(currentValue.eulerAngles.z, targetValue.eulerAngles.z, percent, tolerance);
+            result.x = Mathf.Rad2Deg * SmoothEasyInAngleTC(currentValue.eulerAngles.x * Mathf.Deg2Rad, targetValue.eulerAngles.x * Mathf.Deg2Rad, percent, tolerance);
+            result.y = Mathf.Rad2Deg * SmoothEasyInAngleTC(currentValue.eulerAngles.y * Mathf.Deg2Rad, targetValue.eulerAngles.y * Mathf.Deg2Rad, percent, tolerance);
+            result.z = Mathf.Rad2Deg * SmoothEasyInAngleTC(currentValue.eulerAngles.z * Mathf.Deg2Rad, targetValue.eulerAngles.z * Mathf.Deg2Rad, percent, tolerance);
             return Quaternion.Euler(result);
         }
     }

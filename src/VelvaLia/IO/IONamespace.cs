@@ -1,0 +1,7 @@
+namespace VelvaLia.IO
+{
+	// Only makes the namespace VelvaLia.IO exist: Projectile.cs imports it but uses nothing from it.
+	internal static class IONamespace
+	{
+	}
+}

@@ -1,0 +1,21 @@
+// The start's entry to the game: sets up the engine stand-in, registers the scenes and loads the boot scene.
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Echo.Start
+{
+	public static class Game
+	{
+		public const string BootSceneName = "Boot";
+
+		public static void Boot(string persistentDataPath)
+		{
+			EngineHost.Reset();
+			EngineHost.PersistentDataPath = persistentDataPath;
+			EngineHost.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
+			SceneManager.LoadScene(BootSceneName);
+		}
+	}
+}

@@ -1,0 +1,218 @@
+// Stands in for the Unity engine's Quaternion (rotations; Euler angles in degrees, applied Z, then X, then Y).
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+	public struct Quaternion : IEquatable<Quaternion>
+	{
+		public float x, y, z, w;
+
+		public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+
+		public float this[int i]
+		{
+			get { switch(i) { case 0: return x; case 1: return y; case 2: return z; case 3: return w; default: throw new IndexOutOfRangeException("Invalid Quaternion index!"); } }
+			set { switch(i) { case 0: x = value; break; case 1: y = value; break; case 2: z = value; break; case 3: w = value; break; default: throw new IndexOutOfRangeException("Invalid Quaternion index!"); } }
+		}
+
+		public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
+
+		public void Set(float newX, float newY, float newZ, float newW) { x = newX; y = newY; z = newZ; w = newW; }
+
+		public Quaternion normalized { get { return Normalize(this); } }
+		public static Quaternion Normalize(Quaternion q)
+		{
+			float m = (float)Math.Sqrt(Dot(q, q));
+			if(m < Mathf.Epsilon) return identity;
+			return new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
+		}
+
+		public static Quaternion AngleAxis(float angle, Vector3 axis)
+		{
+			Vector3 n = axis.normalized;
+			if(n.sqrMagnitude < 1e-12f) return identity;
+			float h = angle * Mathf.Deg2Rad * 0.5f;
+			float s = (float)Math.Sin(h);
+			return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(h));
+		}
+
+		public void ToAngleAxis(out float angle, out Vector3 axis)
+		{
+			Quaternion q = Normalize(this);
+			if(q.w < 0f) q = new Quaternion(-q.x, -q.y, -q.z, -q.w);
+			angle = 2f * (float)Math.Acos(Mathf.Clamp(q.w, -1f, 1f)) * Mathf.Rad2Deg;
+			float s = (float)Math.Sqrt(Math.Max(0.0, 1.0 - q.w * q.w));
+			axis = s < 1e-6f ? Vector3.right : new Vector3(q.x / s, q.y / s, q.z / s);
+		}
+
+		public static Quaternion Euler(float x, float y, float z)
+		{
+			// Unity order: rotate about Z, then X, then Y (q = qy * qx * qz)
+			return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
+		}
+		public static Quaternion Euler(Vector3 euler) { return Euler(euler.x, euler.y, euler.z); }
+
+		public Vector3 eulerAngles
+		{
+			get
+			{
+				Quaternion q = Normalize(this);
+				float m12 = 2f * (q.y * q.z - q.w * q.x);
+				float sx = Mathf.Clamp(-m12, -1f, 1f);
+				float ex = (float)Math.Asin(sx);
+				float ey, ez;
+				if(Math.Abs(sx) < 0.99999f)
+				{
+					float m02 = 2f * (q.x * q.z + q.w * q.y);
+					float m22 = 1f - 2f * (q.x * q.x + q.y * q.y);
+					float m10 = 2f * (q.x * q.y + q.w * q.z);
+					float m11 = 1f - 2f * (q.x * q.x + q.z * q.z);
+					ey = (float)Math.Atan2(m02, m22);
+					ez = (float)Math.Atan2(m10, m11);
+				}
+				else
+				{
+					float m20 = 2f * (q.x * q.z - q.w * q.y);
+					float m00 = 1f - 2f * (q.y * q.y + q.z * q.z);
+					ey = (float)Math.Atan2(-m20, m00);
+					ez = 0f;
+				}
+				return new Vector3(Wrap360(ex * Mathf.Rad2Deg), Wrap360(ey * Mathf.Rad2Deg), Wrap360(ez * Mathf.Rad2Deg));
+			}
+			set { this = Euler(value); }
+		}
+
+		static float Wrap360(float a)
+		{
+			a %= 360f;
+			if(a < 0f) a += 360f;
+			if(a >= 360f) a -= 360f;
+			return a + 0f;
+		}
+
+		public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
+		public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
+		{
+			Vector3 f = forward.normalized;
+			if(f.sqrMagnitude < 1e-12f) return identity;
+			Vector3 r = Vector3.Cross(upwards, f);
+			if(r.sqrMagnitude < 1e-12f) return FromToRotation(Vector3.forward, f);
+			r = r.normalized;
+			Vector3 u = Vector3.Cross(f, r);
+			return FromBasis(r, u, f);
+		}
+
+		public void SetLookRotation(Vector3 view) { this = LookRotation(view); }
+		public void SetLookRotation(Vector3 view, Vector3 up) { this = LookRotation(view, up); }
+
+		// rotation whose matrix has the columns r, u, f
+		static Quaternion FromBasis(Vector3 r, Vector3 u, Vector3 f)
+		{
+			float m00 = r.x, m10 = r.y, m20 = r.z;
+			float m01 = u.x, m11 = u.y, m21 = u.z;
+			float m02 = f.x, m12 = f.y, m22 = f.z;
+			float tr = m00 + m11 + m22;
+			Quaternion q;
+			if(tr > 0f)
+			{
+				float s = (float)Math.Sqrt(tr + 1f) * 2f;
+				q = new Quaternion((m21 - m12) / s, (m02 - m20) / s, (m10 - m01) / s, 0.25f * s);
+			}
+			else if(m00 > m11 && m00 > m22)
+			{
+				float s = (float)Math.Sqrt(1f + m00 - m11 - m22) * 2f;
+				q = new Quaternion(0.25f * s, (m01 + m10) / s, (m02 + m20) / s, (m21 - m12) / s);
+			}
+			else if(m11 > m22)
+			{
+				float s = (float)Math.Sqrt(1f + m11 - m00 - m22) * 2f;
+				q = new Quaternion((m01 + m10) / s, 0.25f * s, (m12 + m21) / s, (m02 - m20) / s);
+			}
+			else
+			{
+				float s = (float)Math.Sqrt(1f + m22 - m00 - m11) * 2f;
+				q = new Quaternion((m02 + m20) / s, (m12 + m21) / s, 0.25f * s, (m10 - m01) / s);
+			}
+			return Normalize(q);
+		}
+
+		public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
+		{
+			Vector3 a = fromDirection.normalized, b = toDirection.normalized;
+			if(a.sqrMagnitude < 1e-12f || b.sqrMagnitude < 1e-12f) return identity;
+			float d = Vector3.Dot(a, b);
+			if(d < -0.999999f) return AngleAxis(180f, Vector3.OrthoNormal(a));
+			Vector3 c = Vector3.Cross(a, b);
+			return Normalize(new Quaternion(c.x, c.y, c.z, 1f + d));
+		}
+		public void SetFromToRotation(Vector3 fromDirection, Vector3 toDirection) { this = FromToRotation(fromDirection, toDirection); }
+
+		public static Quaternion Inverse(Quaternion q)
+		{
+			float n = Dot(q, q);
+			if(n < Mathf.Epsilon) return identity;
+			return new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n);
+		}
+
+		public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
+
+		public static float Angle(Quaternion a, Quaternion b)
+		{
+			float d = Math.Min(Math.Abs(Dot(a, b)), 1f);
+			return d > 0.999999f ? 0f : (float)Math.Acos(d) * 2f * Mathf.Rad2Deg;
+		}
+
+		public static Quaternion Slerp(Quaternion a, Quaternion b, float t) { return SlerpUnclamped(a, b, Mathf.Clamp01(t)); }
+		public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
+		{
+			a = Normalize(a); b = Normalize(b);
+			float d = Dot(a, b);
+			if(d < 0f) { b = new Quaternion(-b.x, -b.y, -b.z, -b.w); d = -d; }
+			if(d > 0.9995f) return LerpUnclamped(a, b, t);
+			double th = Math.Acos(d);
+			double sn = Math.Sin(th);
+			float wa = (float)(Math.Sin((1 - t) * th) / sn), wb = (float)(Math.Sin(t * th) / sn);
+			return new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb);
+		}
+
+		public static Quaternion Lerp(Quaternion a, Quaternion b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
+		public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
+		{
+			if(Dot(a, b) < 0f) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
+			return Normalize(new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t));
+		}
+
+		public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
+		{
+			float angle = Angle(from, to);
+			if(angle == 0f) return to;
+			return SlerpUnclamped(from, to, Math.Min(1f, maxDegreesDelta / angle));
+		}
+
+		public static Quaternion operator *(Quaternion a, Quaternion b)
+		{
+			return new Quaternion(
+				a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
+				a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
+				a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x,
+				a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
+		}
+
+		public static Vector3 operator *(Quaternion q, Vector3 v)
+		{
+			// v + 2w(u x v) + 2(u x (u x v)), u = (x, y, z)
+			Vector3 u = new Vector3(q.x, q.y, q.z);
+			Vector3 t = 2f * Vector3.Cross(u, v);
+			return v + q.w * t + Vector3.Cross(u, t);
+		}
+
+		public static bool operator ==(Quaternion a, Quaternion b) { return Dot(a, b) > 0.999999f; }
+		public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
+
+		public bool Equals(Quaternion o) { return x.Equals(o.x) && y.Equals(o.y) && z.Equals(o.z) && w.Equals(o.w); }
+		public override bool Equals(object o) { return o is Quaternion && Equals((Quaternion)o); }
+		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1); }
+		public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w); }
+	}
+}

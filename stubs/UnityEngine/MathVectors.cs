@@ -1,0 +1,296 @@
+// Stands in for the Unity engine's vector types: Vector2, Vector3, Vector4.
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+	public struct Vector2 : IEquatable<Vector2>
+	{
+		public float x, y;
+
+		public Vector2(float x, float y) { this.x = x; this.y = y; }
+
+		public float this[int i]
+		{
+			get { switch(i) { case 0: return x; case 1: return y; default: throw new IndexOutOfRangeException("Invalid Vector2 index!"); } }
+			set { switch(i) { case 0: x = value; break; case 1: y = value; break; default: throw new IndexOutOfRangeException("Invalid Vector2 index!"); } }
+		}
+
+		public static Vector2 zero { get { return new Vector2(0f, 0f); } }
+		public static Vector2 one { get { return new Vector2(1f, 1f); } }
+		public static Vector2 up { get { return new Vector2(0f, 1f); } }
+		public static Vector2 down { get { return new Vector2(0f, -1f); } }
+		public static Vector2 left { get { return new Vector2(-1f, 0f); } }
+		public static Vector2 right { get { return new Vector2(1f, 0f); } }
+
+		public float sqrMagnitude { get { return x * x + y * y; } }
+		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
+		public Vector2 normalized { get { Vector2 v = this; v.Normalize(); return v; } }
+
+		public void Set(float newX, float newY) { x = newX; y = newY; }
+		public void Normalize()
+		{
+			float m = magnitude;
+			if(m > 1e-5f) this = this / m; else this = zero;
+		}
+
+		public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
+		public static float Dot(Vector2 a, Vector2 b) { return a.x * b.x + a.y * b.y; }
+		public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return LerpUnclamped(a, b, t); }
+		public static Vector2 LerpUnclamped(Vector2 a, Vector2 b, float t) { return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t); }
+		public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDistanceDelta)
+		{
+			Vector2 d = target - current;
+			float m = d.magnitude;
+			if(m <= maxDistanceDelta || m == 0f) return target;
+			return current + d / m * maxDistanceDelta;
+		}
+		public static float Angle(Vector2 from, Vector2 to)
+		{
+			float den = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
+			if(den < 1e-15f) return 0f;
+			return (float)Math.Acos(Mathf.Clamp(Dot(from, to) / den, -1f, 1f)) * Mathf.Rad2Deg;
+		}
+		public static float SignedAngle(Vector2 from, Vector2 to)
+		{
+			float sign = Mathf.Sign(from.x * to.y - from.y * to.x);
+			return Angle(from, to) * sign;
+		}
+		public static Vector2 Scale(Vector2 a, Vector2 b) { return new Vector2(a.x * b.x, a.y * b.y); }
+		public static Vector2 ClampMagnitude(Vector2 v, float maxLength)
+		{
+			if(v.sqrMagnitude > maxLength * maxLength) return v.normalized * maxLength;
+			return v;
+		}
+		public static Vector2 Min(Vector2 a, Vector2 b) { return new Vector2(Math.Min(a.x, b.x), Math.Min(a.y, b.y)); }
+		public static Vector2 Max(Vector2 a, Vector2 b) { return new Vector2(Math.Max(a.x, b.x), Math.Max(a.y, b.y)); }
+
+		public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
+		public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
+		public static Vector2 operator -(Vector2 a) { return new Vector2(-a.x, -a.y); }
+		public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
+		public static Vector2 operator *(float d, Vector2 a) { return new Vector2(a.x * d, a.y * d); }
+		public static Vector2 operator *(Vector2 a, Vector2 b) { return new Vector2(a.x * b.x, a.y * b.y); }
+		public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
+		public static bool operator ==(Vector2 a, Vector2 b) { return (a - b).sqrMagnitude < 9.99999944E-11f; }
+		public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
+		public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
+		public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0f); }
+
+		public bool Equals(Vector2 o) { return x.Equals(o.x) && y.Equals(o.y); }
+		public override bool Equals(object o) { return o is Vector2 && Equals((Vector2)o); }
+		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2); }
+		public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1})", x, y); }
+		public string ToString(string format) { return "(" + x.ToString(format, CultureInfo.InvariantCulture) + ", " + y.ToString(format, CultureInfo.InvariantCulture) + ")"; }
+	}
+
+	public struct Vector3 : IEquatable<Vector3>
+	{
+		public float x, y, z;
+
+		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
+		public Vector3(float x, float y) { this.x = x; this.y = y; this.z = 0f; }
+
+		public float this[int i]
+		{
+			get { switch(i) { case 0: return x; case 1: return y; case 2: return z; default: throw new IndexOutOfRangeException("Invalid Vector3 index!"); } }
+			set { switch(i) { case 0: x = value; break; case 1: y = value; break; case 2: z = value; break; default: throw new IndexOutOfRangeException("Invalid Vector3 index!"); } }
+		}
+
+		public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
+		public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
+		public static Vector3 up { get { return new Vector3(0f, 1f, 0f); } }
+		public static Vector3 down { get { return new Vector3(0f, -1f, 0f); } }
+		public static Vector3 left { get { return new Vector3(-1f, 0f, 0f); } }
+		public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
+		public static Vector3 forward { get { return new Vector3(0f, 0f, 1f); } }
+		public static Vector3 back { get { return new Vector3(0f, 0f, -1f); } }
+
+		public float sqrMagnitude { get { return x * x + y * y + z * z; } }
+		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
+		public Vector3 normalized { get { return Normalize(this); } }
+
+		public void Set(float newX, float newY, float newZ) { x = newX; y = newY; z = newZ; }
+		public void Normalize() { this = Normalize(this); }
+		public static Vector3 Normalize(Vector3 v)
+		{
+			float m = v.magnitude;
+			return m > 1e-5f ? v / m : zero;
+		}
+		public void Scale(Vector3 s) { x *= s.x; y *= s.y; z *= s.z; }
+
+		public static float Magnitude(Vector3 v) { return v.magnitude; }
+		public static float SqrMagnitude(Vector3 v) { return v.sqrMagnitude; }
+		public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
+		public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
+		public static Vector3 Cross(Vector3 a, Vector3 b)
+		{
+			return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
+		}
+		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
+		public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t)
+		{
+			return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
+		}
+		public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
+		{
+			Vector3 d = target - current;
+			float m = d.magnitude;
+			if(m <= maxDistanceDelta || m == 0f) return target;
+			return current + d / m * maxDistanceDelta;
+		}
+		public static float Angle(Vector3 from, Vector3 to)
+		{
+			float den = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
+			if(den < 1e-15f) return 0f;
+			return (float)Math.Acos(Mathf.Clamp(Dot(from, to) / den, -1f, 1f)) * Mathf.Rad2Deg;
+		}
+		public static float SignedAngle(Vector3 from, Vector3 to, Vector3 axis)
+		{
+			float a = Angle(from, to);
+			float s = Mathf.Sign(Dot(axis, Cross(from, to)));
+			return a * s;
+		}
+		public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
+		public static Vector3 Project(Vector3 v, Vector3 onNormal)
+		{
+			float sq = Dot(onNormal, onNormal);
+			if(sq < Mathf.Epsilon) return zero;
+			return onNormal * (Dot(v, onNormal) / sq);
+		}
+		public static Vector3 ProjectOnPlane(Vector3 v, Vector3 planeNormal) { return v - Project(v, planeNormal); }
+		public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal) { return -2f * Dot(inNormal, inDirection) * inNormal + inDirection; }
+		public static Vector3 ClampMagnitude(Vector3 v, float maxLength)
+		{
+			if(v.sqrMagnitude > maxLength * maxLength) return v.normalized * maxLength;
+			return v;
+		}
+		public static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z)); }
+		public static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z)); }
+
+		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime)
+		{
+			return SmoothDamp(current, target, ref currentVelocity, smoothTime, Mathf.Infinity, Time.deltaTime);
+		}
+		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed)
+		{
+			return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
+		}
+		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
+		{
+			// each axis damped on its own, with the change clamped to maxSpeed * smoothTime as a whole
+			Vector3 change = current - target;
+			change = ClampMagnitude(change, maxSpeed * smoothTime);
+			Vector3 clampedTarget = current - change;
+			Vector3 result = zero;
+			Vector3 vel = currentVelocity;
+			for(int i = 0; i < 3; i++)
+			{
+				float v = vel[i];
+				result[i] = Mathf.SmoothDamp(current[i], clampedTarget[i], ref v, smoothTime, Mathf.Infinity, deltaTime);
+				vel[i] = v;
+			}
+			currentVelocity = vel;
+			return result;
+		}
+
+		public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadiansDelta, float maxMagnitudeDelta)
+		{
+			float cm = current.magnitude, tm = target.magnitude;
+			if(cm < 1e-5f || tm < 1e-5f) return MoveTowards(current, target, maxMagnitudeDelta);
+			float angle = Angle(current, target) * Mathf.Deg2Rad;
+			float newMag = Mathf.MoveTowards(cm, tm, maxMagnitudeDelta);
+			Vector3 dir;
+			if(angle <= maxRadiansDelta) dir = target / tm;
+			else
+			{
+				Vector3 axis = Cross(current, target);
+				if(axis.sqrMagnitude < 1e-12f) axis = OrthoNormal(current);
+				dir = Quaternion.AngleAxis(maxRadiansDelta * Mathf.Rad2Deg, axis) * (current / cm);
+			}
+			return dir * newMag;
+		}
+
+		public static Vector3 Slerp(Vector3 a, Vector3 b, float t) { return SlerpUnclamped(a, b, Mathf.Clamp01(t)); }
+		public static Vector3 SlerpUnclamped(Vector3 a, Vector3 b, float t)
+		{
+			float am = a.magnitude, bm = b.magnitude;
+			if(am < 1e-5f || bm < 1e-5f) return LerpUnclamped(a, b, t);
+			float mag = am + (bm - am) * t;
+			float angle = Angle(a, b);
+			Vector3 axis = Cross(a, b);
+			if(axis.sqrMagnitude < 1e-12f)
+			{
+				if(angle < 90f) return LerpUnclamped(a, b, t);
+				axis = OrthoNormal(a);
+			}
+			return (Quaternion.AngleAxis(angle * t, axis) * (a / am)) * mag;
+		}
+
+		internal static Vector3 OrthoNormal(Vector3 v)
+		{
+			Vector3 o = Cross(v, right);
+			if(o.sqrMagnitude < 1e-6f) o = Cross(v, up);
+			return o.normalized;
+		}
+
+		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
+		public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
+		public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
+		public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
+		public static Vector3 operator *(float d, Vector3 a) { return new Vector3(a.x * d, a.y * d, a.z * d); }
+		public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
+		public static bool operator ==(Vector3 a, Vector3 b) { return (a - b).sqrMagnitude < 9.99999944E-11f; }
+		public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }
+
+		public bool Equals(Vector3 o) { return x.Equals(o.x) && y.Equals(o.y) && z.Equals(o.z); }
+		public override bool Equals(object o) { return o is Vector3 && Equals((Vector3)o); }
+		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2); }
+		public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z); }
+		public string ToString(string format)
+		{
+			return "(" + x.ToString(format, CultureInfo.InvariantCulture) + ", " + y.ToString(format, CultureInfo.InvariantCulture) + ", " + z.ToString(format, CultureInfo.InvariantCulture) + ")";
+		}
+	}
+
+	public struct Vector4 : IEquatable<Vector4>
+	{
+		public float x, y, z, w;
+
+		public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+		public Vector4(float x, float y, float z) { this.x = x; this.y = y; this.z = z; this.w = 0f; }
+
+		public float this[int i]
+		{
+			get { switch(i) { case 0: return x; case 1: return y; case 2: return z; case 3: return w; default: throw new IndexOutOfRangeException("Invalid Vector4 index!"); } }
+			set { switch(i) { case 0: x = value; break; case 1: y = value; break; case 2: z = value; break; case 3: w = value; break; default: throw new IndexOutOfRangeException("Invalid Vector4 index!"); } }
+		}
+
+		public static Vector4 zero { get { return new Vector4(0f, 0f, 0f, 0f); } }
+		public static Vector4 one { get { return new Vector4(1f, 1f, 1f, 1f); } }
+		public float sqrMagnitude { get { return x * x + y * y + z * z + w * w; } }
+		public float magnitude { get { return (float)Math.Sqrt(sqrMagnitude); } }
+
+		public static Vector4 Lerp(Vector4 a, Vector4 b, float t)
+		{
+			t = Mathf.Clamp01(t);
+			return new Vector4(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t);
+		}
+
+		public static Vector4 operator +(Vector4 a, Vector4 b) { return new Vector4(a.x + b.x, a.y + b.y, a.z + b.z, a.w + b.w); }
+		public static Vector4 operator -(Vector4 a, Vector4 b) { return new Vector4(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w); }
+		public static Vector4 operator *(Vector4 a, float d) { return new Vector4(a.x * d, a.y * d, a.z * d, a.w * d); }
+		public static Vector4 operator /(Vector4 a, float d) { return new Vector4(a.x / d, a.y / d, a.z / d, a.w / d); }
+		public static bool operator ==(Vector4 a, Vector4 b) { return (a - b).sqrMagnitude < 9.99999944E-11f; }
+		public static bool operator !=(Vector4 a, Vector4 b) { return !(a == b); }
+		public static implicit operator Vector4(Vector3 v) { return new Vector4(v.x, v.y, v.z, 0f); }
+		public static implicit operator Vector3(Vector4 v) { return new Vector3(v.x, v.y, v.z); }
+		public static implicit operator Vector4(Vector2 v) { return new Vector4(v.x, v.y, 0f, 0f); }
+		public static implicit operator Vector2(Vector4 v) { return new Vector2(v.x, v.y); }
+
+		public bool Equals(Vector4 o) { return x.Equals(o.x) && y.Equals(o.y) && z.Equals(o.z) && w.Equals(o.w); }
+		public override bool Equals(object o) { return o is Vector4 && Equals((Vector4)o); }
+		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1); }
+		public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w); }
+	}
+}

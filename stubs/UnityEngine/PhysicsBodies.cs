@@ -1,0 +1,217 @@
+// Stands in for the Unity engine's physics components: Collider (Box, Sphere, Capsule, Mesh) and Rigidbody.
+// A collider's shape is its world axis-aligned box; a rigidbody moves its transform, with no solver.
+using System;
+
+namespace UnityEngine
+{
+	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
+
+	public abstract class Collider : Component
+	{
+		[SerializeField] bool m_enabled = true;
+		[SerializeField] bool m_isTrigger;
+
+		public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
+		public bool isTrigger { get { return m_isTrigger; } set { m_isTrigger = value; } }
+
+		public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
+
+		// the shape in the transform's space: centre and half size along the local axes
+		internal abstract void LocalBox(out Vector3 center, out Vector3 halfSize);
+
+		public Bounds bounds
+		{
+			get
+			{
+				Vector3 c, h;
+				LocalBox(out c, out h);
+				Transform t = transform;
+				Vector3 s = t.lossyScale;
+				h = new Vector3(Math.Abs(h.x * s.x), Math.Abs(h.y * s.y), Math.Abs(h.z * s.z));
+				// world box around the rotated box
+				Quaternion r = t.rotation;
+				Vector3 ax = r * Vector3.right, ay = r * Vector3.up, az = r * Vector3.forward;
+				Vector3 e = new Vector3(
+					Math.Abs(ax.x) * h.x + Math.Abs(ay.x) * h.y + Math.Abs(az.x) * h.z,
+					Math.Abs(ax.y) * h.x + Math.Abs(ay.y) * h.y + Math.Abs(az.y) * h.z,
+					Math.Abs(ax.z) * h.x + Math.Abs(ay.z) * h.y + Math.Abs(az.z) * h.z);
+				return new Bounds(t.TransformPoint(c), e * 2f);
+			}
+		}
+
+		public Vector3 ClosestPoint(Vector3 position) { return bounds.ClosestPoint(position); }
+		public Vector3 ClosestPointOnBounds(Vector3 position) { return bounds.ClosestPoint(position); }
+
+		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+		{
+			hitInfo = new RaycastHit();
+			float distance;
+			Vector3 normal;
+			if(!Physics.RayBox(ray.origin, ray.direction, bounds, out distance, out normal) || distance > maxDistance) return false;
+			hitInfo = new RaycastHit(this, ray.GetPoint(distance), normal, distance);
+			return true;
+		}
+	}
+
+	public class BoxCollider : Collider
+	{
+		[SerializeField] Vector3 m_center = Vector3.zero;
+		[SerializeField] Vector3 m_size = Vector3.one;
+
+		public Vector3 center { get { return m_center; } set { m_center = value; } }
+		public Vector3 size { get { return m_size; } set { m_size = value; } }
+
+		internal override void LocalBox(out Vector3 center, out Vector3 halfSize) { center = m_center; halfSize = m_size * 0.5f; }
+	}
+
+	public class SphereCollider : Collider
+	{
+		[SerializeField] Vector3 m_center = Vector3.zero;
+		[SerializeField] float m_radius = 0.5f;
+
+		public Vector3 center { get { return m_center; } set { m_center = value; } }
+		public float radius { get { return m_radius; } set { m_radius = value; } }
+
+		internal override void LocalBox(out Vector3 center, out Vector3 halfSize)
+		{
+			// a sphere stays round under non-uniform scale: the largest scale axis sets its size
+			Vector3 s = transform.lossyScale;
+			float m = Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
+			center = m_center;
+			halfSize = new Vector3(m_radius * m / Nz(s.x), m_radius * m / Nz(s.y), m_radius * m / Nz(s.z));
+		}
+
+		internal static float Nz(float f) { f = Math.Abs(f); return f < 1e-6f ? 1e-6f : f; }
+	}
+
+	public class CapsuleCollider : Collider
+	{
+		[SerializeField] Vector3 m_center = Vector3.zero;
+		[SerializeField] float m_radius = 0.5f;
+		[SerializeField] float m_height = 2f;
+		[SerializeField] int m_direction = 1;
+
+		public Vector3 center { get { return m_center; } set { m_center = value; } }
+		public float radius { get { return m_radius; } set { m_radius = value; } }
+		public float height { get { return m_height; } set { m_height = value; } }
+		// 0, 1, 2: the capsule's axis is local x, y, z
+		public int direction { get { return m_direction; } set { m_direction = value; } }
+
+		internal override void LocalBox(out Vector3 center, out Vector3 halfSize)
+		{
+			Vector3 s = transform.lossyScale;
+			int a = Mathf.Clamp(m_direction, 0, 2);
+			// the radius scales with the larger of the two other axes
+			float rs = 0f;
+			for(int i = 0; i < 3; i++) if(i != a) rs = Math.Max(rs, Math.Abs(s[i]));
+			float r = m_radius * rs;
+			float halfLen = Math.Max(m_height * 0.5f * Math.Abs(s[a]), r);
+			halfSize = Vector3.zero;
+			for(int i = 0; i < 3; i++) halfSize[i] = (i == a ? halfLen : r) / SphereCollider.Nz(s[i]);
+			center = m_center;
+		}
+	}
+
+	// a mesh collider's shape is taken as a box of the size the scene gives it
+	public class MeshCollider : Collider
+	{
+		[SerializeField] Vector3 m_center = Vector3.zero;
+		[SerializeField] Vector3 m_size = Vector3.one;
+		[SerializeField] bool m_convex;
+
+		public Vector3 center { get { return m_center; } set { m_center = value; } }
+		public Vector3 size { get { return m_size; } set { m_size = value; } }
+		public bool convex { get { return m_convex; } set { m_convex = value; } }
+
+		internal override void LocalBox(out Vector3 center, out Vector3 halfSize) { center = m_center; halfSize = m_size * 0.5f; }
+	}
+
+	public class Rigidbody : Component
+	{
+		[SerializeField] Vector3 m_velocity;
+		[SerializeField] Vector3 m_angularVelocity;
+		[SerializeField] bool m_isKinematic;
+		[SerializeField] bool m_useGravity = true;
+		[SerializeField] float m_mass = 1f;
+		[SerializeField] float m_drag;
+		[SerializeField] float m_angularDrag = 0.05f;
+		bool m_sleeping;
+
+		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
+		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
+		public Vector3 velocity { get { return m_velocity; } set { m_velocity = value; m_sleeping = false; } }
+		public Vector3 angularVelocity { get { return m_angularVelocity; } set { m_angularVelocity = value; m_sleeping = false; } }
+		public bool isKinematic { get { return m_isKinematic; } set { m_isKinematic = value; } }
+		public bool useGravity { get { return m_useGravity; } set { m_useGravity = value; } }
+		public float mass { get { return m_mass; } set { m_mass = Math.Max(1e-7f, value); } }
+		public float drag { get { return m_drag; } set { m_drag = value; } }
+		public float angularDrag { get { return m_angularDrag; } set { m_angularDrag = value; } }
+
+		public void MovePosition(Vector3 position) { transform.position = position; }
+		public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
+
+		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
+		public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z), ForceMode.Force); }
+		public void AddForce(Vector3 force, ForceMode mode)
+		{
+			if(m_isKinematic) return;
+			velocity += VelocityChange(force, mode, m_mass);
+		}
+
+		public void AddTorque(Vector3 torque) { AddTorque(torque, ForceMode.Force); }
+		public void AddTorque(Vector3 torque, ForceMode mode)
+		{
+			// unit inertia: torque acts on angular velocity as force does on velocity
+			if(m_isKinematic) return;
+			angularVelocity += VelocityChange(torque, mode, m_mass);
+		}
+
+		public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius)
+		{
+			AddExplosionForce(explosionForce, explosionPosition, explosionRadius, 0f, ForceMode.Force);
+		}
+		public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier)
+		{
+			AddExplosionForce(explosionForce, explosionPosition, explosionRadius, upwardsModifier, ForceMode.Force);
+		}
+		public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier, ForceMode mode)
+		{
+			// pushes away from the blast point (moved down by upwardsModifier), falling off linearly to the radius
+			Vector3 from = explosionPosition - Vector3.up * upwardsModifier;
+			Vector3 d = position - from;
+			float dist = (position - explosionPosition).magnitude;
+			if(explosionRadius > 0f && dist > explosionRadius) return;
+			float falloff = explosionRadius > 0f ? 1f - dist / explosionRadius : 1f;
+			Vector3 dir = d.sqrMagnitude > 1e-12f ? d.normalized : Vector3.up;
+			AddForce(dir * explosionForce * falloff, mode);
+		}
+
+		static Vector3 VelocityChange(Vector3 f, ForceMode mode, float mass)
+		{
+			switch(mode)
+			{
+				case ForceMode.Force: return f / mass * Time.fixedDeltaTime;
+				case ForceMode.Acceleration: return f * Time.fixedDeltaTime;
+				case ForceMode.Impulse: return f / mass;
+				default: return f;
+			}
+		}
+
+		public void Sleep() { m_sleeping = true; m_velocity = Vector3.zero; m_angularVelocity = Vector3.zero; }
+		public void WakeUp() { m_sleeping = false; }
+		public bool IsSleeping() { return m_sleeping; }
+
+		// one fixed step of free motion
+		internal void Step(float dt)
+		{
+			if(m_isKinematic || m_sleeping) return;
+			if(m_useGravity) m_velocity += Physics.gravity * dt;
+			m_velocity *= 1f / (1f + m_drag * dt);
+			m_angularVelocity *= 1f / (1f + m_angularDrag * dt);
+			Transform t = transform;
+			if(m_velocity.sqrMagnitude > 0f) t.position += m_velocity * dt;
+			float w = m_angularVelocity.magnitude;
+			if(w > 0f) t.rotation = Quaternion.AngleAxis(w * dt * Mathf.Rad2Deg, m_angularVelocity) * t.rotation;
+		}
+	}
+}
