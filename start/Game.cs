@@ -15,6 +15,8 @@ namespace Echo.Start
 			EngineHost.Reset();
 			EngineHost.PersistentDataPath = persistentDataPath;
 			EngineHost.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
+			EngineHost.RegisterScene(BootSceneName, BootScene.Build);
+			EngineHost.RegisterScene(LevelScene.Name, LevelScene.Build);
 			SceneManager.LoadScene(BootSceneName);
 		}
 	}

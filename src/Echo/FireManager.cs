@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using SplineKitPro;
 
 namespace Echo
 {
@@ -136,6 +137,14 @@ namespace Echo
 			if (lob != null)
 			{
 				lob.Car = Car;
+				// The lob rides its own copy of its spline prefab, laid from the muzzle; the lob
+				// removes that copy when it goes.
+				SKSplineAnimator splineAnim = projectileObj.GetComponent<SKSplineAnimator>();
+				if (splineAnim != null && splineAnim.SplineGameObject != null)
+				{
+					splineAnim.SplineGameObject = Instantiate(splineAnim.SplineGameObject, muzzle.position, rotation) as GameObject;
+					splineAnim.tVal = 0f;
+				}
 			}
 			return projectileObj;
 		}

@@ -1,0 +1,31 @@
+// Boots the game through the start's own scene builders, as a fresh program would, in a save
+// folder of the test's own.
+using System;
+using System.IO;
+using System.Reflection;
+using Echo.Start;
+using UnityEngine;
+using VelvaLia;
+
+namespace Echo.Tests
+{
+	public static class Harness
+	{
+		public static string NewSaveFolder()
+		{
+			return Path.Combine(Path.GetTempPath(), "echo-tests", Guid.NewGuid().ToString("N"));
+		}
+
+		// Boots into a running level. Each call is a new program: the signal hubs start empty.
+		public static EchoServiceLocator Boot(string saveFolder = null)
+		{
+			typeof(TaldevanSignalManager).GetField("s_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			typeof(SplineKitPro.SKSplineSignalManager).GetField("s_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			Game.Boot(saveFolder ?? NewSaveFolder());
+			for (int i = 0; i < 600 && (EchoServiceLocator.singleton == null || EchoServiceLocator.singleton.PlayerCar == null); i++)
+				EngineHost.Step();
+			EngineHost.Step();
+			return EchoServiceLocator.singleton;
+		}
+	}
+}
