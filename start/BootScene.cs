@@ -9,6 +9,7 @@ namespace Echo.Start
 	{
 		public static void Build()
 		{
+			Progress.BuildCatalogue();
 			GameObject go = new GameObject("EchoServiceLocator");
 			go.SetActive(false);
 			EchoServiceLocator locator = go.AddComponent<EchoServiceLocator>();
@@ -34,7 +35,7 @@ namespace Echo.Start
 			Kit.Set(locator, "m_notificationManagerPrefab", Progress.NotificationManagerPrefab());
 			Kit.Set(locator, "m_missionManagerPrefab", Progress.MissionManagerPrefab());
 			Kit.Set(locator, "m_laneBuilderPrefab", World.RoadBuilderPrefab());
-			Kit.Set(locator, "m_aiSpawnerPrefab", World.AiSpawnerPrefab());
+			Kit.Set(locator, "m_aiSpawnerPrefab", Vehicles.AiSpawnerPrefab());
 			Kit.Set(locator, "m_fodderSpawnerPrefab", World.FodderSpawnerPrefab());
 			Kit.Set(locator, "m_cameraManagerPrefab", World.CameraManagerPrefab());
 			Kit.Set(locator, "m_globalPrefabMapPrefab", Vehicles.GlobalPrefabMapPrefab());

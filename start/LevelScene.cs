@@ -19,6 +19,7 @@ namespace Echo.Start
 			Vehicles.AddPrefabs(map);
 			World.AddPrefabs(map);
 			World.AddToLevel(endless);
+			Screens.AddGarage(endless);
 
 			GameObject go = new GameObject("LevelSpecificPrefabMapRegistrar");
 			go.SetActive(false);

@@ -10,6 +10,7 @@ namespace Echo.Start
 		public static GameObject InputManagerIPhonePrefab() { return Kit.Prefab("InputManagerIPhone", typeof(InputManagerIPhone)); }
 		public static GameObject GlobalPrefabMapPrefab() { return Kit.Prefab("GlobalPrefabMap", typeof(PrefabMap)); }
 		public static GameObject StunShockwavePrefab() { return Kit.Prefab("StunShockwave"); }
+		public static GameObject AiSpawnerPrefab() { return Kit.Prefab("AiChaserSpawner", typeof(AiChaserSpawnerScript)); }
 
 		public static void AddPrefabs(PrefabMap map)
 		{

@@ -106,7 +106,8 @@ namespace Echo
 			}
 		}
 		public bool IsDayLevel {
-			get { return m_isDayLevel; }
+			// The debug menu's day or night override wins over the level's own setting.
+			get { return m_gameInfo.DayLevelOverride || (m_isDayLevel && !m_gameInfo.NightLevelOverride); }
 			set {
 				m_isDayLevel = value;
 			}

@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace Echo
 {
-    internal class FodderPoolable : VelvaLia.Util.Impl.TALDEVANPoolable_Generic
+    public class FodderPoolable : VelvaLia.Util.Impl.TALDEVANPoolable_Generic
     {
         public FodderPoolable()
         {

@@ -394,6 +394,8 @@ namespace Echo
             }
 
 	        roadSegment.transform.parent = transform;
+	        // The road's own texture swappers pick the day or the night texture.
+	        roadSegment.BroadcastMessage(dayTime ? "TurnOnStripeTexture" : "TurnOffStripeTexture", UnityEngine.SendMessageOptions.DontRequireReceiver);
 
 		    m_prevBlock = roadSegment;
             // Recursion keeps laying blocks until the build-out distance is reached, so one call

@@ -16,11 +16,15 @@ namespace Echo.Tests
 			return Path.Combine(Path.GetTempPath(), "echo-tests", Guid.NewGuid().ToString("N"));
 		}
 
-		// Boots into a running level. Each call is a new program: the signal hubs start empty.
+		// Boots into a running level. Each call is a new program: the signal hubs, the store connection
+		// and Play Games start empty.
 		public static EchoServiceLocator Boot(string saveFolder = null)
 		{
 			typeof(TaldevanSignalManager).GetField("s_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			typeof(SplineKitPro.SKSplineSignalManager).GetField("s_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			typeof(TaldevanEconomyManager).GetField("s_storeController", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			typeof(TaldevanEconomyManager).GetField("s_storeExtensions", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			GooglePlayGames.PlayGamesPlatform.Reset();
 			Game.Boot(saveFolder ?? NewSaveFolder());
 			for (int i = 0; i < 600 && (EchoServiceLocator.singleton == null || EchoServiceLocator.singleton.PlayerCar == null); i++)
 				EngineHost.Step();

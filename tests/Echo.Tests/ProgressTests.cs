@@ -1,0 +1,199 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Echo.Start;
+using UnityEngine;
+using Xunit;
+
+namespace Echo.Tests
+{
+	// Issue 5: the save file, lives, the daily gift, loot boxes and the catalogue, stats and level.
+	public class ProgressTests
+	{
+		// Info items, inventory categories, weapon levels and loot boxes come back after a restart,
+		// from a file that is stored encoded; a category counts its own keys.
+		[Fact]
+		public void SaveDataOutlastsARestart()
+		{
+			string folder = Harness.NewSaveFolder();
+			GameInfo gameInfo = Harness.Boot(folder).GameInfo;
+			gameInfo.SetInfoItem(GameInfo.kTotalCoins, "321");
+			gameInfo.AddInventoryItemToCategory(GameInfo.kCarSkinsUnlocked, "Spectre_Red", "1");
+			gameInfo.SetWeaponLevel("lobWeapon", 2);
+			gameInfo.AddLootBoxToPlayerInventory(Progress.BronzeBox);
+
+			string stored = File.ReadAllText(Path.Combine(folder, "user_blob.json"));
+			Assert.DoesNotContain("TotalCoins", stored);
+			Assert.Contains("\"TotalCoins\"", SimpleXOREncryption.EncryptorDecryptor.EncryptDecrypt(stored));
+
+			gameInfo = Harness.Boot(folder).GameInfo;
+			Assert.Equal(321, gameInfo.GetRequiredInfoItemInt(GameInfo.kTotalCoins));
+			Assert.Equal("1", gameInfo.GetInventoryValueForKey(GameInfo.kCarSkinsUnlocked, "Spectre_Red"));
+			Assert.Equal(2, gameInfo.GetWeaponLevel("lobWeapon"));
+			Assert.Equal(1, gameInfo.GetNumberOfLootBoxesInInventory());
+
+			// the slip counted the categories instead of the keys of the one asked for
+			Assert.Equal(1, gameInfo.GetInventoryCategoryCount(GameInfo.kCarSkinsUnlocked));
+			Assert.Equal(2, gameInfo.GetInventoryCategoryCount(GameInfo.kPlayerCarsCategory));
+			Assert.Equal(-1, gameInfo.GetInventoryCategoryCount("NoSuchCategory"));
+		}
+
+		// A new save owns the starter car and the init unlocks and has full lives; Reset starts over.
+		[Fact]
+		public void NewSaveHasDefaultsAndResetStartsOver()
+		{
+			GameInfo gameInfo = Harness.Boot().GameInfo;
+			Assert.True(gameInfo.IsKeyInInventory(GameInfo.kPlayerCarsCategory, "Spectre"));
+			Assert.True(gameInfo.IsKeyInInventory(GameInfo.kPlayerCarsCategory, "Roadster"));
+			Assert.False(gameInfo.IsKeyInInventory(GameInfo.kPlayerCarsCategory, "Bruiser"));
+			Assert.Equal("Roadster", gameInfo.ConcatRequiredInfoItem(GameInfo.kPlayerCar, ""));
+			Assert.Equal(GameInfo.MAX_LIVES, gameInfo.GetNumLives());
+
+			gameInfo.SetInfoItem(GameInfo.kTotalCoins, "99");
+			gameInfo.AddLootBoxToPlayerInventory(Progress.SilverBox);
+			gameInfo.Reset();
+			Assert.Equal(0, gameInfo.GetRequiredInfoItemInt(GameInfo.kTotalCoins));
+			Assert.Equal(0, gameInfo.GetNumberOfLootBoxesInInventory());
+			Assert.True(gameInfo.IsKeyInInventory(GameInfo.kPlayerCarsCategory, "Roadster"));
+		}
+
+		// One life per LIVES_EARNED_TIME below the maximum, the overdue part carried over; the
+		// changes stay within 0..MAX_LIVES.
+		[Fact]
+		public void LivesRefillOverTime()
+		{
+			string folder = Harness.NewSaveFolder();
+			GameInfo gameInfo = Harness.Boot(folder).GameInfo;
+			gameInfo.DecrementLives(4);
+			Assert.Equal(3, gameInfo.GetNumLives());
+			Assert.InRange(gameInfo.GetTimeToNextLife().TotalSeconds, 590, 600);
+
+			// 1500 s overdue: one life for the due time, two for the intervals since, 300 s to the next
+			gameInfo.SetInfoItem(GameInfo.kNextEarnedLife, DateTime.UtcNow.AddSeconds(-1500).ToBinary().ToString());
+			EngineHost.Step();
+			Assert.Equal(6, gameInfo.GetNumLives());
+			Assert.InRange(gameInfo.GetTimeToNextLife().TotalSeconds, 290, 300);
+			Assert.Matches("^0[45]:[0-9]{2}$", gameInfo.GetTimeToNextLifeString());
+
+			gameInfo.IncrementLives(5);
+			Assert.Equal(GameInfo.MAX_LIVES, gameInfo.GetNumLives());
+			Assert.Equal(TimeSpan.Zero, gameInfo.GetTimeToNextLife());
+			gameInfo.DecrementLives(9);
+			Assert.Equal(0, gameInfo.GetNumLives());
+			gameInfo.RefillLives();
+			Assert.Equal(GameInfo.MAX_LIVES, gameInfo.GetNumLives());
+			gameInfo.SetLives(2);
+			Assert.Equal(2, Harness.Boot(folder).GameInfo.GetNumLives());
+		}
+
+		// The gift is due a day after the last; "DailyGiftReady" once; the dialog adds the gift to the coins; a claim within a day of due
+		// carries the streak on (bigger gift), a later one starts it over.
+		[Fact]
+		public void DailyGiftKeepsItsStreak()
+		{
+			GameInfo gameInfo = Harness.Boot().GameInfo;
+			Assert.InRange(gameInfo.GetTimeToNextDailyGift(), GameInfo.DAILY_GIFT_DELAY - 60, GameInfo.DAILY_GIFT_DELAY);
+			int ready = 0;
+			EchoSignalManager.Instance.SubscribeToSignal("DailyGiftReady", () => ready++);
+
+			gameInfo.SetInfoItem(GameInfo.kNextDailyGift, DateTime.UtcNow.AddHours(-20).ToBinary().ToString());
+			EngineHost.Step();
+			EngineHost.Step();
+			Assert.Equal(1, ready);
+			Assert.Equal(0, gameInfo.GetTimeToNextDailyGift());
+			int coins = gameInfo.GetRequiredInfoItemInt(GameInfo.kTotalCoins);
+			gameInfo.ShowDailyGiftDialog();
+			Assert.False(gameInfo.NeedToShowDailyGiftDialog);
+			Assert.Equal(1, gameInfo.GetRequiredInfoItemInt(GameInfo.kConsecutiveDailyGifts));
+			Assert.Equal(10, gameInfo.GetDailyGiftAmount());
+			// the dialog hands the gift on
+			Assert.Equal(coins + 10, gameInfo.GetRequiredInfoItemInt(GameInfo.kTotalCoins));
+			Assert.InRange(gameInfo.GetTimeToNextDailyGift(), GameInfo.DAILY_GIFT_DELAY - 60, GameInfo.DAILY_GIFT_DELAY);
+
+			gameInfo.SetInfoItem(GameInfo.kConsecutiveDailyGifts, "9");
+			Assert.Equal(25, gameInfo.GetDailyGiftAmount());
+			gameInfo.SetInfoItem(GameInfo.kNextDailyGift, DateTime.UtcNow.AddHours(-25).ToBinary().ToString());
+			EngineHost.Step();
+			gameInfo.ShowDailyGiftDialog();
+			Assert.Equal(0, gameInfo.GetRequiredInfoItemInt(GameInfo.kConsecutiveDailyGifts));
+			Assert.Equal(5, gameInfo.GetDailyGiftAmount());
+		}
+
+		// The cars come from asset bundle "initial_cml" in garage order, with the weapons and boxes;
+		// a catalogue box opens to coins or to a lootable car.
+		[Fact]
+		public void CatalogueLoadsAndBoxesOpen()
+		{
+			EchoServiceLocator esl = Harness.Boot();
+			InventoryManager inventory = esl.InventoryManager;
+			Assert.True(inventory.IsInitialized());
+			Assert.Equal(new[] { "Spectre", "Roadster", "Bruiser" }, inventory.GetListOfAvailableCarManifests().Select(car => car.CodeName));
+			Assert.Equal(3, inventory.GetWeaponCount());
+			Assert.IsType<LightningWeaponManifest>(esl.GameInfo.GetCurrentSpecialWeapon());
+
+			// the all-cars command never draws the car that is not lootable
+			for (int i = 0; i < 30; i++)
+			{
+				string reward = inventory.GenerateRewardsFromLootBoxManifest(Progress.SilverBox);
+				Assert.Contains(reward, new[] { "COIN_150", "Spectre", "Roadster" });
+			}
+
+			GameInfo gameInfo = esl.GameInfo;
+			gameInfo.AddLootBoxToPlayerInventory(Progress.SilverBox);
+			int coins = gameInfo.GetRequiredInfoItemInt(GameInfo.kTotalCoins);
+			LootBoxOpenResult result = gameInfo.OpenLootBox();
+			Assert.Equal(coins, result.baseCoins);
+			Assert.Equal(coins + result.coinDelta, gameInfo.GetRequiredInfoItemInt(GameInfo.kTotalCoins));
+			// both lootable cars are owned already: a car is a dupe
+			Assert.Equal(result.reward == "COINS" ? 150 : result.reward == "Spectre" ? 25 : 50, result.coinDelta);
+			Assert.Equal(result.reward != "COINS", result.isDupe);
+			Assert.Equal(0, gameInfo.GetNumberOfLootBoxesInInventory());
+		}
+
+		// The reward rules of OpenLootBox, one box of each kind: fixed coins, a coin range (upper
+		// bound excluded), a new car (with its coin award), a car owned already (dupe coins), and a
+		// box with no manifest (nothing, the box stays). An unowned name opens the first box.
+		[Fact]
+		public void LootBoxRewardsFollowTheirRules()
+		{
+			EchoServiceLocator esl = Harness.Boot();
+			List<LootBoxManifest> boxes = (List<LootBoxManifest>)Kit.Get(esl.InventoryManager, "m_lootBoxes");
+			boxes.Add(OneItemBox("Coins5", "COIN_5"));
+			boxes.Add(OneItemBox("Coins7", "COIN_7,8"));
+			boxes.Add(OneItemBox("NewCar", "Bruiser"));
+			boxes.Add(OneItemBox("OldCar", "Spectre"));
+			GameInfo gameInfo = esl.GameInfo;
+			foreach (string box in new[] { "Coins5", "Coins7", "NewCar", "OldCar", "Unknown" })
+				gameInfo.AddLootBoxToPlayerInventory(box);
+
+			LootBoxOpenResult result = gameInfo.OpenLootBox("NotOwned");
+			Assert.Equal(("COINS", 5, 0, false), (result.reward, result.coinDelta, result.baseCoins, result.isDupe));
+			result = gameInfo.OpenLootBox("Coins7");
+			Assert.Equal(("COINS", 7, 5), (result.reward, result.coinDelta, result.baseCoins));
+
+			result = gameInfo.OpenLootBox("NewCar");
+			Assert.Equal(("Bruiser", false, 12), (result.reward, result.isDupe, result.baseCoins));
+			Assert.InRange(result.coinDelta, 200, 300);
+			Assert.True(gameInfo.IsKeyInInventory(GameInfo.kPlayerCarsCategory, "Bruiser"));
+			Assert.Equal("True", gameInfo.ConcatRequiredInfoItem("HasNewCarNotification", ""));
+			int coins = 12 + result.coinDelta;
+
+			result = gameInfo.OpenLootBox("OldCar");
+			Assert.Equal(("Spectre", true, coins, 25), (result.reward, result.isDupe, result.baseCoins, result.coinDelta));
+			Assert.Equal(coins + 25, gameInfo.GetRequiredInfoItemInt(GameInfo.kTotalCoins));
+
+			result = gameInfo.OpenLootBox("Unknown");
+			Assert.Equal("", result.reward);
+			Assert.Equal(1, gameInfo.GetNumberOfLootBoxesInInventory());
+		}
+
+		static LootBoxManifest OneItemBox(string name, string item)
+		{
+			LootBoxManifest box = ScriptableObject.CreateInstance<LootBoxManifest>();
+			box.LootBoxName = name;
+			box.LootItems.Add(new LootItem { itemName = item, lootPriority = 1 });
+			return box;
+		}
+	}
+}
