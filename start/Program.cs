@@ -14,6 +14,7 @@ namespace Echo.Start
 			Game.Boot(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".echo"));
 			EngineHost.Run(seconds);
 			Debug.Log("Start: played " + seconds + " s of game time");
+			Progress.EndSession();
 			return 0;
 		}
 	}

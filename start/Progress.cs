@@ -109,6 +109,45 @@ namespace Echo.Start
 			return box;
 		}
 
+		// The end of the start's session: the player quits the run with the HUD's quit button (the
+		// run is counted), looks at the progress, puts the game away (the reminders are scheduled)
+		// and quits (every object goes, the save file is written).
+		public static void EndSession()
+		{
+			QuitButtonPressed quit = Object.FindObjectOfType<QuitButtonPressed>();
+			if (quit != null)
+			{
+				quit.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+				EngineHost.Run(3f);
+			}
+			LogProgress();
+			EngineHost.SendApplicationPause(true);
+			EngineHost.Reset();
+		}
+
+		// What the player has, as the title and garage screens would show it.
+		public static void LogProgress()
+		{
+			EchoServiceLocator esl = EchoServiceLocator.singleton;
+			GameInfo gameInfo = esl.GameInfo;
+			StatsManager stats = esl.StatsManager;
+			Debug.Log("Progress: save " + Application.persistentDataPath + GameInfo.kUserBlobSaveFile + ", lives " + gameInfo.GetNumLives()
+				+ ", coins " + gameInfo.GetRequiredInfoItemInt(GameInfo.kTotalCoins) + ", high score " + gameInfo.GetRequiredInfoItemInt(GameInfo.kHighScore)
+				+ ", level " + stats.GetIntItem(StatsManager.kExpLevel) + " (" + stats.GetIntItem(StatsManager.kExpForLevel) + " xp), loot boxes " + gameInfo.GetNumberOfLootBoxesInInventory());
+			Debug.Log("Progress: totals distance " + stats.GetIntItem(StatsManager.kTotalDist) + " m, time " + stats.GetIntItem(StatsManager.kTotalTime) + " s, enemies " + stats.GetIntItem(StatsManager.kTotalEnemyKills)
+				+ ", rams " + stats.GetIntItem(StatsManager.kTotalEnemyRams) + ", bosses " + stats.GetIntItem(StatsManager.kTotalBossKills) + ", traffic " + stats.GetIntItem(StatsManager.kTotalFodderKills)
+				+ ", coins " + stats.GetIntItem(StatsManager.kTotalCoinsCollected) + ", missions " + stats.GetIntItem(StatsManager.kTotalMissionsCompleted));
+			List<MissionManifest> missions = esl.MissionManager.GetActiveManifests();
+			for (int i = 0; i < missions.Count; i++)
+			{
+				Debug.Log("Progress: mission slot " + i + ": " + (missions[i] != null ? missions[i].MissionId + " " + missions[i].CurrentState : "open, refills in " + esl.MissionManager.GetRefreshTimeString(i)));
+			}
+			foreach (CarManifest car in Cars)
+			{
+				Debug.Log("Progress: car " + car.CodeName + (esl.EconomyManager.IsVehicleUnlocked(car.CodeName) ? " owned" : " locked, store offers it: " + esl.EconomyManager.IsVehicleUnlockAvailableToPurchase(car.CodeName)));
+			}
+		}
+
 		public static GameObject GameInfoPrefab()
 		{
 			GameObject go = Kit.Prefab("GameInfo", typeof(GameInfo));

@@ -116,13 +116,6 @@ namespace Echo.Start
 			bar.MinWidth = 10f;
 			bar.MaxWidth = 300f;
 			bar.Value = 0f;
-
-			// The distance marker (the same script as the road's meter signs).
-			GameObject meter = Ui(go, "DistanceMarker");
-			MeterMarker marker = meter.AddComponent<MeterMarker>();
-			marker.m_textMesh = Kit.Child(meter, "Digits", typeof(TextMesh)).GetComponent<TextMesh>();
-			for (int i = 0; i < marker.m_position.Length; i++)
-				marker.m_position[i] = new Vector3(0f, 10f * i, 0f);
 		}
 
 		// The score pop-up that the HUD flies up from where a score was earned.

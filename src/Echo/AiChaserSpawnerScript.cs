@@ -367,7 +367,7 @@ namespace Echo
 				{
 					GameObject copter = EchoServiceLocator.singleton.PrefabFactory.GetRandom("AI Helicopters", new Vector3());
 					SplineKitPro.SKSplineAnimator animator = copter.GetComponent<SplineKitPro.SKSplineAnimator>();
-					GameObject splineGO = EchoServiceLocator.singleton.PrefabFactory.GetRandom("Enemy Heli Splines", new Vector3());
+					GameObject splineGO = EchoServiceLocator.singleton.PrefabFactory.GetRandom("Enemy Heli Splines", new Vector3(0f, 0f, playerCarZ));
 					animator.SplineGameObject = splineGO;
 					animator.Run = true;
 					m_aiCars.Add(copter);

@@ -251,8 +251,8 @@ namespace Echo
                         m_anim_xpEarned += m_incrementor;
                         m_anim_levelPts += m_incrementor;
 
-                        // Check if we've levelled up
-                        if (m_anim_levelPts > m_lastSession.expPtsNeededForThis)
+                        // Check if we've levelled up; once only, as the session holds one level-up
+                        if (!m_anim_overranLevel && m_anim_levelPts > m_lastSession.expPtsNeededForThis)
                         {
                             m_anim_levelPts = 0;
                             m_anim_level += 1;

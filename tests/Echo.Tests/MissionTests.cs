@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Echo.Start;
 using UnityEngine;
+using VelvaLia;
 using Xunit;
 
 namespace Echo.Tests
@@ -9,21 +11,11 @@ namespace Echo.Tests
 	// Issue 6: missions and the first-run tutorial.
 	public class MissionTests
 	{
-		// The catalogue's missions: one condition each (stat key and target).
-		static readonly Dictionary<string, KeyValuePair<string, float>> s_conditions = new Dictionary<string, KeyValuePair<string, float>>
+		// A run's counts that bring the mission's condition (one each) to the given part of its target.
+		internal static Dictionary<string, float> Share(MissionManifest mission, float part)
 		{
-			{ "DestroyEnemies", new KeyValuePair<string, float>(StatsManager.kTotalEnemyKills, 10) },
-			{ "DriveFar", new KeyValuePair<string, float>(StatsManager.kTotalDist, 2000) },
-			{ "CollectCoins", new KeyValuePair<string, float>(StatsManager.kTotalCoinsCollected, 50) },
-			{ "WreckTraffic", new KeyValuePair<string, float>(StatsManager.kTotalFodderKills, 25) },
-			{ "RamEnemies", new KeyValuePair<string, float>(StatsManager.kTotalEnemyRams, 5) },
-			{ "DefeatBoss", new KeyValuePair<string, float>(StatsManager.kTotalBossKills, 1) },
-		};
-
-		static Dictionary<string, float> Share(MissionManifest mission, float part)
-		{
-			KeyValuePair<string, float> condition = s_conditions[mission.MissionId];
-			return new Dictionary<string, float> { { condition.Key, condition.Value * part } };
+			MissionManifest.MissionCondition condition = ((List<MissionManifest.MissionCondition>)Kit.Get(mission, "m_conditions"))[0];
+			return new Dictionary<string, float> { { condition.StatKey, condition.Target * part } };
 		}
 
 		// A new player gets three different missions of level 1; a mission completes, another is
@@ -116,7 +108,89 @@ namespace Echo.Tests
 				missions.TryRefreshMissions();
 				Assert.DoesNotContain(null, missions.GetActiveManifests());
 			}
-			Assert.Equal(s_conditions.Keys.OrderBy(id => id), offered.OrderBy(id => id));
+			Assert.Equal(missions.GetManifestPrefabs().Select(m => m.MissionId).OrderBy(id => id), offered.OrderBy(id => id));
+		}
+
+		static bool Shown(string dialog)
+		{
+			return UIManager.singleton.GetChildDialog(dialog, false).gameObject.activeSelf;
+		}
+
+		// New weapons are announced once each, at the level where they start to drop; the special
+		// weapon's tutorial waits for its unlock level; a weapon is flagged for an upgrade when newly
+		// unlocked or when the coins cover its next stage, until the flag is seen.
+		[Fact]
+		public void WeaponTutorialsFollowLevelAndCoins()
+		{
+			EchoServiceLocator esl = Harness.Boot();
+			FTUEManager ftue = esl.FTUEManager;
+			GameInfo gameInfo = esl.GameInfo;
+			Assert.False(ftue.TryShowNewWeaponFTUE());
+			Assert.Empty(ftue.GetWeaponsWithUpgradeFTUENotifications());
+
+			gameInfo.AddInventoryItemToCategory(StatsManager.kStatsCategory, StatsManager.kExpLevel, "2");
+			Assert.True(ftue.TryShowNewWeaponFTUE());
+			Assert.True(Shown("FTUENewWeaponDialog"));
+			Assert.Equal("True", gameInfo.GetInventoryValueForKey(GameInfo.kFTUECategory, "HasSeenWeaponUnlockFTUE_lobWeapon"));
+			// the lightning's drop curve rises from level 1 too
+			Assert.True(ftue.TryShowNewWeaponFTUE());
+			Assert.Equal("True", gameInfo.GetInventoryValueForKey(GameInfo.kFTUECategory, "HasSeenWeaponUnlockFTUE_lightningWeapon"));
+			Assert.False(ftue.TryShowNewWeaponFTUE());
+			Assert.Equal(new[] { 1, 2 }, ftue.GetWeaponsWithUpgradeFTUENotifications());
+			ftue.SetHasSeenWeaponUpgradeFTUENotification(1);
+			Assert.Equal(new[] { 2 }, ftue.GetWeaponsWithUpgradeFTUENotifications());
+
+			Assert.False(ftue.ShouldShowSpecialFTUE());
+			gameInfo.AddInventoryItemToCategory(StatsManager.kStatsCategory, StatsManager.kExpLevel, "4");
+			Assert.True(ftue.ShouldShowSpecialFTUE());
+			ftue.CompleteSpecialFTUE();
+			Assert.False(ftue.ShouldShowSpecialFTUE());
+
+			// 100 coins pay stage 1 of the homing and lob weapons; the lightning is still new
+			gameInfo.SetInfoItem(GameInfo.kTotalCoins, "100");
+			Assert.Equal(new[] { 0, 1, 2 }, ftue.GetWeaponsWithUpgradeFTUENotifications());
+			Assert.True(ftue.TryShowForceWeaponUpgradeFTUE());
+			Assert.True(Shown("FTUEWeaponUpgradeDialog"));
+			ftue.CompleteForceWeaponUpgradeFTUE();
+			Assert.False(ftue.TryShowForceWeaponUpgradeFTUE());
+			gameInfo.SetWeaponLevel("homingWeapon", 1);
+			ftue.SetHasSeenWeaponUpgradeFTUENotification(1);
+			Assert.Equal(new[] { 2 }, ftue.GetWeaponsWithUpgradeFTUENotifications());
+
+			ftue.ResetFTUE();
+			Assert.Equal(-1, gameInfo.GetInventoryCategoryCount(GameInfo.kFTUECategory));
+		}
+
+		// The first run is the tutorial: no traffic, enemies or stats, the drag tutorial shown and
+		// no pause button; its end turns all on, reports the tutorial achievement and is saved, so
+		// the next start has no tutorial but the special weapon's, once it is unlocked.
+		[Fact]
+		public void FirstRunIsTheTutorial()
+		{
+			string folder = Harness.NewSaveFolder();
+			EchoServiceLocator esl = Harness.Boot(folder);
+			Assert.False(esl.FodderSpawner.SpawnFodder);
+			Assert.False(esl.AiSpawner.m_SpawnAi);
+			Assert.False(esl.StatsManager.RecordStats);
+			Assert.True(Shown("FTUEGameDragDialog"));
+			GameObject pauseButton = (GameObject)Kit.Get(esl.InGameHud, "m_pauseButton");
+			Assert.False(pauseButton.activeSelf);
+
+			EchoSignalManager.Instance.EmitSignal<string>("SetStateTrigger", "End Game");
+			Assert.True(esl.FTUEManager.HasSeenGameFTUE);
+			Assert.True(esl.FodderSpawner.SpawnFodder);
+			Assert.True(esl.AiSpawner.m_SpawnAi);
+			Assert.True(esl.StatsManager.RecordStats);
+			Assert.True(pauseButton.activeSelf);
+			Assert.Equal(100.0, UnityEngine.SocialPlatforms.LocalSocialPlatform.Achievements["ACHIEVEMENT_ID_TUTORIAL"]);
+
+			// once the special weapon is unlocked, its tutorial comes at the start of a run
+			esl.GameInfo.AddInventoryItemToCategory(StatsManager.kStatsCategory, StatsManager.kExpLevel, "4");
+			esl = Harness.Boot(folder);
+			Assert.True(esl.FodderSpawner.SpawnFodder);
+			Assert.True(esl.StatsManager.RecordStats);
+			Assert.False(Shown("FTUEGameDragDialog"));
+			Assert.True(Shown("FTUEGameFireSpecialDialog"));
 		}
 	}
 }

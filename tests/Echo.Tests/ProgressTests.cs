@@ -188,6 +188,92 @@ namespace Echo.Tests
 			Assert.Equal(1, gameInfo.GetNumberOfLootBoxesInInventory());
 		}
 
+		static void Kill(GameObject victim, GameObject byCar, string hitBy = "Projectile")
+		{
+			victim.GetComponent<HealthComp>().AddDelta(-100000f, victim.transform.position, byCar, hitBy);
+		}
+
+		// A run (after the tutorial) counts distance, time, kills, coins, score and experience; its
+		// end gives the missions their progress, fills LastSessionStats, and adds the run to the
+		// saved totals, coins and high score, which outlast a restart; each level reached pays the
+		// loot box of the experience table; the leaderboard and the achievements get the totals.
+		[Fact]
+		public void ARunCountsIntoTheSavedTotals()
+		{
+			string folder = Harness.NewSaveFolder();
+			Harness.Boot(folder).GameInfo.AddInventoryItemToCategory(GameInfo.kFTUECategory, FTUEManager.kHasSeenGameFTUE, "True");
+			EchoServiceLocator esl = Harness.Boot(folder);
+			StatsManager stats = esl.StatsManager;
+			GameInfo gameInfo = esl.GameInfo;
+			// each mission is one count short of its target
+			List<MissionManifest> missions = esl.MissionManager.GetActiveManifests();
+			foreach (MissionManifest mission in missions)
+				mission.AddProgress(MissionTests.Share(mission, 1f).ToDictionary(p => p.Key, p => p.Value - 1f));
+			int missionExp = missions.Sum(m => esl.MissionManager.GetExperienceForDifficulty(m.Difficulty));
+
+			// what the game reports during the run, as the stats should count it
+			int bosses = 0, enemies = 0, rams = 0, traffic = 0, points = 0, exp = 0, coins = 0;
+			bool running = true;
+			EchoSignalManager.Instance.SubscribeToSignal<GameObject, int, bool, string>("PlayerDestroyedObj", (victim, unused, unused2, hitBy) =>
+			{
+				if (!running)
+					return;
+				bosses += victim.name.Contains("Boss") ? 1 : 0;
+				enemies += victim.CompareTag("AiCar") && !victim.name.Contains("Boss") ? 1 : 0;
+				rams += victim.CompareTag("AiCar") && !victim.name.Contains("Boss") && hitBy == "Player" ? 1 : 0;
+				traffic += victim.CompareTag("Fodder") ? 1 : 0;
+				ScoreData score = victim.GetComponent<ScoreData>();
+				points += score != null ? score.OnDestroyPoints : 0;
+				exp += score != null ? score.OnDestroyExp : 0;
+			});
+			EchoSignalManager.Instance.SubscribeToSignal<int>("kPlayerCollectedCoin", n => coins += running ? n : 0);
+
+			GameObject player = esl.PlayerCar.gameObject;
+			float startZ = player.transform.position.z;
+			EngineHost.Run(3f);
+			PrefabMap map = (PrefabMap)esl.PrefabMap;
+			Kill(UnityEngine.Object.Instantiate(map.GetAllPrefabsOfCatagory("AI Chasers")[0], player.transform.position + new Vector3(0f, 0f, 30f), Quaternion.identity), player, "Player");
+			Kill(UnityEngine.Object.Instantiate(map.GetAllPrefabsOfCatagory("Bosses")[0], player.transform.position + new Vector3(0f, 0f, 40f), Quaternion.identity), player);
+			Kill(esl.FodderSpawner.FodderCars[0].gameObject, player);
+			UnityEngine.Object.Instantiate(map.GetAllPrefabsOfCatagory("Pickups")[0], player.transform.position, Quaternion.identity);
+			EngineHost.Step();
+			float distance = player.transform.position.z - startZ;
+			// the run ends with the car's death; what it hits while dying does not count
+			Kill(player, null);
+			running = false;
+			EngineHost.Run(3f);
+			Assert.True(bosses == 1 && rams >= 1 && traffic >= 1 && coins >= 1);
+
+			SessionStatsEarnedData run = stats.LastSessionStats;
+			// counted from the run's start, a frame before the test took the car's place
+			Assert.InRange(run.distanceTraveled, (int)distance, (int)distance + 3);
+			Assert.Equal((points, exp, missionExp, coins), (run.destructionScore, run.expPtsFromDestructionEarned, run.expPtsFromMissionsEarned, run.coinsEarned));
+			Assert.Equal((1, 0, 100, 250), (run.baseExpLevel, run.baseExpPtsLevel, run.expPtsNeededForThis, run.expPtsNeededForNext));
+			Assert.All(missions, m => Assert.Equal(MissionManifest.MissionState.Complete, m.CurrentState));
+			int score = run.distanceTraveled + run.destructionScore + run.bonusScore;
+			Assert.Equal(score, UnityEngine.SocialPlatforms.LocalSocialPlatform.Scores["LEADERBOARD_ID_MAIN"].Single().value);
+			Assert.Equal(100.0, UnityEngine.SocialPlatforms.LocalSocialPlatform.Achievements["ACHIEVEMENT_ID_MISSION_1"]);
+
+			esl = Harness.Boot(folder);
+			stats = esl.StatsManager;
+			gameInfo = esl.GameInfo;
+			Assert.Equal((1, enemies, rams, traffic, coins, 3), (stats.GetIntItem(StatsManager.kTotalBossKills), stats.GetIntItem(StatsManager.kTotalEnemyKills),
+				stats.GetIntItem(StatsManager.kTotalEnemyRams), stats.GetIntItem(StatsManager.kTotalFodderKills),
+				stats.GetIntItem(StatsManager.kTotalCoinsCollected), stats.GetIntItem(StatsManager.kTotalMissionsCompleted)));
+			Assert.Equal(run.distanceTraveled, stats.GetIntItem(StatsManager.kTotalDist));
+			Assert.InRange(stats.GetFloatItem(StatsManager.kTotalTime), 3f, 4f);
+			Assert.Equal(coins, gameInfo.GetRequiredInfoItemInt(GameInfo.kTotalCoins));
+			Assert.Equal(score, gameInfo.GetRequiredInfoItemInt(GameInfo.kHighScore));
+
+			// 1 -> 2 takes 100, 2 -> 3 takes 250, then 500: a loot box for each level reached
+			int level = 1, left = exp + missionExp;
+			while (left > stats.GetExperienceNeededForLevel(level))
+				left -= stats.GetExperienceNeededForLevel(level++);
+			Assert.True(level >= 2);
+			Assert.Equal((level, left), (stats.GetIntItem(StatsManager.kExpLevel), stats.GetIntItem(StatsManager.kExpForLevel)));
+			Assert.Equal(level - 1, gameInfo.GetNumberOfLootBoxesInInventory());
+		}
+
 		static LootBoxManifest OneItemBox(string name, string item)
 		{
 			LootBoxManifest box = ScriptableObject.CreateInstance<LootBoxManifest>();

@@ -1,0 +1,80 @@
+// Issue 11, the HUD: the reticle, the score fly-up, the distance signs, the width slider, the quit
+// button and the resume countdown, in the booted game.
+using System;
+using System.Collections.Generic;
+using Echo.Start;
+using UnityEngine;
+using UnityEngine.UI;
+using VelvaLia;
+using Xunit;
+
+namespace Echo.Tests
+{
+	public class HudTests
+	{
+		static GameObject Hud() { return UIManager.singleton.GetChildDialog("GameHud", false).gameObject; }
+
+		// The score fly-up pops, rises and fades, then reports its score and goes.
+		[Fact]
+		public void FlyUpTextRisesFadesAndReportsItsScore()
+		{
+			Harness.Boot();
+			List<int> reported = new List<int>();
+			EchoSignalManager.Instance.SubscribeToSignal<int>("kUpdateScoreNow", reported.Add);
+			HudFlyUpText flyUp = UnityEngine.Object.Instantiate(Screens.FlyUpTextPrefab().gameObject, Hud().transform).GetComponent<HudFlyUpText>();
+			flyUp.FlyUpText(30);
+			Assert.Equal("30", flyUp.m_text.text);
+			Assert.Equal(flyUp.m_threshhold2Color, flyUp.m_text.color);
+
+			EngineHost.Run(0.1f);
+			Assert.True(flyUp.transform.localScale.x > 1f, "pops");
+			EngineHost.Run(0.15f);
+			Assert.Equal(100f, flyUp.transform.localPosition.y, 3);
+			Assert.Empty(reported);
+			EngineHost.Run(0.2f);
+			Assert.InRange(flyUp.m_text.color.a, 0.01f, 0.99f);
+			EngineHost.Run(0.2f);
+			Assert.Equal(new[] { 30 }, reported);
+			Assert.True(flyUp == null);
+		}
+
+		// The width slider sizes its bar between its widths by its value.
+		[Fact]
+		public void WidthSliderSizesItsBar()
+		{
+			Harness.Boot();
+			UIManager.singleton.ShowDialog("GameHud");
+			WidthSlider bar = Hud().GetComponentInChildren<WidthSlider>();
+			bar.Value = 0.5f;
+			EngineHost.Step();
+			Assert.Equal(155f, ((RectTransform)bar.transform).sizeDelta.x, 3);
+			bar.Value = 0f;
+			EngineHost.Step();
+			Assert.Equal(10f, ((RectTransform)bar.transform).sizeDelta.x, 3);
+		}
+
+		// The resume countdown counts 3, 2, 1 in real time while the game is paused, swaps back to
+		// the HUD and then runs the action it was shown with.
+		[Fact]
+		public void ResumeCountdownCountsInRealTimeThenResumes()
+		{
+			Harness.Boot();
+			UIManager ui = UIManager.singleton;
+			ui.CloseDialog("GameHud");
+			Time.timeScale = 0f;
+			bool hudShownWhenResumed = false;
+			ui.ShowDialog("ResumeCountdownDialog", (Action)(() => { hudShownWhenResumed = Hud().activeSelf; Time.timeScale = 1f; }));
+			Text count = ui.GetChildDialog("ResumeCountdownDialog", false).GetComponentInChildren<Text>();
+			Assert.Equal("3", count.text);
+			EngineHost.Run(0.75f);
+			Assert.Equal("2", count.text);
+			EngineHost.Run(0.7f);
+			Assert.Equal("1", count.text);
+			Assert.Equal(0f, Time.timeScale);
+			EngineHost.Run(0.7f);
+			Assert.True(hudShownWhenResumed);
+			Assert.False(ui.GetChildDialog("ResumeCountdownDialog", false).gameObject.activeSelf);
+			Assert.Equal(1f, Time.timeScale);
+		}
+	}
+}
