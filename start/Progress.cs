@@ -1,5 +1,6 @@
 // The player's progress and the platform services for the boot scene: save data, catalogue, stats,
-// missions, tutorial, store, notifications, sign-in and ads, with the catalogue's manifests.
+// missions, tutorial, store, notifications, sign-in and ads, with the catalogue's manifests; and the
+// end of the start's session (quit the run, show the progress, put the game away, quit).
 using System.Collections.Generic;
 using AssetBundles;
 using UnityEngine;

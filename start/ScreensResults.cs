@@ -53,6 +53,8 @@ namespace Echo.Start
 			fsm.AddState("Idle").On("BeginResults", "CountScore");
 			// Count the total score up, the total's label enlarged meanwhile.
 			fsm.AddState("CountScore")
+				.Do(f => Debug.Log("Results: score " + Int(f, "scoreTotal") + " (distance " + Int(f, "scoreDistance") + ", enemies " + Int(f, "scoreEnemies")
+					+ "), high score before " + Int(f, "highScore") + ", xp +" + Int(f, "xpTotal") + (f.FsmVariables.GetFsmBool("rollover").Value ? ", level up" : "")))
 				.Do(f => dialog.MakeBig(dialog.m_scoreTotalText.gameObject, 1f))
 				.CallMethod("UpdateTotalScore")
 				.SendEventAfter("FINISHED", 1.25f)
@@ -63,15 +65,15 @@ namespace Echo.Start
 				.Do(f => dialog.MakeBarBig(1.5f, f.FsmVariables.GetFsmBool("rollover").Value))
 				.CallMethod("SetExperience");
 			// Play again: the play button moves the FSM straight here.
-			fsm.AddState("LeaveResults").CallMethod("ResultsPlayButtonPressedDoIt");
+			fsm.AddState("LeaveResults").Do(f => Debug.Log("Results: play again")).CallMethod("ResultsPlayButtonPressedDoIt");
 			// Done: the done button sends "LeaveResults".
-			fsm.AddState("Done").CallMethod("ResultsDoneButtonPressedDoIt");
+			fsm.AddState("Done").Do(f => Debug.Log("Results: done")).CallMethod("ResultsDoneButtonPressedDoIt");
 			// Loot: the prize grows, then the loot crate opens.
 			fsm.AddState("HandleLootBox")
 				.CallMethod("SpawnLootParticle")
 				.SendEventAfter("FINISHED", 1f)
 				.On("FINISHED", "OpenLootCrate");
-			fsm.AddState("OpenLootCrate").CallMethod("ResultsLootButtonPressedDoIt");
+			fsm.AddState("OpenLootCrate").Do(f => Debug.Log("Results: open the loot crate")).CallMethod("ResultsLootButtonPressedDoIt");
 			fsm.AddGlobalTransition("LeaveResults", "Done");
 			fsm.AddGlobalTransition("HandleLootBox", "HandleLootBox");
 
@@ -88,6 +90,8 @@ namespace Echo.Start
 				.On("FINISHED", "Idle");
 			return dialog;
 		}
+
+		static int Int(PlayMakerFSM fsm, string name) { return fsm.FsmVariables.GetFsmInt(name).Value; }
 
 		// The older results screen, under the dialog name that both screens use.
 		public static ResultsDialogController OlderResultsDialog(GameObject root)

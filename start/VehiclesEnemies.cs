@@ -187,6 +187,12 @@ namespace Echo.Start
 		static BurstFireManager CopterGuns(GameObject copter, string name, string shot, Vector3 muzzle)
 		{
 			BurstFireManager guns = Guns(copter, name, 0, shot, 0f, shot == DropBomb ? 1 : 3, muzzle);
+			if (shot == EnemyBullet)
+			{
+				// Aimed down and back at the road behind, homing harder than a car's guns.
+				guns.m_managedShots[0].m_launcher.transform.localRotation = Quaternion.Euler(20f, 180f, 0f);
+				guns.m_managedShots[0].m_pitchSmoother = guns.m_managedShots[0].m_headingSmoother = 0.2f;
+			}
 			return guns;
 		}
 

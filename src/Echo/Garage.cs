@@ -305,7 +305,8 @@ namespace Echo
 
         public void    SetupScrollViewContent()
         {
-            // Called on every OnShow. The old cells, m_carPrototypes and m_cars are cleared first.
+            // Called on every OnShow. The old cells and selected copies, m_carPrototypes and m_cars are
+            // cleared first.
             ClearScrollViewContent();
 
             m_carManifests = EchoServiceLocator.singleton.InventoryManager.GetListOfAvailableCarManifests();
@@ -491,6 +492,12 @@ namespace Echo
             for(int b = 0; b < transforms.Count; b++)
             {
                 Destroy(transforms[b].gameObject);
+            }
+
+            // The cars' large selected copies go with them.
+            for(int c = 0; c < m_selectedCarParent.childCount; c++)
+            {
+                Destroy(m_selectedCarParent.GetChild(c).gameObject);
             }
 
             m_carPrototypes.Clear();

@@ -43,6 +43,7 @@ namespace Echo
 			RoadBuilder roadBuilder = EchoServiceLocator.singleton.LaneBuilder;
 			roadBuilder.CleanupBlock(_other.gameObject);
 			roadBuilder.BuildNextBlock();
+			if (Debug.isDebugBuild) Debug.Log("Road: " + _other.transform.parent.name + " cleaned up behind z " + transform.position.z + ", road built to z " + roadBuilder.Blocks[roadBuilder.Blocks.Count - 1].transform.position.z);
 		}
 	}
 }

@@ -78,6 +78,9 @@ namespace Echo.Tests
 			Assert.Equal(chosen.g.ToString(), info.GetInventoryValueForKey("CarColors", "Spectre_skm_Spectre_RedG"));
 			EngineHost.Step();
 			Assert.StartsWith("Spectre", esl.PlayerCar.name);
+			Material paint = ((List<Renderer>)Kit.Get(esl.PlayerCar.GetComponent<PlayerSkinController>(), "m_renderers"))[0].material;
+			Assert.StartsWith("Spectre_Red", paint.name);
+			Assert.Equal(chosen, paint.GetColor("_Color"));
 
 			garage = Open<Garage>("GarageUI");
 			Tap(Find(garage, "CoinsButton"));
@@ -136,6 +139,8 @@ namespace Echo.Tests
 			Assert.Equal("100", dialog.WeaponStageCostLabel.text);
 			// The forced first upgrade: the pointer shows the upgrade button and nothing else can be tapped.
 			Assert.True(Shown("FTUEForceFlowPointer"));
+			Assert.Equal(dialog.WeaponUpgradeButtonGameObject.transform.position + new Vector3(-300f, 0f, 0f), UIManager.singleton.GetChildDialog("FTUEForceFlowPointer", false).transform.position);
+			Assert.False(dialog.WeaponSelectScrollRect.content.GetChild(0).GetComponent<WeaponSelectCell>().BadgeImage.gameObject.activeSelf);
 			Assert.False(dialog.BackButton.interactable);
 			Assert.False(dialog.WeaponSelectScrollRect.content.GetChild(1).GetComponent<Button>().interactable);
 
@@ -180,6 +185,10 @@ namespace Echo.Tests
 			Assert.Equal(3, garage.CarSelectScrollRect.content.childCount);
 			List<GarageCarController2> cars = (List<GarageCarController2>)Kit.Get(garage, "m_cars");
 			Assert.Equal(new[] { CellCar(garage, 0), CellCar(garage, 1), CellCar(garage, 2) }, cars);
+			int shown = 0, copies = garage.m_selectedCarParent.childCount;
+			foreach (Transform copy in garage.m_selectedCarParent)
+				if (copy.gameObject.activeSelf) shown++;
+			Assert.Equal("1 of 3", shown + " of " + copies);
 		}
 
 		// Slip: with a weapon that has no 3D icon, the preview loops stopped at the number of icons,

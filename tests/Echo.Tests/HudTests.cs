@@ -76,5 +76,68 @@ namespace Echo.Tests
 			Assert.False(ui.GetChildDialog("ResumeCountdownDialog", false).gameObject.activeSelf);
 			Assert.Equal(1f, Time.timeScale);
 		}
+
+		// The reticle sits on the target's screen position and steps through its lock stages while
+		// the target is in sight, back through them when it is not; slip: stepping back refilled the
+		// timer with the duration of the stage left, so the stage entered drained on its clock.
+		[Fact]
+		public void ReticleLocksOnInSightAndStepsBackOnItsStagesClock()
+		{
+			EchoServiceLocator esl = Harness.Boot();
+			esl.AiSpawner.enabled = false;
+			Image reticle = Hud().transform.Find("Reticle").GetComponent<Image>();
+			GameObject target = new GameObject("Target");
+			target.layer = LayerMask.NameToLayer("AiCar");
+			Kit.Box(target, new Vector3(2f, 1f, 4f));
+			target.transform.SetParent(esl.PlayerCar.transform, false);
+			target.transform.localPosition = new Vector3(0f, 0.5f, 15f);
+			esl.Target = target;
+
+			EngineHost.Step();
+			Assert.Equal("Reticle stage 0", reticle.sprite.name);
+			// Within the frame's move of the camera, which follows the car after the HUD's update.
+			Vector3 screen = Camera.main.WorldToScreenPoint(target.GetComponent<Collider>().bounds.center);
+			Assert.True(Vector3.Distance(new Vector3(screen.x, screen.y, 0f), reticle.transform.position) < 10f);
+			EngineHost.Run(0.6f);
+			Assert.Equal("Reticle stage 1", reticle.sprite.name);
+			EngineHost.Run(1.5f);
+			Assert.Equal("Reticle stage 2", reticle.sprite.name);
+
+			target.transform.localPosition = new Vector3(0f, 0.5f, 300f);
+			EngineHost.Run(1.25f);
+			Assert.Equal("Reticle stage 1", reticle.sprite.name);
+			EngineHost.Run(0.55f);
+			Assert.Equal("Reticle stage 0", reticle.sprite.name);
+		}
+
+		// The road's distance signs (once the first-run tutorial is done) show their distance, one
+		// digit a line, placed by its length.
+		[Fact]
+		public void MeterSignsShowTheirDistance()
+		{
+			Harness.Boot().FTUEManager.CompleteGameFTUE();
+			MeterMarker sign = null;
+			for (int i = 0; i < 3600 && sign == null; i++)
+			{
+				EngineHost.Step();
+				sign = UnityEngine.Object.FindObjectOfType<MeterMarker>();
+			}
+			Assert.NotNull(sign);
+			string mark = sign.m_textMesh.text.Replace("\n", "");
+			Assert.Equal(string.Join("\n", mark.ToCharArray()), sign.m_textMesh.text);
+			Assert.True(int.Parse(mark) % 1000 == 0);
+			Assert.Equal(sign.m_position[mark.Length], sign.m_textMesh.transform.localPosition);
+		}
+
+		// The quit button ends the run: the results replace the HUD.
+		[Fact]
+		public void QuitButtonEndsTheRun()
+		{
+			Harness.Boot();
+			Assert.True(Hud().activeSelf);
+			GarageTests.Tap(Hud().transform.Find("QuitButton"));
+			Assert.False(Hud().activeSelf);
+			Assert.True(UIManager.singleton.GetChildDialog("ResultsDialog2", false).gameObject.activeSelf);
+		}
 	}
 }

@@ -69,14 +69,14 @@ namespace Echo.Tests
 			Assert.Equal(3, missions.GetActiveManifests().Count(m => m == null));
 
 			missions.SetRefreshTime(DateTime.Now.AddMinutes(-7));
-			missions.TryRefreshMissions();
+			EngineHost.Step();
 			Assert.Equal(1, missions.GetActiveManifests().Count(m => m == null));
 			Assert.Matches("^0[23]:[0-9]{2}$", missions.GetRefreshTimeString());
 
 			missions.RemoveMission(missions.GetActiveManifests().First(m => m != null));
 			EngineHost.Step();
 			missions.SetRefreshTime(DateTime.Now.AddMinutes(-62));
-			missions.TryRefreshMissions();
+			EngineHost.Step();
 			Assert.DoesNotContain(null, missions.GetActiveManifests());
 			Assert.Equal("", missions.GetRefreshTimeString());
 		}

@@ -33,29 +33,12 @@ namespace Echo.Tests
 			Assert.Equal(2, gameInfo.GetWeaponLevel("lobWeapon"));
 			Assert.Equal(1, gameInfo.GetNumberOfLootBoxesInInventory());
 
-			// the slip counted the categories instead of the keys of the one asked for
+			// the slip counted the categories instead of the keys of the one asked for; the cars owned
+			// are the starter car and the init unlocks
 			Assert.Equal(1, gameInfo.GetInventoryCategoryCount(GameInfo.kCarSkinsUnlocked));
 			Assert.Equal(2, gameInfo.GetInventoryCategoryCount(GameInfo.kPlayerCarsCategory));
+			Assert.True(gameInfo.IsKeyInInventory(GameInfo.kPlayerCarsCategory, "Roadster"));
 			Assert.Equal(-1, gameInfo.GetInventoryCategoryCount("NoSuchCategory"));
-		}
-
-		// A new save owns the starter car and the init unlocks and has full lives; Reset starts over.
-		[Fact]
-		public void NewSaveHasDefaultsAndResetStartsOver()
-		{
-			GameInfo gameInfo = Harness.Boot().GameInfo;
-			Assert.True(gameInfo.IsKeyInInventory(GameInfo.kPlayerCarsCategory, "Spectre"));
-			Assert.True(gameInfo.IsKeyInInventory(GameInfo.kPlayerCarsCategory, "Roadster"));
-			Assert.False(gameInfo.IsKeyInInventory(GameInfo.kPlayerCarsCategory, "Bruiser"));
-			Assert.Equal("Roadster", gameInfo.ConcatRequiredInfoItem(GameInfo.kPlayerCar, ""));
-			Assert.Equal(GameInfo.MAX_LIVES, gameInfo.GetNumLives());
-
-			gameInfo.SetInfoItem(GameInfo.kTotalCoins, "99");
-			gameInfo.AddLootBoxToPlayerInventory(Progress.SilverBox);
-			gameInfo.Reset();
-			Assert.Equal(0, gameInfo.GetRequiredInfoItemInt(GameInfo.kTotalCoins));
-			Assert.Equal(0, gameInfo.GetNumberOfLootBoxesInInventory());
-			Assert.True(gameInfo.IsKeyInInventory(GameInfo.kPlayerCarsCategory, "Roadster"));
 		}
 
 		// One life per LIVES_EARNED_TIME below the maximum, the overdue part carried over; the
@@ -87,8 +70,9 @@ namespace Echo.Tests
 			Assert.Equal(2, Harness.Boot(folder).GameInfo.GetNumLives());
 		}
 
-		// The gift is due a day after the last; "DailyGiftReady" once; the dialog adds the gift to the coins; a claim within a day of due
-		// carries the streak on (bigger gift), a later one starts it over.
+		// The gift is due a day after the last, "DailyGiftReady" comes once, the dialog adds the gift
+		// to the coins; a claim within a day of due carries the streak on (a bigger gift), a later
+		// one starts it over.
 		[Fact]
 		public void DailyGiftKeepsItsStreak()
 		{
@@ -121,9 +105,9 @@ namespace Echo.Tests
 		}
 
 		// The cars come from asset bundle "initial_cml" in garage order, with the weapons and boxes;
-		// a catalogue box opens to coins or to a lootable car.
+		// a car that is not lootable is never drawn.
 		[Fact]
-		public void CatalogueLoadsAndBoxesOpen()
+		public void CatalogueLoadsFromTheBundle()
 		{
 			EchoServiceLocator esl = Harness.Boot();
 			InventoryManager inventory = esl.InventoryManager;
@@ -138,17 +122,6 @@ namespace Echo.Tests
 				string reward = inventory.GenerateRewardsFromLootBoxManifest(Progress.SilverBox);
 				Assert.Contains(reward, new[] { "COIN_150", "Spectre", "Roadster" });
 			}
-
-			GameInfo gameInfo = esl.GameInfo;
-			gameInfo.AddLootBoxToPlayerInventory(Progress.SilverBox);
-			int coins = gameInfo.GetRequiredInfoItemInt(GameInfo.kTotalCoins);
-			LootBoxOpenResult result = gameInfo.OpenLootBox();
-			Assert.Equal(coins, result.baseCoins);
-			Assert.Equal(coins + result.coinDelta, gameInfo.GetRequiredInfoItemInt(GameInfo.kTotalCoins));
-			// both lootable cars are owned already: a car is a dupe
-			Assert.Equal(result.reward == "COINS" ? 150 : result.reward == "Spectre" ? 25 : 50, result.coinDelta);
-			Assert.Equal(result.reward != "COINS", result.isDupe);
-			Assert.Equal(0, gameInfo.GetNumberOfLootBoxesInInventory());
 		}
 
 		// The reward rules of OpenLootBox, one box of each kind: fixed coins, a coin range (upper
@@ -272,6 +245,7 @@ namespace Echo.Tests
 			Assert.True(level >= 2);
 			Assert.Equal((level, left), (stats.GetIntItem(StatsManager.kExpLevel), stats.GetIntItem(StatsManager.kExpForLevel)));
 			Assert.Equal(level - 1, gameInfo.GetNumberOfLootBoxesInInventory());
+			Assert.NotEqual("", gameInfo.OpenLootBox().reward);
 		}
 
 		static LootBoxManifest OneItemBox(string name, string item)

@@ -27,6 +27,57 @@ namespace Echo.Tests
 			return s;
 		}
 
+		// When the player dies (past the tutorial run) the results replace the HUD and count the run that the stats
+		// manager recorded; their coins and high score agree with the save file; play starts the
+		// next run, done goes to the title.
+		[Fact]
+		public void ResultsFollowTheRunAndLeadToTheNextRunOrTheTitle()
+		{
+			string save = Harness.NewSaveFolder();
+			EchoServiceLocator esl = Harness.Boot(save);
+			esl.FTUEManager.CompleteGameFTUE();   // the first-run tutorial records no stats
+			EngineHost.Run(6f);
+			CarScript first = esl.PlayerCar;
+			first.GetComponent<HealthComp>().TakeDamage(1e6f, first.transform.position, null, "Hazard");
+			EngineHost.Run(1.5f);
+			Assert.True(Dialog("GameHud").gameObject.activeSelf);
+			EngineHost.Run(0.6f);
+			Assert.False(Dialog("GameHud").gameObject.activeSelf);
+			ResultsDialog2Controller dialog = (ResultsDialog2Controller)Dialog("ResultsDialog2");
+			Assert.True(dialog.gameObject.activeSelf);
+
+			SessionStatsEarnedData s = esl.StatsManager.LastSessionStats;
+			int total = s.distanceTraveled + s.destructionScore + s.bonusScore;
+			Assert.True(s.distanceTraveled > 100);
+			for (int i = 0; i < 1200 && !dialog.m_okButton.activeSelf; i++)
+				EngineHost.Step();
+			Assert.Equal(total.ToString("N0"), dialog.m_scoreTotalText.text);
+			Assert.Equal("New high score " + total.ToString("N0"), dialog.m_highScoreText.text);
+			int coins = esl.GameInfo.GetRequiredInfoItemInt(GameInfo.kTotalCoins);
+			Assert.Equal(coins.ToString("N0"), dialog.m_coinsText.text);
+
+			GarageTests.Tap(dialog.m_okButton.transform.Find("PlayButton"));
+			Assert.False(dialog.gameObject.activeSelf);
+			Assert.True(Dialog("GameHud").gameObject.activeSelf);
+			EngineHost.Run(2f);
+			Assert.True(esl.PlayerCar != first);
+			Assert.True(esl.PlayerCar.transform.position.z > 50f);
+
+			GarageTests.Tap(Dialog("GameHud").transform.Find("QuitButton"));
+			for (int i = 0; i < 1200 && !dialog.m_okButton.activeSelf; i++)
+				EngineHost.Step();
+			GarageTests.Tap(dialog.m_okButton.transform.Find("DoneButton"));
+			Assert.False(dialog.gameObject.activeSelf);
+			Assert.True(Dialog("TitleUI").gameObject.activeSelf);
+
+			int highScore = esl.GameInfo.GetRequiredInfoItemInt(GameInfo.kHighScore);
+			Assert.True(highScore >= total);
+			coins = esl.GameInfo.GetRequiredInfoItemInt(GameInfo.kTotalCoins);
+			GameInfo reread = Harness.Boot(save).GameInfo;
+			Assert.Equal(highScore, reread.GetRequiredInfoItemInt(GameInfo.kHighScore));
+			Assert.Equal(coins, reread.GetRequiredInfoItemInt(GameInfo.kTotalCoins));
+		}
+
 		// Rules of the XP fill: the bar rolls over each level reached (with lightning, the loot
 		// won once), then the bonus coins are tallied and the buttons appear; loot opens the crate.
 		[Fact]

@@ -1,0 +1,156 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+namespace Echo.Tests
+{
+	// Issue 7: the player's car: creation, driving, health, death, revive and restart.
+	public class CarTests
+	{
+		// The run builds the saved car with its last skin and saved colour, registers it and drives
+		// it with its nav brain.
+		[Fact]
+		public void RunBuildsTheSavedCarWithItsSkinAndColour()
+		{
+			string folder = Harness.NewSaveFolder();
+			GameInfo info = Harness.Boot(folder).GameInfo;
+			info.SetInfoItem("PlayerCar", "Bruiser");
+			info.AddInventoryItemToCategory("LastCarSkins", "Bruiser_lastskin", "Bruiser_Red");
+			info.AddInventoryItemToCategory("CarColors", "Bruiser_skm_Bruiser_RedR", "0.5");
+			info.AddInventoryItemToCategory("CarColors", "Bruiser_skm_Bruiser_RedG", "0.25");
+			info.AddInventoryItemToCategory("CarColors", "Bruiser_skm_Bruiser_RedB", "1");
+
+			EchoServiceLocator esl = Harness.Boot(folder);
+			CarScript car = esl.PlayerCar;
+			Assert.StartsWith("Bruiser", car.name);
+			Material body = car.transform.Find("Body").GetComponent<Renderer>().sharedMaterial;
+			Assert.Equal("Bruiser_Red (Instance)", body.name);
+			Assert.Equal(new Color(0.5f, 0.25f, 1f, 1f), body.GetColor("_Color"));
+			Assert.True(car.GetComponent<AiNavBrain>().enabled);
+			Assert.False(car.GetComponent<PlayerDyn>().enabled);
+			Assert.Equal(75f, car.Speed, 1);
+		}
+
+		// Propulsion drives the car forward and reports the distance; the keyboard (the desktop's
+		// input manager) steers it through PlayerDyn.
+		[Fact]
+		public void CarDrivesForwardAndSteersByKeyboard()
+		{
+			EchoServiceLocator esl = Harness.Boot();
+			CarScript car = esl.PlayerCar;
+			float moved = 0f;
+			EchoSignalManager.Instance.SubscribeToSignal<float>("kPlayerMovedForward", d => moved += d);
+			float z = car.transform.position.z;
+			EngineHost.Run(1f);
+			Assert.InRange(car.transform.position.z - z, 70f, 80f);
+			Assert.Equal(car.transform.position.z - z, moved, 1);
+
+			Assert.IsType<InputManagerKeyboard>(esl.InputManager);
+			car.GetComponent<AiNavBrain>().enabled = false;
+			car.GetComponent<PlayerDyn>().enabled = true;
+			Input.SetKey(KeyCode.RightArrow, true);
+			EngineHost.Run(0.5f);
+			Input.SetKey(KeyCode.RightArrow, false);
+			Assert.True(car.transform.position.x > 1f, "steered right");
+		}
+
+		// The phone's input: a drag steers by its share of the screen width, a vertical stroke is a
+		// swipe, two quick short touches are a double tap.
+		[Fact]
+		public void PhoneInputReadsDragsSwipesAndTaps()
+		{
+			Harness.Boot();
+			InputManagerIPhone phone = Object.Instantiate(Echo.Start.Vehicles.InputManagerIPhonePrefab()).GetComponent<InputManagerIPhone>();
+			Touch(TouchPhase.Began, new Vector2(100f, 100f), Vector2.zero);
+			Touch(TouchPhase.Moved, new Vector2(228f, 100f), new Vector2(128f, 0f));
+			Assert.Equal(128f / Screen.width, phone.SteerDelta, 4);
+			Assert.True(phone.IsInputDown);
+			Touch(TouchPhase.Ended, new Vector2(228f, 300f), Vector2.zero);
+			Assert.True(phone.SwipedUp);
+
+			Touch(TouchPhase.Began, new Vector2(50f, 50f), Vector2.zero);
+			Touch(TouchPhase.Ended, new Vector2(50f, 50f), Vector2.zero);
+			Assert.True(phone.Tapped);
+			Assert.False(phone.DoubleTapped);
+			Touch(TouchPhase.Began, new Vector2(50f, 50f), Vector2.zero);
+			Touch(TouchPhase.Ended, new Vector2(50f, 50f), Vector2.zero);
+			Assert.True(phone.DoubleTapped);
+			Input.SetTouches();
+			EngineHost.Step();
+			Assert.False(phone.IsInputDown);
+		}
+
+		static void Touch(TouchPhase phase, Vector2 position, Vector2 delta)
+		{
+			Input.SetTouches(new UnityEngine.Touch { phase = phase, position = position, deltaPosition = delta });
+			EngineHost.Step();
+		}
+
+		// Damage is scaled by armour; damage over time hurts (it healed before); healing is capped;
+		// each change is signalled; a kill by the player is credited; the player's death ends the run
+		// but keeps the car.
+		[Fact]
+		public void HealthTakesArmouredDamageHealsAndEndsTheRunAtZero()
+		{
+			EchoServiceLocator esl = Harness.Boot();
+			CarScript car = esl.PlayerCar;
+			HealthComp health = car.GetComponent<HealthComp>();
+			List<float> signalled = new List<float>();
+			EchoSignalManager.Instance.SubscribeToSignal<float>(Echo.Start.Vehicles.PlayerHealthSignal, f => signalled.Add(f));
+			float full = health.FullHealth;
+
+			car.SetArmorLevel(7);
+			health.TakeDamage(20f, car.transform.position, null, "test");
+			Assert.Equal(full - 10f, health.Health, 3);
+			Assert.Equal((full - 10f) / full, signalled[signalled.Count - 1], 3);
+			health.AddDelta(50f, car.transform.position, null, "Pickup");
+			Assert.Equal(full, health.Health);
+
+			health.TakeDamagePerSecond(20f, 1f, null, "burn");
+			EngineHost.Run(1.5f);
+			Assert.InRange(health.Health, full - 11f, full - 9f);
+
+			GameObject ai = esl.PrefabFactory.GetSpecific("AI Chasers", "Chaser", car.transform.position + new Vector3(0f, 0f, 30f));
+			GameObject killed = null;
+			EchoSignalManager.Instance.SubscribeToSignal<GameObject, int, bool, string>("PlayerDestroyedObj", (g, c, b, s) => killed = g);
+			ai.GetComponent<HealthComp>().TakeDamage(1000f, ai.transform.position, car.gameObject, "homingWeapon");
+			Assert.Same(ai, killed);
+			EngineHost.Run(1.5f);
+			Assert.True(ai == null, "the dead AI car is removed after its explosion");
+
+			List<string> states = new List<string>();
+			EchoSignalManager.Instance.SubscribeToSignal<string>("SetStateTrigger", s => states.Add(s));
+			health.TakeDamage(1000f, car.transform.position, null, "test");
+			Assert.Contains("Player Dieing", states);
+			EngineHost.Run(1f);
+			Assert.True(car != null, "the player's car stays for a revive");
+		}
+
+		// "Revive" brings the car back whole at the player's start; "PrepForGameRestart" builds a
+		// new car; "SetGameMode" switches only to a known mode.
+		[Fact]
+		public void ReviveRestartAndGameModeSwitch()
+		{
+			EchoServiceLocator esl = Harness.Boot();
+			CarScript car = esl.PlayerCar;
+			HealthComp health = car.GetComponent<HealthComp>();
+			health.TakeDamage(1000f, car.transform.position, null, "test");
+			EchoSignalManager.Instance.EmitSignal("Revive");
+			Assert.Equal(health.FullHealth, health.Health);
+			Assert.Equal(new Vector3(0f, 0f, esl.GameInfo.PlayerZ), car.transform.position);
+
+			EchoSignalManager.Instance.EmitSignal("PrepForGameRestart");
+			EngineHost.Step();
+			Assert.True(car == null, "the old car is gone");
+			Assert.NotNull(esl.PlayerCar);
+			Assert.Same(esl.PlayerCar, Echo.Start.Kit.Get(esl.AiSpawner, "playerCar"));
+
+			List<string> modes = new List<string>();
+			EchoSignalManager.Instance.SubscribeToSignal<string>("GameModeChanged", m => modes.Add(m));
+			EchoSignalManager.Instance.EmitSignal<string>("SetGameMode", "NoSuchMode");
+			EchoSignalManager.Instance.EmitSignal<string>("SetGameMode", "Endless");
+			Assert.Equal(new[] { "Endless" }, modes);
+			Assert.Equal("Endless", esl.GameInfo.GameMode);
+		}
+	}
+}

@@ -1,0 +1,238 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Echo.Start;
+using SplineKitPro;
+using UnityEngine;
+using Xunit;
+using AiType = Echo.AiChaserSpawnerScript.AiType;
+
+namespace Echo.Tests
+{
+	// Issue 10: waves, lane navigation, bosses, the copter and the droppers.
+	public class EnemyTests
+	{
+		static EchoServiceLocator BootPastTutorial()
+		{
+			EchoServiceLocator esl = Harness.Boot();
+			esl.FTUEManager.CompleteGameFTUE();
+			return esl;
+		}
+
+		static List<string> Errors()
+		{
+			List<string> errors = new List<string>();
+			Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(text); };
+			return errors;
+		}
+
+		static void Kill(GameObject ai)
+		{
+			ai.GetComponent<HealthComp>().TakeDamage(10000f, ai.transform.position, EchoServiceLocator.singleton.PlayerCar.gameObject, "homingWeapon");
+		}
+
+		// A wave of chasers comes from behind, armoured by the waves so far, takes its slots ahead
+		// of the player and is its target; when it is gone the next wave comes.
+		[Fact]
+		public void WavesSpawnBehindTakeTheirSlotsAndFollowOneAnother()
+		{
+			EchoServiceLocator esl = BootPastTutorial();
+			AiChaserSpawnerScript spawner = esl.AiSpawner;
+			spawner.m_SpawnOverride = AiType.Chaser;
+			esl.PlayerCar.transform.Find("HomingFire").GetComponent<FireManager>().enabled = false;
+			EngineHost.Run(3f);
+			while (spawner.AiCars.Count == 0)
+				EngineHost.Step();
+			Assert.Equal(1, spawner.NumAiWavesSpawned);
+			GameObject first = spawner.AiCars[0];
+			Assert.True(first.transform.position.z < esl.PlayerCar.transform.position.z, "spawned behind the player");
+			Assert.Equal(1, first.GetComponent<CarScript>().GetArmorLevel());
+			EngineHost.Run(8f);
+			Assert.InRange(spawner.AiCars.Count, 1, 3);
+			Assert.Contains(esl.PlayerCar.Target, spawner.AiCars);
+			Assert.InRange(spawner.AiCars.Max(ai => ai.GetComponent<AiChaseBehavior>().CurrentSeparationDistance), 20f, 60f);
+
+			foreach (GameObject ai in spawner.AiCars.ToArray())
+				Kill(ai);
+			int waves = spawner.NumAiWavesSpawned;
+			EngineHost.Run(2f);
+			Assert.True(spawner.NumAiWavesSpawned > waves, "the next wave came");
+			Assert.NotEmpty(spawner.AiCars);
+			Assert.Equal(spawner.NumAiWavesSpawned, spawner.AiCars[spawner.AiCars.Count - 1].GetComponent<CarScript>().GetArmorLevel());
+		}
+
+		// A run that outlasts the wave sets it searched stays on the last set (it fell back to 0).
+		[Fact]
+		public void LongRunStaysOnTheLastWaveSet()
+		{
+			EchoServiceLocator esl = BootPastTutorial();
+			Kit.Set(esl.AiSpawner, "m_timeSinceStart", 1000f);
+			EngineHost.Step();
+			Assert.Equal(esl.AiSpawner.m_waveSets.Count - 1, esl.AiSpawner.m_CurrentWaveRampIndex);
+		}
+
+		// A formation's cars wake one by one; cars that die meanwhile are skipped (the wake-up threw).
+		[Fact]
+		public void FormationWakesItsCarsAndSurvivesLosingThem()
+		{
+			EchoServiceLocator esl = Harness.Boot();
+			List<string> errors = Errors();
+			AiFormationGroup group = UnityEngine.Object.Instantiate(Vehicles.FormationGroupPrefab((PrefabMap)esl.PrefabMap));
+			group.SpawnGroup();
+			EngineHost.Step();
+			Transform cars = group.transform;
+			Assert.Equal(3, cars.childCount);
+			Assert.Equal(esl.PlayerCar.Speed * 1.25f, cars.GetChild(0).GetComponent<CarScript>().Speed, 1);
+			UnityEngine.Object.Destroy(cars.GetChild(0).gameObject);
+			UnityEngine.Object.Destroy(cars.GetChild(1).gameObject);
+			EngineHost.Run(2f);
+			Assert.Empty(errors);
+			UnityEngine.Object.Destroy(cars.GetChild(0).gameObject);
+			EngineHost.Step();
+			EngineHost.Step();
+			Assert.True(group == null, "the group goes with its last car");
+		}
+
+		// The nav brain moves a car out of a lane that traffic blocks; lightning stuns it (no fire)
+		// until the stun ends, or blows it up with a shockwave at the top level.
+		[Fact]
+		public void NavBrainAvoidsTrafficAndLightningStunsOrBlowsUp()
+		{
+			EchoServiceLocator esl = Harness.Boot();
+			Vector3 player = esl.PlayerCar.transform.position;
+			GameObject ai = esl.PrefabFactory.GetSpecific("AI Chasers", "Chaser", player + new Vector3(0f, 0f, 30f));
+			ai.GetComponent<AiChaseBehavior>().enabled = false;
+			GameObject fodder = esl.PrefabFactory.GetRandom("Fodder Cars", player + new Vector3(0f, 0f, 60f));
+			esl.FodderSpawner.FodderCars.Add(fodder.GetComponent<CarScript>());
+			EngineHost.Run(1.5f);
+			Assert.NotEqual(2, ai.GetComponent<AiNavBrain>().CurrentLane);
+
+			AiNavBrain brain = ai.GetComponent<AiNavBrain>();
+			FireManager guns = ai.GetComponentInChildren<FireManager>();
+			brain.HitByLightning(null, null, 0.5f, false);
+			Assert.False(guns.enabled);
+			EngineHost.Run(0.6f);
+			Assert.True(guns.enabled);
+
+			brain.HitByLightning(null, null, 0.2f, true);
+			EngineHost.Run(0.3f);
+			Assert.True(ai.GetComponent<CarScript>().Tumbling);
+			Assert.NotNull(GameObject.Find("StunShockwave(Clone)"));
+		}
+
+		// The boss spawner keeps a boss ahead of the player in one of the five lanes, the first one
+		// too (it came at once in lane -1 off the road) and lane 4 as well (never drawn before).
+		[Fact]
+		public void BossSpawnerKeepsABossAheadInTheFiveLanes()
+		{
+			EchoServiceLocator esl = Harness.Boot();
+			UnityEngine.Random.InitState(7);
+			BossSpawner spawner = new GameObject("BossSpawner").AddComponent<BossSpawner>();
+			Kit.Set(spawner, "m_bossName", "BossCream");
+			HashSet<int> lanes = new HashSet<int>();
+			for (int i = 0; i < 20; i++)
+			{
+				EngineHost.Run(2.2f, 0.05f);
+				GameObject boss = (GameObject)Kit.Get(spawner, "m_smartAi");
+				Assert.NotNull(boss);
+				Assert.True(boss.transform.position.z > esl.PlayerCar.transform.position.z);
+				Assert.Same(boss, esl.PlayerCar.Target);
+				lanes.Add(Mathf.RoundToInt(boss.transform.position.x / MathHelper.FeetToMeters / 10f) + 2);
+				// Its lane is held for 2 s, then the next boss draws a new one.
+				EngineHost.Run(2.1f, 0.05f);
+				UnityEngine.Object.Destroy(boss);
+			}
+			Assert.Subset(new HashSet<int> { 0, 1, 2, 3, 4 }, lanes);
+			Assert.Contains(4, lanes);
+		}
+
+		// The ghost boss turns round on its turn-in spline and then drives backwards firing its
+		// turret; the cream boss spawned as a wave is marked so and announced.
+		[Fact]
+		public void GhostBossSwingsRoundToFireItsTurretAndCreamBossComesAsAWave()
+		{
+			EchoServiceLocator esl = Harness.Boot();
+			GameObject ghost = esl.PrefabFactory.GetSpecific("Bosses", "BossGhost", esl.PlayerCar.transform.position + new Vector3(0f, 0f, 40f));
+			Kit.Set(ghost.GetComponent<BossGhostBrain>(), "m_turnInInterval", 0.5f);
+			ghost.GetComponent<CarScript>().Speed = esl.PlayerCar.Speed;
+			EngineHost.Run(4f);
+			Assert.Contains("StartTurretFire", ghost.GetComponent<Animator>().TriggersSet);
+			Assert.True(ghost.transform.Find("Undercarriage/Turret/TurretGun").GetComponent<FireManager>().enabled);
+			Assert.Equal(180f, ghost.GetComponent<CarVisualDynScript>().BodyHeading);
+			Assert.Same(ghost, esl.Target);
+
+			BootPastTutorial();
+			esl = EchoServiceLocator.singleton;
+			int titles = 0;
+			EchoSignalManager.Instance.SubscribeToSignal("kDisplayBossBeginTitle", () => titles++);
+			esl.AiSpawner.m_SpawnOverride = AiType.BossCream;
+			EngineHost.Run(3.5f);
+			GameObject cream = esl.AiSpawner.AiCars[0];
+			Assert.True(cream.GetComponent<BossCreamAiBrain>().IsWave);
+			Assert.True(titles > 0);
+		}
+
+		static FireManager Gun(GameObject copter, string name) { return copter.transform.Find(name).GetComponent<FireManager>(); }
+
+		// The copter rides its spline from the player's place, fires at the player on its commands
+		// and is gone, reported, at the spline's end.
+		[Fact]
+		public void CopterRidesItsSplineFiresAndLeaves()
+		{
+			EchoServiceLocator esl = BootPastTutorial();
+			esl.AiSpawner.m_SpawnOverride = AiType.Copter;
+			EngineHost.Run(3.2f);
+			GameObject copter = esl.AiSpawner.AiCars[0];
+			FireManager[] guns = { Gun(copter, "LeftGun"), Gun(copter, "CenterGun"), Gun(copter, "RightGun") };
+			foreach (FireManager gun in guns)
+				gun.Ammo = 100;
+			SKSplineAnimator anim = copter.GetComponent<SKSplineAnimator>();
+			Assert.InRange(anim.SplineGameObject.transform.position.z, 100f, esl.PlayerCar.transform.position.z);
+			copter.GetComponent<HealthComp>().GodMode = true;
+			esl.PlayerCar.GetComponent<HealthComp>().GodMode = true;
+			EngineHost.Run(6f);
+			Assert.True(anim.tVal > 0.5f);
+			EngineHost.Run(6f);
+			Assert.True(copter == null, "removed at the spline's end");
+			Assert.True(guns[0].Ammo + guns[1].Ammo + guns[2].Ammo < 300, "it fired on its commands");
+			Assert.Equal(2, esl.AiSpawner.NumAiWavesSpawned);
+		}
+
+		// A cone on its own copy of its arc, as a fire manager lays it.
+		static GameObject Cone(EchoServiceLocator esl)
+		{
+			GameObject cone = esl.GlobalPrefabFactory.GetSpecific("Weapons", Vehicles.DropCone, new Vector3(200f, 0f, 0f));
+			SKSplineAnimator anim = cone.GetComponent<SKSplineAnimator>();
+			anim.SplineGameObject = UnityEngine.Object.Instantiate(anim.SplineGameObject, cone.transform.position, Quaternion.identity);
+			return cone;
+		}
+
+		// The copter's traffic guns fire without its player guns (they were checked instead); a
+		// dropped cone reports its lob done once, also when destroyed first.
+		[Fact]
+		public void CopterBombsTrafficAndConesReportTheirLob()
+		{
+			EchoServiceLocator esl = Harness.Boot();
+			GameObject copter = esl.PrefabFactory.GetRandom("AI Helicopters", esl.PlayerCar.transform.position + new Vector3(0f, 30f, 40f));
+			copter.GetComponent<SKSplineAnimator>().Run = false;
+			EnemyHeliBrain brain = copter.GetComponent<EnemyHeliBrain>();
+			Kit.Set(brain, "m_leftFireManager", null);
+			BurstFireManager bombs = (BurstFireManager)Kit.Get(brain, "m_leftFodderFireManager");
+			bombs.Ammo = 1;
+			copter.SendMessage("ShootFodderLeft", new SKCmd(null));
+			Assert.Equal(0, bombs.Ammo);
+
+			List<GameObject> done = new List<GameObject>();
+			EchoSignalManager.Instance.SubscribeToSignal<GameObject>("kDropConeComplete", g => done.Add(g));
+			GameObject cone = Cone(esl);
+			EngineHost.Step();
+			UnityEngine.Object.Destroy(cone);
+			EngineHost.Step();
+			Assert.Single(done);
+			cone = Cone(esl);
+			EngineHost.Run(2f);
+			Assert.Equal(2, done.Count);
+			Assert.True(cone == null);
+		}
+	}
+}
