@@ -3,7 +3,6 @@
 // ScreensResults.cs, the garage and the weapons screen in ScreensGarage.cs.
 using System;
 using System.Collections;
-using Echo;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -111,8 +110,8 @@ namespace Echo.Start
 			Kit.Set(reticle, "m_losRefreshInterval", 0.1f);
 			reticle.GetComponent<Image>().sprite = (Sprite)Kit.Get(stages[0], "sprite");
 
-			// The special weapon's charge bar.
-			WidthSlider bar = Ui(go, "SpecialChargeBar", typeof(Image)).AddComponent<WidthSlider>();
+			// A bar sized by its value (no script of src sets the value).
+			WidthSlider bar = Ui(go, "Bar", typeof(Image)).AddComponent<WidthSlider>();
 			bar.MinWidth = 10f;
 			bar.MaxWidth = 300f;
 			bar.Value = 0f;

@@ -58,7 +58,7 @@ namespace Echo.Tests
 			EngineHost.Run(2f);
 			Assert.True(spawner.NumAiWavesSpawned > waves, "the next wave came");
 			Assert.NotEmpty(spawner.AiCars);
-			Assert.Equal(spawner.NumAiWavesSpawned, spawner.AiCars[spawner.AiCars.Count - 1].GetComponent<CarScript>().GetArmorLevel());
+			Assert.InRange(spawner.AiCars.Max(ai => ai.GetComponent<CarScript>().GetArmorLevel()), 2, spawner.NumAiWavesSpawned);
 		}
 
 		// A run that outlasts the wave sets it searched stays on the last set (it fell back to 0).

@@ -101,10 +101,9 @@ namespace Echo.Tests
 		{
 			Harness.Boot();
 			UIManager ui = UIManager.singleton;
-			bool resumed = false;
-			ui.ShowDialog("ResumeCountdownDialog", (Action)(() => resumed = true));
-			EngineHost.Run(2.5f);
-			Assert.True(resumed);
+			ui.ShowDialog("WeaponsDialog", 1);
+			Assert.Equal("Lob bombs", ((WeaponsDialogController)ui.GetChildDialog("WeaponsDialog", false)).WeaponNameLabel.text);
+			ui.CloseDialog("WeaponsDialog");
 
 			GameInfo gameInfo = EchoServiceLocator.singleton.GameInfo;
 			int coins = gameInfo.GetRequiredInfoItemInt(GameInfo.kTotalCoins);

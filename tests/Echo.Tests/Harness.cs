@@ -25,6 +25,7 @@ namespace Echo.Tests
 			typeof(TaldevanEconomyManager).GetField("s_storeController", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			typeof(TaldevanEconomyManager).GetField("s_storeExtensions", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			GooglePlayGames.PlayGamesPlatform.Reset();
+			UnityEngine.Random.InitState(1);
 			Game.Boot(saveFolder ?? NewSaveFolder());
 			for (int i = 0; i < 600 && (EchoServiceLocator.singleton == null || EchoServiceLocator.singleton.PlayerCar == null); i++)
 				EngineHost.Step();

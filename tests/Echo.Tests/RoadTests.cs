@@ -217,6 +217,32 @@ namespace Echo.Tests
 			return t.MyTileType == type && t.MyTileStage == stage;
 		}
 
+		// Below level 2 only city tiles come; higher up each sequence runs through its stages, the
+		// builder keeps its tunnel tiles apart, and the divided road comes from level 18.
+		[Fact]
+		public void RoadSequencesFollowTheirStagesAndLevelGates()
+		{
+			EchoServiceLocator esl = Harness.Boot();
+			Assert.All(BuildMany(esl, 1, true, 100), t => Assert.Equal(RoadTileScript.TileType.City, t.MyTileType));
+
+			List<RoadTileScript> tiles = BuildMany(esl, 22, true, 600);
+			for (int i = 0; i + 1 < tiles.Count; i++)
+			{
+				RoadTileScript t = tiles[i], next = tiles[i + 1];
+				if (t.MyTileType == RoadTileScript.TileType.Bridge && t.MyTileStage != RoadTileScript.TileStage.End)
+					Assert.True(Is(next, RoadTileScript.TileType.Bridge, t.MyTileStage + 1));
+				if (Is(t, RoadTileScript.TileType.Tunnel, RoadTileScript.TileStage.Start) || Is(t, RoadTileScript.TileType.Hills, RoadTileScript.TileStage.Start))
+					Assert.True(Is(next, t.MyTileType, RoadTileScript.TileStage.Mid));
+				if (t.MyLaneRestriction == RoadTileScript.LaneRestriction.CenterBlocked && t.MyTileType == RoadTileScript.TileType.City)
+					Assert.Equal(RoadTileScript.TileType.City, next.MyTileType);
+			}
+			Assert.Contains(tiles, t => t.MyTileType == RoadTileScript.TileType.City && t.MyLaneRestriction == RoadTileScript.LaneRestriction.CenterBlocked);
+			Assert.Contains(tiles, t => Is(t, RoadTileScript.TileType.Forest, RoadTileScript.TileStage.Start));
+			RoadBuilder road = esl.LaneBuilder;
+			Assert.Equal(road.Blocks.Where(b => b.GetComponent<RoadTileScript>().MyTileType == RoadTileScript.TileType.Tunnel), road.TunnelBlocks);
+			Assert.True(road.AnySplitBlocksInBuildOut());
+		}
+
 		// Every forest stretch runs at least five middle tiles: the forest run counter starts again
 		// when a stretch ends (it used to count on over the whole run, so later stretches ended
 		// at once).

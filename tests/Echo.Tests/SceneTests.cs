@@ -148,7 +148,7 @@ namespace Echo.Tests
 		}
 
 		// The level's effects: the world bends to and fro (not while paused), the level tint and
-		// the water's displacement keyword and light direction are set.
+		// the water's displacement keyword and light direction are set; a fog changer swings the fog.
 		[Fact]
 		public void SceneEffectsSetTheirShaderValues()
 		{
@@ -169,6 +169,13 @@ namespace Echo.Tests
 			Assert.Equal((Vector4)water.specularLight.forward, water.GetComponent<WaterBase>().sharedMaterial.GetVector("_WorldLightDir"));
 			water.GetComponent<GerstnerDisplace>().enabled = false;
 			Assert.True(Shader.IsKeywordEnabled("WATER_VERTEX_DISPLACEMENT_OFF") && !Shader.IsKeywordEnabled("WATER_VERTEX_DISPLACEMENT_ON"));
+
+			// A fog changer thickens the fog every other 3 s and thins it between.
+			new GameObject("FogChanger", typeof(ChangeFog));
+			EngineHost.Run(3.1f);
+			Assert.Equal((100f, 400f), (RenderSettings.fogStartDistance, RenderSettings.fogEndDistance));
+			EngineHost.Run(3f);
+			Assert.Equal((300f, 1000f), (RenderSettings.fogStartDistance, RenderSettings.fogEndDistance));
 		}
 	}
 }
