@@ -14,6 +14,8 @@ namespace Echo.Start
 		{
 			EngineHost.Reset();
 			EngineHost.PersistentDataPath = persistentDataPath;
+			// The project's physics settings: the cars' near-miss zones (Ignore Raycast) don't touch pickups.
+			Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Ignore Raycast"), LayerMask.NameToLayer("Pickup"));
 			EngineHost.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
 			EngineHost.RegisterScene(BootSceneName, BootScene.Build);
 			EngineHost.RegisterScene(LevelScene.Name, LevelScene.Build);

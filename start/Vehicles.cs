@@ -96,6 +96,13 @@ namespace Echo.Start
 			Kit.Set(hc, "m_destroyOnZeroHealth", destroyOnZero);
 			Kit.Set(hc, "m_deathDelay", deathDelay);
 			Kit.Set(hc, "m_destroyFxPrefab", Effect("Explosion", 1f));
+			if (destroyOnZero)
+			{
+				// What a kill of it is worth: points and experience by its strength.
+				ScoreData score = go.GetComponent<ScoreData>() ?? go.AddComponent<ScoreData>();
+				Kit.Set(score, "m_onDestoryPoints", (int)health);
+				Kit.Set(score, "m_onDestoryExp", (int)health / 10);
+			}
 			return hc;
 		}
 

@@ -90,6 +90,19 @@ namespace UnityEngine
 
 		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 		public static bool queriesHitTriggers = true;
+		static readonly HashSet<int> s_ignoredLayerPairs = new HashSet<int>();
+
+		// The layer collision matrix of the project's physics settings: colliders on these layers never touch.
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+		{
+			int key = Math.Min(layer1, layer2) * 32 + Math.Max(layer1, layer2);
+			if(ignore) s_ignoredLayerPairs.Add(key); else s_ignoredLayerPairs.Remove(key);
+		}
+
+		public static bool GetIgnoreLayerCollision(int layer1, int layer2)
+		{
+			return s_ignoredLayerPairs.Contains(Math.Min(layer1, layer2) * 32 + Math.Max(layer1, layer2));
+		}
 
 		// ---- queries ----
 
@@ -244,6 +257,7 @@ namespace UnityEngine
 					Rigidbody ri = bodies[i], rj = bodies[j];
 					if(ri == null && rj == null) continue;
 					if(ri != null && ri == rj) continue;
+					if(GetIgnoreLayerCollision(cols[i].gameObject.layer, cols[j].gameObject.layer)) continue;
 					bool trigger = cols[i].isTrigger || cols[j].isTrigger;
 					// contacts between solid colliders need a body that physics moves
 					if(!trigger && (ri == null || ri.isKinematic) && (rj == null || rj.isKinematic)) continue;
@@ -263,8 +277,14 @@ namespace UnityEngine
 				if(!stay && old != null) Send(old, "Exit");
 				Send(c, stay ? "Stay" : "Enter");
 			}
+			// As in Unity, a pair ends without an exit message when one side was destroyed, deactivated or disabled.
 			foreach(KeyValuePair<long, Contact> kv in before)
-				if(!now.ContainsKey(kv.Key)) Send(kv.Value, "Exit");
+				if(!now.ContainsKey(kv.Key) && Live(kv.Value.a) && Live(kv.Value.b)) Send(kv.Value, "Exit");
+		}
+
+		static bool Live(Collider c)
+		{
+			return c != null && c.enabled && c.gameObject.activeInHierarchy;
 		}
 
 		static void Send(Contact c, string phase)

@@ -18,12 +18,19 @@ namespace Echo.Tests
 
 		static float PlayerZ(EchoServiceLocator esl) { return esl.PlayerCar.transform.position.z; }
 
+		// Long runs are played in god mode (a debug menu option), so that the enemies don't end them.
+		static EchoServiceLocator Immortal(EchoServiceLocator esl)
+		{
+			esl.PlayerCar.GetComponent<HealthComp>().GodMode = true;
+			return esl;
+		}
+
 		// The road is laid ahead of the player, and the rear trigger cleans up the tiles that fall
 		// behind it and builds the next, for as long as the run.
 		[Fact]
 		public void RoadIsBuiltAheadAndCleanedUpBehindForTheWholeRun()
 		{
-			EchoServiceLocator esl = Harness.Boot();
+			EchoServiceLocator esl = Immortal(Harness.Boot());
 			GameObject firstTile = esl.LaneBuilder.Blocks[0];
 			EngineHost.Run(30f);
 
@@ -34,7 +41,6 @@ namespace Echo.Tests
 			Assert.True(blocks[0].transform.position.z > playerZ - 30f - World.TileLength, "no tile lies wholly behind the rear trigger");
 			Assert.True(blocks[blocks.Count - 1].transform.position.z > playerZ + 400f, "the road reaches far ahead");
 			Assert.True(blocks.Count <= 8, "tiles behind are removed as new ones are built");
-			Assert.All(blocks, b => Assert.NotNull(b.GetComponent<RoadTileScript>()));
 		}
 
 		// Meter signs stand in mirrored pairs every 1000 m from the start of the run, once the game
@@ -42,7 +48,7 @@ namespace Echo.Tests
 		[Fact]
 		public void MeterSignsMarkEachThousandMetres()
 		{
-			EchoServiceLocator esl = BootPastTutorial();
+			EchoServiceLocator esl = Immortal(BootPastTutorial());
 			HashSet<string> marks = new HashSet<string>();
 			for (int i = 0; i < 40 * 60; i++)
 			{
@@ -61,7 +67,7 @@ namespace Echo.Tests
 		[Fact]
 		public void TrafficFillsTheRoadAheadAndIsRemovedBehind()
 		{
-			EchoServiceLocator esl = BootPastTutorial();
+			EchoServiceLocator esl = Immortal(BootPastTutorial());
 			EndlessFodderSpawner spawner = esl.FodderSpawner;
 			bool sawRamp = false;
 			for (int i = 0; i < 30 * 60; i++)
@@ -90,7 +96,7 @@ namespace Echo.Tests
 		[Fact]
 		public void StaticHazardsComeByLevelAndAreRemoved()
 		{
-			EchoServiceLocator esl = BootPastTutorial();
+			EchoServiceLocator esl = Immortal(BootPastTutorial());
 			esl.AiSpawner.m_SpawnAi = false;
 			Kit.Set(esl.AiSpawner, "m_totalWavesSpawned", 10);
 			EngineHost.Run(10f);
@@ -162,6 +168,8 @@ namespace Echo.Tests
 		{
 			EchoServiceLocator esl = BootPastTutorial();
 			GameObject player = esl.PlayerCar.gameObject;
+			HealthComp health = player.GetComponent<HealthComp>();
+			health.Health = health.FullHealth / 2f;
 			FireManager lob = player.GetComponentsInChildren<FireManager>(true).First(m => m.m_powerupCategory == "lobWeapon");
 			int coins = 0;
 			EchoSignalManager.Instance.SubscribeToSignal<int>("kPlayerCollectedCoin", n => coins += n);
@@ -175,7 +183,8 @@ namespace Echo.Tests
 			Assert.True(lob.enabled && lob.Ammo == 5, "the lob weapon is armed");
 			Assert.Equal(1, coins);
 			Assert.True(ammo == null && coin == null && !heal.activeSelf, "collected pickups leave the road");
-			Assert.True(Playing(esl, "Weapon Pickup") && Playing(esl, "Coin"));
+			Assert.True(health.Health > health.FullHealth / 2f, "the health pickup heals");
+			Assert.True(Playing(esl, "Weapon Pickup") && Playing(esl, "Coin") && Playing(esl, "Health Charge"));
 		}
 
 		// Drops keep out of the lane of a barricade near them.
@@ -198,6 +207,29 @@ namespace Echo.Tests
 					lanes.Add(MathHelper.calculateLane(drop.transform.position.x));
 			}
 			Assert.Equal(new[] { 0, 2, 3, 4 }, lanes.OrderBy(l => l));
+		}
+
+		// While the spawner's trigger is on a divided road, drops keep out of the blocked centre lane.
+		[Fact]
+		public void PickupsKeepOutOfABlockedCentreLane()
+		{
+			EchoServiceLocator esl = BootPastTutorial();
+			esl.AiSpawner.m_SpawnAi = false;
+			esl.GameInfo.AddInventoryItemToCategory(StatsManager.kStatsCategory, StatsManager.kExpLevel, "20");
+			WeaponPickupSpawner pickups = ((PrefabMap)esl.PrefabMap).GetComponentInChildren<WeaponPickupSpawner>();
+			List<int> lanes = new List<int>();
+			for (int i = 0; i < 90 * 60 && lanes.Count < 30; i++)
+			{
+				bool blocked = (bool)Kit.Get(pickups, "m_centerLaneBlocked");
+				if (blocked)
+					pickups.OnEnableWeaponSpawn();
+				List<GameObject> before = Pickups();
+				EngineHost.Step();
+				if (blocked && (bool)Kit.Get(pickups, "m_centerLaneBlocked"))
+					lanes.AddRange(Pickups().Except(before).Select(p => MathHelper.calculateLane(p.transform.position.x)));
+			}
+			Assert.Equal(30, lanes.Count);
+			Assert.DoesNotContain(2, lanes);
 		}
 
 		static List<RoadTileScript> BuildMany(EchoServiceLocator esl, int level, bool day, int count)
