@@ -17,6 +17,7 @@ namespace Echo.Start
 		{
 			float seconds = args.Length > 0 ? float.Parse(args[0], CultureInfo.InvariantCulture) : 60f;
 			Game.Boot(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".echo"));
+			Narrator.Attach();
 			const float dt = 1f / 60f;
 			for (float played = 0f; played < seconds; played += dt)
 			{
@@ -25,6 +26,8 @@ namespace Echo.Start
 				if (played > kTutorialSeconds && esl.PlayerCar != null && esl.FTUEManager.ShouldShowGameFTUE())
 					Press<QuitButtonPressed>(null);
 				Press<ResultsDialog2Controller>("PlayButton");
+				if (Time.frameCount % 300 == 0)
+					Narrator.Status();
 			}
 			Debug.Log("Start: played " + seconds + " s of game time");
 			Progress.EndSession();

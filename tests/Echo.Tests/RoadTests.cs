@@ -161,7 +161,7 @@ namespace Echo.Tests
 			Assert.Equal(count + 1, seen.Count);
 		}
 
-		// Driving through a pickup: ammo arms the weapon, a coin pays; each plays its sound and
+		// Driving through a pickup: ammo arms the weapon, a coin pays, health heals; each plays its sound and
 		// leaves the road.
 		[Fact]
 		public void PickupsAreCollectedByThePlayer()
