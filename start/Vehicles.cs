@@ -19,7 +19,7 @@ namespace Echo.Start
 		public static GameObject GlobalPrefabMapPrefab()
 		{
 			GameObject go = Kit.Prefab("GlobalPrefabMap", typeof(PrefabMap));
-			Add(go.GetComponent<PrefabMap>(), "Weapons", WeaponPrefabs());
+			Kit.Add(go.GetComponent<PrefabMap>(), "Weapons", WeaponPrefabs());
 			return go;
 		}
 
@@ -28,21 +28,10 @@ namespace Echo.Start
 
 		public static void AddPrefabs(PrefabMap map)
 		{
-			Add(map, "Player Cars", PlayerCar("Spectre", 100f, 0), PlayerCar("Roadster", 120f, 1), PlayerCar("Bruiser", 160f, 3));
-			Add(map, "Fodder Cars", FodderCar("Sedan", 20f, new Vector3(2f, 1.5f, 4.5f)), FodderCar("Van", 30f, new Vector3(2.2f, 2.2f, 5.5f)));
+			Kit.Add(map, "Player Cars", PlayerCar("Spectre", 100f, 0), PlayerCar("Roadster", 120f, 1), PlayerCar("Bruiser", 160f, 3));
+			Kit.Add(map, "Fodder Cars", FodderCar("Sedan", 20f, new Vector3(2f, 1.5f, 4.5f)), FodderCar("Van", 30f, new Vector3(2.2f, 2.2f, 5.5f)));
 			AddEnemies(map);
-			Add(map, "Weapons", WeaponPrefabs());
-		}
-
-		static void Add(PrefabMap map, string category, params GameObject[] prefabs)
-		{
-			PrefabMap.Category found = map.Categories.Find(c => c.name == category);
-			if (found == null)
-			{
-				found = new PrefabMap.Category { name = category };
-				map.Categories.Add(found);
-			}
-			found.prefabs.AddRange(prefabs);
+			Kit.Add(map, "Weapons", WeaponPrefabs());
 		}
 
 		// A child added under a prefab (inactive, so nothing of it runs until it is instantiated).
@@ -62,14 +51,6 @@ namespace Echo.Start
 			BoxCollider box = Kit.Box(go, size);
 			box.center = new Vector3(0f, size.y / 2f, 0f);
 			return box;
-		}
-
-		static Rigidbody Body(GameObject go, bool kinematic)
-		{
-			Rigidbody body = go.AddComponent<Rigidbody>();
-			body.useGravity = false;
-			body.isKinematic = kinematic;
-			return body;
 		}
 
 		// A blank mesh with a plain material of its own.
@@ -188,7 +169,7 @@ namespace Echo.Start
 			GameObject car = Kit.Prefab(name, typeof(FodderPoolable), typeof(CarScript), typeof(Propulsion), typeof(HealthComp));
 			car.tag = "Fodder";
 			car.layer = LayerMask.NameToLayer("Fodder");
-			Body(car, false);
+			Kit.Body(car, false);
 			Solid(car, size);
 			Health(car, health);
 			return car;

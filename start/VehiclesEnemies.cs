@@ -36,16 +36,16 @@ namespace Echo.Start
 
 		static void AddEnemies(PrefabMap map)
 		{
-			Add(map, "AI Chasers", AiCar("Chaser", 40f, 0f, 0, EnemyBullet, 2.5f, 3));
-			Add(map, "AI Buzzers", AiCar("Buzzer", 30f, 0.6f, 1, EnemyBullet, 1.5f, 2));
-			Add(map, "AI Droppers", AiCar("Dropper", 40f, 0.2f, 2, DropCone, 3f, 1));
-			Add(map, "AI Chasers 2", AiCar("Chaser2", 60f, 0f, 0, EnemyBullet, 2f, 4));
-			Add(map, "AI Buzzers 2", AiCar("Buzzer2", 45f, 0.8f, 1, EnemyBullet, 1.2f, 3));
-			Add(map, "AI Droppers 2", AiCar("Dropper2", 60f, 0.3f, 2, DropCone, 2.5f, 2));
-			Add(map, "AI Behemoths", Behemoth());
-			Add(map, "AI Helicopters", Copter());
-			Add(map, "Enemy Heli Splines", HeliSpline("HeliSplineLeft", -1f), HeliSpline("HeliSplineRight", 1f));
-			Add(map, "Bosses", BossCream(), BossGhost(), BossJet());
+			Kit.Add(map, "AI Chasers", AiCar("Chaser", 40f, 0f, 0, EnemyBullet, 2.5f, 3));
+			Kit.Add(map, "AI Buzzers", AiCar("Buzzer", 30f, 0.6f, 1, EnemyBullet, 1.5f, 2));
+			Kit.Add(map, "AI Droppers", AiCar("Dropper", 40f, 0.2f, 2, DropCone, 3f, 1));
+			Kit.Add(map, "AI Chasers 2", AiCar("Chaser2", 60f, 0f, 0, EnemyBullet, 2f, 4));
+			Kit.Add(map, "AI Buzzers 2", AiCar("Buzzer2", 45f, 0.8f, 1, EnemyBullet, 1.2f, 3));
+			Kit.Add(map, "AI Droppers 2", AiCar("Dropper2", 60f, 0.3f, 2, DropCone, 2.5f, 2));
+			Kit.Add(map, "AI Behemoths", Behemoth());
+			Kit.Add(map, "AI Helicopters", Copter());
+			Kit.Add(map, "Enemy Heli Splines", HeliSpline("HeliSplineLeft", -1f), HeliSpline("HeliSplineRight", 1f));
+			Kit.Add(map, "Bosses", BossCream(), BossGhost(), BossJet());
 		}
 
 		// A wave car (G3-cars.md): tagged "AiCar" on layer "AiCar", not pooled (it is destroyed to

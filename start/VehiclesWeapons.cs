@@ -56,7 +56,7 @@ namespace Echo.Start
 		{
 			GameObject go = Kit.Prefab("lobWeapon", typeof(LobProjectile), typeof(SKSplineAnimator));
 			Kit.Box(go, new Vector3(1f, 1f, 1f), true);
-			Body(go, true);
+			Kit.Body(go, true);
 			Kit.Set(go.GetComponent<LobProjectile>(), "m_damageAtCenter", 100f);
 			Kit.Set(go.GetComponent<LobProjectile>(), "m_shockwavePrefab", ShockwavePrefab("LobShockwave", 10f));
 			SKSplineAnimator anim = go.GetComponent<SKSplineAnimator>();
@@ -70,7 +70,7 @@ namespace Echo.Start
 		{
 			GameObject go = Kit.Prefab(DropCone, typeof(LobProjectile), typeof(DropConeBrain), typeof(SKSplineAnimator));
 			Kit.Box(go, new Vector3(1f, 1f, 1f), true);
-			Body(go, true);
+			Kit.Body(go, true);
 			Kit.Set(go.GetComponent<LobProjectile>(), "m_damageAtCenter", 15f);
 			SKSplineAnimator anim = go.GetComponent<SKSplineAnimator>();
 			GameObject arc = Arc("ConeArc", 20f, 1f);
@@ -114,7 +114,7 @@ namespace Echo.Start
 		{
 			GameObject go = Kit.Prefab(DropBomb, Type.GetType("Echo.DropBomb, Echo", true));
 			Kit.Box(go, new Vector3(0.8f, 0.8f, 0.8f), true);
-			Body(go, true);
+			Kit.Body(go, true);
 			Component bomb = go.GetComponent(Type.GetType("Echo.DropBomb, Echo"));
 			Kit.Set(bomb, "m_hitSfx", Effect("BombBlast", 2f));
 			Kit.Set(bomb, "m_damage", 30f);

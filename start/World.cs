@@ -63,7 +63,7 @@ namespace Echo.Start
 		public static GameObject FodderSpawnerPrefab()
 		{
 			GameObject go = Kit.Prefab("EndlessFodderSpawner", typeof(EndlessFodderSpawner));
-			Body(go, true);
+			Kit.Body(go, true);
 			GameObject trigger = Kit.Child(go, "SpawnPointTrigger");
 			Kit.Box(trigger, new Vector3(40f, 10f, 2f), true);
 			EndlessFodderSpawner spawner = go.GetComponent<EndlessFodderSpawner>();
@@ -94,49 +94,49 @@ namespace Echo.Start
 
 		public static void AddPrefabs(PrefabMap map)
 		{
-			Add(map, "Startup", RearCleanupTrigger());
+			Kit.Add(map, "Startup", RearCleanupTrigger());
 
-			Add(map, "RoadTiles",
+			Kit.Add(map, "RoadTiles",
 				Tile("CityBlock", RoadTileScript.TileType.City, RoadTileScript.TileStage.Open, RoadTileScript.LaneRestriction.None),
 				Tile("CityOverpass", RoadTileScript.TileType.City, RoadTileScript.TileStage.Open, RoadTileScript.LaneRestriction.None));
-			Add(map, "TunnelTiles",
+			Kit.Add(map, "TunnelTiles",
 				Tile("TunnelStart", RoadTileScript.TileType.Tunnel, RoadTileScript.TileStage.Start, RoadTileScript.LaneRestriction.None),
 				Tile("TunnelMid", RoadTileScript.TileType.Tunnel, RoadTileScript.TileStage.Mid, RoadTileScript.LaneRestriction.None),
 				Tile("TunnelEnd", RoadTileScript.TileType.Tunnel, RoadTileScript.TileStage.End, RoadTileScript.LaneRestriction.None));
-			Add(map, "TunnelMidBlocked",
+			Kit.Add(map, "TunnelMidBlocked",
 				Tile("TunnelStart", RoadTileScript.TileType.Tunnel, RoadTileScript.TileStage.Start, RoadTileScript.LaneRestriction.CenterBlocked),
 				Tile("TunnelMid", RoadTileScript.TileType.Tunnel, RoadTileScript.TileStage.Mid, RoadTileScript.LaneRestriction.CenterBlocked));
 			// "ToForest" begins the forest and "ToHills" the hills: each is the start of the next run.
-			Add(map, "HillTiles",
+			Kit.Add(map, "HillTiles",
 				Tile("Start", RoadTileScript.TileType.Hills, RoadTileScript.TileStage.Start, RoadTileScript.LaneRestriction.None),
 				Tile("Mid", RoadTileScript.TileType.Hills, RoadTileScript.TileStage.Mid, RoadTileScript.LaneRestriction.None),
 				Tile("ToForest", RoadTileScript.TileType.Forest, RoadTileScript.TileStage.Start, RoadTileScript.LaneRestriction.None),
 				Tile("End", RoadTileScript.TileType.Hills, RoadTileScript.TileStage.End, RoadTileScript.LaneRestriction.None));
-			Add(map, "BridgeTiles",
+			Kit.Add(map, "BridgeTiles",
 				Tile("BridgeStart", RoadTileScript.TileType.Bridge, RoadTileScript.TileStage.Start, RoadTileScript.LaneRestriction.None),
 				Tile("BridgeMid", RoadTileScript.TileType.Bridge, RoadTileScript.TileStage.Mid, RoadTileScript.LaneRestriction.None),
 				Tile("BridgeEnd", RoadTileScript.TileType.Bridge, RoadTileScript.TileStage.End, RoadTileScript.LaneRestriction.None));
-			Add(map, "ForestTiles",
+			Kit.Add(map, "ForestTiles",
 				Tile("Start", RoadTileScript.TileType.Forest, RoadTileScript.TileStage.Start, RoadTileScript.LaneRestriction.None),
 				Tile("Mid", RoadTileScript.TileType.Forest, RoadTileScript.TileStage.Mid, RoadTileScript.LaneRestriction.None),
 				Tile("ToHills", RoadTileScript.TileType.Hills, RoadTileScript.TileStage.Start, RoadTileScript.LaneRestriction.None),
 				Tile("End", RoadTileScript.TileType.Forest, RoadTileScript.TileStage.End, RoadTileScript.LaneRestriction.None));
-			Add(map, "DividedRoad",
+			Kit.Add(map, "DividedRoad",
 				Tile("Start", RoadTileScript.TileType.City, RoadTileScript.TileStage.Start, RoadTileScript.LaneRestriction.CenterBlocked),
 				Tile("Mid", RoadTileScript.TileType.City, RoadTileScript.TileStage.Mid, RoadTileScript.LaneRestriction.CenterBlocked),
 				Tile("End", RoadTileScript.TileType.City, RoadTileScript.TileStage.End, RoadTileScript.LaneRestriction.None));
 
-			Add(map, "Signs", MeterSign());
-			Add(map, "Static Hazards", Barricade());
-			Add(map, "Special Fodder", Ramp());
-			Add(map, "Pickups", Coin());
-			Add(map, "Weapon Pickups", WeaponPickups());
+			Kit.Add(map, "Signs", MeterSign());
+			Kit.Add(map, "Static Hazards", Barricade());
+			Kit.Add(map, "Special Fodder", Ramp());
+			Kit.Add(map, "Pickups", Coin());
+			Kit.Add(map, "Weapon Pickups", WeaponPickups());
 		}
 
 		public static void AddToLevel(GameObject modeRoot)
 		{
 			GameObject spawner = Kit.Child(modeRoot, "WeaponPickupSpawner");
-			Body(spawner, true);
+			Kit.Body(spawner, true);
 			GameObject trigger = Kit.Child(spawner, "SpawnPointTrigger");
 			Kit.Box(trigger, new Vector3(40f, 10f, 2f), true);
 			WeaponPickupSpawner pickups = spawner.AddComponent<WeaponPickupSpawner>();
@@ -174,25 +174,6 @@ namespace Echo.Start
 			return new WeaponPickupSpawner.DropRateInfo { PickupPrefab = prefab, DropPercentPerLevel = new AnimationCurve(keys) };
 		}
 
-		static void Add(PrefabMap map, string category, params GameObject[] prefabs)
-		{
-			PrefabMap.Category found = map.Categories.Find(c => c.name == category);
-			if (found == null)
-			{
-				found = new PrefabMap.Category { name = category };
-				map.Categories.Add(found);
-			}
-			found.prefabs.AddRange(prefabs);
-		}
-
-		static Rigidbody Body(GameObject go, bool kinematic)
-		{
-			Rigidbody body = go.AddComponent<Rigidbody>();
-			body.useGravity = false;
-			body.isKinematic = kinematic;
-			return body;
-		}
-
 		// Follows the player 30 m behind, wider than the road; cleans up the tiles and the traffic
 		// that fall behind it.
 		static GameObject RearCleanupTrigger()
@@ -200,7 +181,7 @@ namespace Echo.Start
 			GameObject go = Kit.Prefab("Player Rear Cleanup Trigger", typeof(PlayerRearCleanupTrigger));
 			go.tag = "PlayerRearCleanupTrigger";
 			Kit.Box(go, new Vector3(40f, 10f, 2f), true);
-			Body(go, true);
+			Kit.Body(go, true);
 			return go;
 		}
 
@@ -265,7 +246,7 @@ namespace Echo.Start
 			go.layer = LayerMask.NameToLayer("StaticHazard");
 			Kit.Box(go, new Vector3(3f, 2f, 1f));
 			// Its own body keeps it out of the spawner's body when parented under the spawner.
-			Body(go, true);
+			Kit.Body(go, true);
 			return go;
 		}
 
@@ -276,7 +257,7 @@ namespace Echo.Start
 			go.tag = "Fodder";
 			go.layer = LayerMask.NameToLayer("FodderRamp");
 			Kit.Box(go, new Vector3(2.5f, 1.5f, 6f));
-			Body(go, false);
+			Kit.Body(go, false);
 			Kit.Set(go.GetComponent<HealthComp>(), "m_health", 50f);
 			return go;
 		}
