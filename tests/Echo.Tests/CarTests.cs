@@ -8,7 +8,7 @@ namespace Echo.Tests
 	public class CarTests
 	{
 		// The run builds the saved car with its last skin and saved colour, registers it and drives
-		// it with its nav brain.
+		// it with its nav brain; an unknown saved car falls back to the Spectre.
 		[Fact]
 		public void RunBuildsTheSavedCarWithItsSkinAndColour()
 		{
@@ -29,6 +29,10 @@ namespace Echo.Tests
 			Assert.True(car.GetComponent<AiNavBrain>().enabled);
 			Assert.False(car.GetComponent<PlayerDyn>().enabled);
 			Assert.Equal(75f, car.Speed, 1);
+
+			// a saved car that the map doesn't hold gives the Spectre
+			esl.GameInfo.SetInfoItem("PlayerCar", "NoSuchCar");
+			Assert.StartsWith("Spectre", Harness.Boot(folder).PlayerCar.name);
 		}
 
 		// Propulsion drives the car forward and reports the distance; the keyboard (the desktop's
@@ -54,13 +58,13 @@ namespace Echo.Tests
 			Assert.True(car.transform.position.x > 1f, "steered right");
 		}
 
-		// The phone's input: a drag steers by its share of the screen width, a vertical stroke is a
-		// swipe, two quick short touches are a double tap.
+		// The phone's input, which the locator chooses on a phone: a drag steers by its share of the
+		// screen width, a vertical stroke is a swipe, two quick short touches are a double tap.
 		[Fact]
 		public void PhoneInputReadsDragsSwipesAndTaps()
 		{
-			Harness.Boot();
-			InputManagerIPhone phone = Object.Instantiate(Echo.Start.Vehicles.InputManagerIPhonePrefab()).GetComponent<InputManagerIPhone>();
+			InputManagerIPhone phone = Harness.Boot(null, RuntimePlatform.Android).InputManager as InputManagerIPhone;
+			Assert.NotNull(phone);
 			Touch(TouchPhase.Began, new Vector2(100f, 100f), Vector2.zero);
 			Touch(TouchPhase.Moved, new Vector2(228f, 100f), new Vector2(128f, 0f));
 			Assert.Equal(128f / Screen.width, phone.SteerDelta, 4);
@@ -86,9 +90,9 @@ namespace Echo.Tests
 			EngineHost.Step();
 		}
 
-		// Damage is scaled by armour; damage over time hurts (it healed before); healing is capped;
-		// each change is signalled; a kill by the player is credited; the player's death ends the run
-		// but keeps the car.
+		// Damage is scaled by armour and flashes and wobbles the car; damage over time hurts (it
+		// healed before); healing is capped; each change is signalled; a kill by the player is
+		// credited; the player's death ends the run but keeps the car.
 		[Fact]
 		public void HealthTakesArmouredDamageHealsAndEndsTheRunAtZero()
 		{
@@ -99,9 +103,14 @@ namespace Echo.Tests
 			EchoSignalManager.Instance.SubscribeToSignal<float>(Echo.Start.Vehicles.PlayerHealthSignal, f => signalled.Add(f));
 			float full = health.FullHealth;
 
+			Material body = car.transform.Find("Body").GetComponent<Renderer>().material;
+			Color paint = body.GetColor("_Color");
 			car.SetArmorLevel(7);
 			health.TakeDamage(20f, car.transform.position, null, "test");
 			Assert.Equal(full - 10f, health.Health, 3);
+			Assert.Equal(Color.red, body.GetColor("_Color"));
+			EngineHost.Step();
+			Assert.True(car.transform.Find("Body").localPosition.y > 0.1f, "the hit wobbles the body");
 			Assert.Equal((full - 10f) / full, signalled[signalled.Count - 1], 3);
 			health.AddDelta(50f, car.transform.position, null, "Pickup");
 			Assert.Equal(full, health.Health);
@@ -109,6 +118,7 @@ namespace Echo.Tests
 			health.TakeDamagePerSecond(20f, 1f, null, "burn");
 			EngineHost.Run(1.5f);
 			Assert.InRange(health.Health, full - 11f, full - 9f);
+			Assert.Equal(paint, body.GetColor("_Color"));
 
 			GameObject ai = esl.PrefabFactory.GetSpecific("AI Chasers", "Chaser", car.transform.position + new Vector3(0f, 0f, 30f));
 			GameObject killed = null;

@@ -58,7 +58,8 @@ namespace Echo.Tests
 		}
 
 		// Prefabs and pools: a pooled prefab's copy goes back to its pool inactive after its delay
-		// and is handed out again with OnPoolGet; a prefab that isn't pooled is destroyed.
+		// and is handed out again with OnPoolGet (a traffic car whole again); a prefab that isn't
+		// pooled is destroyed.
 		[Fact]
 		public void FactoryPoolsWhatIsPoolableAndDestroysTheRest()
 		{
@@ -87,6 +88,16 @@ namespace Echo.Tests
 			Assert.Same(crate, again);
 			Assert.True(again.activeSelf);
 			Assert.Equal(1, again.GetComponent<CountingPoolable>().gets);
+
+			// a traffic car handed out again is whole again (FodderPoolable resets its HealthComp)
+			VelvaLia.Util.API.IPrefabFactory level = EchoServiceLocator.singleton.PrefabFactory;
+			GameObject van = level.GetSpecific("Fodder Cars", "Van", new Vector3(50f, 0f, 0f));
+			HealthComp health = van.GetComponent<HealthComp>();
+			health.Health = 1f;
+			level.Exterminate(van, 0f);
+			EngineHost.Step();
+			Assert.Same(van, level.GetSpecific("Fodder Cars", "Van", new Vector3(50f, 0f, 0f)));
+			Assert.Equal(health.FullHealth, health.Health);
 
 			GameObject rock = factory.GetSpecific("Props", "Rock", Vector3.zero);
 			rock.Exterminate();

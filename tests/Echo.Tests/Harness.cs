@@ -18,7 +18,7 @@ namespace Echo.Tests
 
 		// Boots into a running level. Each call is a new program: the signal hubs, the store connection
 		// and Play Games start empty.
-		public static EchoServiceLocator Boot(string saveFolder = null)
+		public static EchoServiceLocator Boot(string saveFolder = null, RuntimePlatform platform = RuntimePlatform.LinuxPlayer)
 		{
 			typeof(TaldevanSignalManager).GetField("s_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			typeof(SplineKitPro.SKSplineSignalManager).GetField("s_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
@@ -27,6 +27,7 @@ namespace Echo.Tests
 			GooglePlayGames.PlayGamesPlatform.Reset();
 			UnityEngine.Random.InitState(1);
 			Game.Boot(saveFolder ?? NewSaveFolder());
+			EngineHost.Platform = platform;
 			for (int i = 0; i < 600 && (EchoServiceLocator.singleton == null || EchoServiceLocator.singleton.PlayerCar == null); i++)
 				EngineHost.Step();
 			EngineHost.Step();

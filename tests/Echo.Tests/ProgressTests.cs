@@ -169,7 +169,8 @@ namespace Echo.Tests
 		// A run (after the tutorial) counts distance, time, kills, coins, score and experience; its
 		// end gives the missions their progress, fills LastSessionStats, and adds the run to the
 		// saved totals, coins and high score, which outlast a restart; each level reached pays the
-		// loot box of the experience table; the leaderboard and the achievements get the totals.
+		// loot box of the experience table, which the loot crate opens; the leaderboard and the
+		// achievements get the totals.
 		[Fact]
 		public void ARunCountsIntoTheSavedTotals()
 		{
@@ -245,7 +246,14 @@ namespace Echo.Tests
 			Assert.True(level >= 2);
 			Assert.Equal((level, left), (stats.GetIntItem(StatsManager.kExpLevel), stats.GetIntItem(StatsManager.kExpForLevel)));
 			Assert.Equal(level - 1, gameInfo.GetNumberOfLootBoxesInInventory());
-			Assert.NotEqual("", gameInfo.OpenLootBox().reward);
+			// the loot crate opens one and shows what it gave; its button leads to the title
+			VelvaLia.UIManager.singleton.ShowDialog("LootCrateDialog");
+			Transform crate = VelvaLia.UIManager.singleton.GetChildDialog("LootCrateDialog", false).transform;
+			Assert.NotEqual("", crate.Find("Reward").GetComponent<UnityEngine.UI.Text>().text);
+			Assert.Equal(level - 2, gameInfo.GetNumberOfLootBoxesInInventory());
+			GarageTests.Tap(crate.Find("OKButton"));
+			Assert.False(crate.gameObject.activeSelf);
+			Assert.True(VelvaLia.UIManager.singleton.GetChildDialog("TitleUI", false).gameObject.activeSelf);
 		}
 
 		static LootBoxManifest OneItemBox(string name, string item)

@@ -35,7 +35,8 @@ namespace Echo.Tests
 		static float Hp(GameObject go) { return go.GetComponent<HealthComp>().Health; }
 
 		// The run's start arms the homing missiles, which fire at the car's target from its
-		// launchers; an ammo pickup's signal arms the lob, which spends its volleys and hits.
+		// launchers, each missile back to its pool after its hit; an ammo pickup's signal arms the
+		// lob, which spends its volleys and hits.
 		[Fact]
 		public void AmmoSignalArmsTheLaunchersThatFireAtTheTarget()
 		{
@@ -57,6 +58,7 @@ namespace Echo.Tests
 			Assert.NotEmpty(hits);
 			Assert.NotNull(hits[0].Launcher.GetComponent<WeaponLauncher>());
 			Assert.Equal("homingWeapon", hits[0].WeaponId);
+			Assert.True(new HashSet<Projectile>(hits).Count < hits.Count, "a missile that hit comes back from its pool");
 
 			EchoSignalManager.Instance.EmitSignal<string, string, int>("kChangeWeapAmmoType", "lobWeapon", "lobWeapon", 2);
 			Assert.Equal(2, lob.Ammo);
