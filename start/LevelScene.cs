@@ -19,6 +19,8 @@ namespace Echo.Start
 			Vehicles.AddPrefabs(map);
 			World.AddPrefabs(map);
 			World.AddToLevel(endless);
+			// A destroyed behemoth leaves a health pickup.
+			map.GetAllPrefabsOfCatagory("AI Behemoths")[0].GetComponent<HealthComp>().Drop = map.GetAllPrefabsOfCatagory("Weapon Pickups").Find(p => p.name == "HealthPickup");
 			Screens.AddGarage(endless);
 
 			GameObject go = new GameObject("LevelSpecificPrefabMapRegistrar");

@@ -59,6 +59,8 @@ namespace Echo.Start
 			car.GetComponent<Rigidbody>().useGravity = false;
 			Solid(car, new Vector3(2f, 1.5f, 4.5f));
 			Health(car, health);
+			// A health bar over the car.
+			Kit.Set(car.GetComponent<HealthComp>(), "m_healthSlider", Part(car, "HealthBar", typeof(UnityEngine.UI.Slider)).GetComponent<UnityEngine.UI.Slider>());
 			car.GetComponent<AiNavBrain>().m_buzziness = buzziness;
 			CarBody(car, new Vector3(2f, 1.2f, 4.5f));
 			if (shot != null)

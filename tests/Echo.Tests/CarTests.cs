@@ -91,8 +91,9 @@ namespace Echo.Tests
 		}
 
 		// Damage is scaled by armour and flashes and wobbles the car; damage over time hurts (it
-		// healed before); healing is capped; each change is signalled; a kill by the player is
-		// credited; the player's death ends the run but keeps the car.
+		// healed before); healing is capped; each change is signalled and shown on the health bar;
+		// a kill by the player is credited and leaves its drop; the player's death ends the run but
+		// keeps the car.
 		[Fact]
 		public void HealthTakesArmouredDamageHealsAndEndsTheRunAtZero()
 		{
@@ -120,11 +121,14 @@ namespace Echo.Tests
 			Assert.InRange(health.Health, full - 11f, full - 9f);
 			Assert.Equal(paint, body.GetColor("_Color"));
 
-			GameObject ai = esl.PrefabFactory.GetSpecific("AI Chasers", "Chaser", car.transform.position + new Vector3(0f, 0f, 30f));
+			GameObject ai = esl.PrefabFactory.GetSpecific("AI Behemoths", "Behemoth", car.transform.position + new Vector3(0f, 0f, 30f));
 			GameObject killed = null;
 			EchoSignalManager.Instance.SubscribeToSignal<GameObject, int, bool, string>("PlayerDestroyedObj", (g, c, b, s) => killed = g);
+			ai.GetComponent<HealthComp>().TakeDamage(30f, ai.transform.position, car.gameObject, "homingWeapon");
+			Assert.Equal(0.8f, ai.GetComponentInChildren<UnityEngine.UI.Slider>().value, 3);
 			ai.GetComponent<HealthComp>().TakeDamage(1000f, ai.transform.position, car.gameObject, "homingWeapon");
 			Assert.Same(ai, killed);
+			Assert.NotNull(GameObject.Find("HealthPickup(Clone)"));
 			EngineHost.Run(1.5f);
 			Assert.True(ai == null, "the dead AI car is removed after its explosion");
 
