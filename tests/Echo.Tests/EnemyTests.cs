@@ -54,11 +54,35 @@ namespace Echo.Tests
 
 			foreach (GameObject ai in spawner.AiCars.ToArray())
 				Kill(ai);
+			EngineHost.Step();
+			Assert.NotNull(GameObject.Find("Explosion(Clone)"));
 			int waves = spawner.NumAiWavesSpawned;
 			EngineHost.Run(2f);
+			Assert.True(GameObject.Find("Explosion(Clone)") == null, "explosions self-destruct");
 			Assert.True(spawner.NumAiWavesSpawned > waves, "the next wave came");
 			Assert.NotEmpty(spawner.AiCars);
 			Assert.InRange(spawner.AiCars.Max(ai => ai.GetComponent<CarScript>().GetArmorLevel()), 2, spawner.NumAiWavesSpawned);
+		}
+
+		// A behemoth wave hot-swaps a fodder car ahead: the behemoth takes its place and the car goes.
+		[Fact]
+		public void BehemothTakesTheLastFodderCarsPlace()
+		{
+			EchoServiceLocator esl = BootPastTutorial();
+			AiChaserSpawnerScript spawner = esl.AiSpawner;
+			spawner.m_SpawnOverride = AiType.Behemoth;
+			Vector3 place = Vector3.zero;
+			for (int i = 0; i < 20 * 60 && spawner.AiCars.Count == 0; i++)
+			{
+				GameObject fodder = esl.FodderSpawner.GetLastFodderCar();
+				place = fodder != null ? fodder.transform.position : place;
+				EngineHost.Step();
+			}
+			GameObject behemoth = spawner.AiCars[0];
+			Assert.StartsWith("Behemoth", behemoth.name);
+			Assert.True(place.z > esl.PlayerCar.transform.position.z, "ahead of the player");
+			Assert.Equal(place.x, behemoth.transform.position.x, 1);
+			Assert.DoesNotContain(esl.FodderSpawner.FodderCars, c => Vector3.Distance(c.transform.position, behemoth.transform.position) < 2f);
 		}
 
 		// A run that outlasts the wave sets it searched stays on the last set (it fell back to 0).
@@ -132,14 +156,18 @@ namespace Echo.Tests
 			HashSet<int> lanes = new HashSet<int>();
 			for (int i = 0; i < 20; i++)
 			{
-				EngineHost.Run(2.2f, 0.05f);
-				GameObject boss = (GameObject)Kit.Get(spawner, "m_smartAi");
+				GameObject boss = null;
+				for (int f = 0; f < 60 && boss == null; f++)
+				{
+					EngineHost.Step(0.05f);
+					boss = (GameObject)Kit.Get(spawner, "m_smartAi");
+				}
 				Assert.NotNull(boss);
-				Assert.True(boss.transform.position.z > esl.PlayerCar.transform.position.z);
-				Assert.Same(boss, esl.PlayerCar.Target);
 				lanes.Add(Mathf.RoundToInt(boss.transform.position.x / MathHelper.FeetToMeters / 10f) + 2);
 				// Its lane is held for 2 s, then the next boss draws a new one.
 				EngineHost.Run(2.1f, 0.05f);
+				Assert.True(boss.transform.position.z > esl.PlayerCar.transform.position.z);
+				Assert.Same(boss, esl.PlayerCar.Target);
 				UnityEngine.Object.Destroy(boss);
 			}
 			Assert.Subset(new HashSet<int> { 0, 1, 2, 3, 4 }, lanes);
@@ -160,6 +188,13 @@ namespace Echo.Tests
 			Assert.True(ghost.transform.Find("Undercarriage/Turret/TurretGun").GetComponent<FireManager>().enabled);
 			Assert.Equal(180f, ghost.GetComponent<CarVisualDynScript>().BodyHeading);
 			Assert.Same(ghost, esl.Target);
+			// Then (its turn-out time cut short) it swings back out on its turn-out spline and drops mines.
+			Kit.Set(ghost.GetComponent<BossGhostBrain>(), "m_turnOutTimer", 0.1f);
+			FireManager mines = ghost.transform.Find("Mines").GetComponent<FireManager>();
+			for (int f = 0; f < 2 * 60 && !mines.enabled; f++)
+				EngineHost.Step();
+			Assert.True(mines.enabled);
+			Assert.Equal(0f, ghost.GetComponent<CarVisualDynScript>().BodyHeading);
 
 			BootPastTutorial();
 			esl = EchoServiceLocator.singleton;

@@ -174,6 +174,21 @@ namespace Echo.Tests
 			GarageTests.Tap(dialog.transform.Find("OKButtons/LootButton"));
 			Assert.True(Dialog("LootCrateDialog").gameObject.activeSelf);
 			Assert.False(dialog.gameObject.activeSelf);
+
+			// Play starts the next run; done goes to the title.
+			UIManager.singleton.CloseDialog("LootCrateDialog");
+			UIManager.singleton.ShowDialog("ResultsDialog2");
+			EngineHost.Run(3.3f);
+			CarScript car = esl.PlayerCar;
+			GarageTests.Tap(dialog.transform.Find("OKButtons/PlayButton"));
+			Assert.False(dialog.gameObject.activeSelf);
+			EngineHost.Step();
+			Assert.True(esl.PlayerCar != car, "a new run");
+			UIManager.singleton.ShowDialog("ResultsDialog2");
+			EngineHost.Run(3.3f);
+			GarageTests.Tap(dialog.transform.Find("OKButtons/DoneButton"));
+			Assert.False(dialog.gameObject.activeSelf);
+			Assert.True(Dialog("TitleUI").gameObject.activeSelf);
 		}
 
 		// ResultsLightning draws a bolt between its two points, alive from its delay for its
