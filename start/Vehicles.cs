@@ -146,9 +146,10 @@ namespace Echo.Start
 			homing.m_managedShots.Add(Shot(left, "homingWeapon", 0.15f));
 			homing.m_managedShots.Add(Shot(right, "homingWeapon", 0.15f, 0.1f));
 
-			FixedRateFireManager lob = Part(car, "LobFire", typeof(FixedRateFireManager)).GetComponent<FixedRateFireManager>();
+			// The lob is lobbed by a double tap.
+			DoubleTapFireManager lob = Part(car, "LobFire", typeof(DoubleTapFireManager)).GetComponent<DoubleTapFireManager>();
 			lob.m_powerupCategory = "lobWeapon";
-			lob.FireInterval = 1f;
+			lob.m_cooldown = 1f;
 			lob.m_managedShots.Add(Shot(roof, "lobWeapon"));
 			Kit.Set(lob, "m_weaponUpgradeCategory", 1);
 

@@ -36,7 +36,7 @@ namespace Echo.Tests
 
 		// The run's start arms the homing missiles, which fire at the car's target from its
 		// launchers, each missile back to its pool after its hit; an ammo pickup's signal arms the
-		// lob, which spends its volleys and hits.
+		// lob, which the player's double taps fire: it spends its volleys and hits.
 		[Fact]
 		public void AmmoSignalArmsTheLaunchersThatFireAtTheTarget()
 		{
@@ -63,7 +63,17 @@ namespace Echo.Tests
 			EchoSignalManager.Instance.EmitSignal<string, string, int>("kChangeWeapAmmoType", "lobWeapon", "lobWeapon", 2);
 			Assert.Equal(2, lob.Ammo);
 			homing.enabled = false;
-			EngineHost.Run(3f);
+			EngineHost.Run(1f);
+			Assert.Equal(2, lob.Ammo);
+			for (int volley = 0; volley < 2; volley++)
+			{
+				foreach (bool down in new[] { true, false, true, false })
+				{
+					Input.SetKey(KeyCode.Space, down);
+					EngineHost.Step();
+				}
+				EngineHost.Run(1.5f);
+			}
 			Assert.Equal(0, lob.Ammo);
 			Assert.True(far == null || Hp(far) < 40f, "the lob landed on the far car");
 		}
