@@ -125,7 +125,11 @@ namespace Echo.Start
 		{
 			GameObject car = AiCar("BossGhost", 350f, 0f, 0, null, 0f, 0);
 			car.AddComponent<BossScript>();
-			car.AddComponent<Animator>();
+			// Its controller: the turret's gun fire state ping-pongs its clip while the turret fires.
+			Animator animator = car.AddComponent<Animator>();
+			animator.SetFloat("Speed", 1f);
+			animator.states.Add(new AnimatorState { name = "Idle", transitions = { { "StartTurretFire", "TurretFire" } } });
+			animator.states.Add(new AnimatorState { name = "TurretFire", speedParameter = "Speed", behaviours = { ScriptableObject.CreateInstance<GhostBossGunFireState>() }, transitions = { { "StopTurretFire", "Idle" } } });
 			car.AddComponent<SKDemoCarController>();
 			SKSplineAnimator anim = car.AddComponent<SKSplineAnimator>();
 			anim.Velocity = 40f;

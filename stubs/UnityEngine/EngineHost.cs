@@ -137,6 +137,7 @@ namespace UnityEngine
 				}
 
 				SendToRunning("Update");
+				Animator.UpdateAll(Time.s_deltaTime);
 				StepCoroutines(false);
 				RunInvokes();
 				SendToRunning("LateUpdate");

@@ -183,8 +183,16 @@ namespace Echo.Tests
 			GameObject ghost = esl.PrefabFactory.GetSpecific("Bosses", "BossGhost", esl.PlayerCar.transform.position + new Vector3(0f, 0f, 40f));
 			Kit.Set(ghost.GetComponent<BossGhostBrain>(), "m_turnInInterval", 0.5f);
 			ghost.GetComponent<CarScript>().Speed = esl.PlayerCar.Speed;
-			EngineHost.Run(4f);
+			List<float> gunSpeeds = new List<float>();
+			for (int f = 0; f < 4 * 60; f++)
+			{
+				EngineHost.Step();
+				gunSpeeds.Add(ghost.GetComponent<Animator>().GetFloat("Speed"));
+			}
 			Assert.Contains("StartTurretFire", ghost.GetComponent<Animator>().TriggersSet);
+			// Its gun's clip ping-pongs: played backwards at its end, forwards again at its start.
+			Assert.Contains(-1f, gunSpeeds);
+			Assert.True(gunSpeeds.IndexOf(-1f) < gunSpeeds.LastIndexOf(1f));
 			Assert.True(ghost.transform.Find("Undercarriage/Turret/TurretGun").GetComponent<FireManager>().enabled);
 			Assert.Equal(180f, ghost.GetComponent<CarVisualDynScript>().BodyHeading);
 			Assert.Same(ghost, esl.Target);
