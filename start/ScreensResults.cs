@@ -30,7 +30,13 @@ namespace Echo.Start
 			dialog.m_BarStart.localPosition = new Vector3(-200f, 0f, 0f);
 			dialog.m_BarEnd = Ui(barAnim, "BarEnd").transform;
 			dialog.m_BarEnd.localPosition = new Vector3(200f, 0f, 0f);
-			dialog.m_electricBarSizzle = Ui(barAnim, "ElectricSizzle");
+			// The bar's mask spans the bar's width; the sizzle is a line whose colours are animated.
+			Ui(dialog.m_bar.gameObject, "Mask", typeof(Fox.ScaleMaskRT)).GetComponent<Fox.ScaleMaskRT>().ParentRect = (RectTransform)dialog.m_bar.transform;
+			((RectTransform)dialog.m_bar.transform).sizeDelta = new Vector2(400f, 20f);
+			dialog.m_electricBarSizzle = Ui(barAnim, "ElectricSizzle", typeof(LineRenderer), typeof(LineAnimScript));
+			LineAnimScript sizzleLine = dialog.m_electricBarSizzle.GetComponent<LineAnimScript>();
+			sizzleLine.startColor = Color.cyan;
+			sizzleLine.endColor = Color.white;
 			dialog.m_electricBarBurst = Ui(barAnim, "ElectricBurst");
 			dialog.m_levelUpText = Label(go, "LevelUp", "LEVEL UP!").gameObject;
 			dialog.m_coinsText = Label(go, "Coins");

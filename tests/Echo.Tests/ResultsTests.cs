@@ -97,13 +97,20 @@ namespace Echo.Tests
 			Assert.Equal("New high score 1,550", dialog.m_highScoreText.text);
 			Assert.Equal("FillXP", dialog.m_fsm.ActiveStateName);
 
+			// The bar's mask spans the bar; the sizzle line wears its animated colours.
+			Assert.Equal(400f, dialog.m_bar.transform.Find("Mask").localScale.x);
+			LineRenderer sizzle = dialog.m_electricBarSizzle.GetComponent<LineRenderer>();
+			Color sizzleColor = Color.clear;
 			LightningBoltScript bolts = dialog.GetComponent<LightningBoltScript>();
 			int boltsSeen = 0;
 			for (int i = 0; i < 1200 && !dialog.m_okButton.activeSelf; i++)
 			{
 				EngineHost.Step();
 				boltsSeen = Mathf.Max(boltsSeen, bolts.ActiveBolts.Count);
+				if (dialog.m_electricBarSizzle.activeSelf)
+					sizzleColor = sizzle.startColor;
 			}
+			Assert.Equal(Color.cyan, sizzleColor);
 			Assert.Equal("3", dialog.m_levelText.text);
 			Assert.Equal("30 / 500", dialog.m_barxpText.text);
 			Assert.Equal(0.06f, dialog.m_bar.value, 3);
