@@ -12,13 +12,6 @@ namespace Echo.Tests
 	// Issue 10: waves, lane navigation, bosses, the copter and the droppers.
 	public class EnemyTests
 	{
-		static EchoServiceLocator BootPastTutorial()
-		{
-			EchoServiceLocator esl = Harness.Boot();
-			esl.FTUEManager.CompleteGameFTUE();
-			return esl;
-		}
-
 		static List<string> Errors()
 		{
 			List<string> errors = new List<string>();
@@ -36,7 +29,7 @@ namespace Echo.Tests
 		[Fact]
 		public void WavesSpawnBehindTakeTheirSlotsAndFollowOneAnother()
 		{
-			EchoServiceLocator esl = BootPastTutorial();
+			EchoServiceLocator esl = Harness.BootPastTutorial();
 			AiChaserSpawnerScript spawner = esl.AiSpawner;
 			spawner.m_SpawnOverride = AiType.Chaser;
 			esl.PlayerCar.transform.Find("HomingFire").GetComponent<FireManager>().enabled = false;
@@ -68,7 +61,7 @@ namespace Echo.Tests
 		[Fact]
 		public void BehemothTakesTheLastFodderCarsPlace()
 		{
-			EchoServiceLocator esl = BootPastTutorial();
+			EchoServiceLocator esl = Harness.BootPastTutorial();
 			AiChaserSpawnerScript spawner = esl.AiSpawner;
 			spawner.m_SpawnOverride = AiType.Behemoth;
 			Vector3 place = Vector3.zero;
@@ -89,7 +82,7 @@ namespace Echo.Tests
 		[Fact]
 		public void LongRunStaysOnTheLastWaveSet()
 		{
-			EchoServiceLocator esl = BootPastTutorial();
+			EchoServiceLocator esl = Harness.BootPastTutorial();
 			Kit.Set(esl.AiSpawner, "m_timeSinceStart", 1000f);
 			EngineHost.Step();
 			Assert.Equal(esl.AiSpawner.m_waveSets.Count - 1, esl.AiSpawner.m_CurrentWaveRampIndex);
@@ -204,7 +197,7 @@ namespace Echo.Tests
 			Assert.True(mines.enabled);
 			Assert.Equal(0f, ghost.GetComponent<CarVisualDynScript>().BodyHeading);
 
-			BootPastTutorial();
+			Harness.BootPastTutorial();
 			esl = EchoServiceLocator.singleton;
 			int titles = 0;
 			EchoSignalManager.Instance.SubscribeToSignal("kDisplayBossBeginTitle", () => titles++);
@@ -222,7 +215,7 @@ namespace Echo.Tests
 		[Fact]
 		public void CopterRidesItsSplineFiresAndLeaves()
 		{
-			EchoServiceLocator esl = BootPastTutorial();
+			EchoServiceLocator esl = Harness.BootPastTutorial();
 			esl.AiSpawner.m_SpawnOverride = AiType.Copter;
 			EngineHost.Run(3.2f);
 			GameObject copter = esl.AiSpawner.AiCars[0];

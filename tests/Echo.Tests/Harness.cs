@@ -18,6 +18,15 @@ namespace Echo.Tests
 
 		// Boots into a running level. Each call is a new program: the signal hubs, the store connection
 		// and Play Games start empty.
+		// Boots and completes the first-run tutorial, as the player finishing it would: traffic, waves
+		// and stats are on.
+		public static EchoServiceLocator BootPastTutorial()
+		{
+			EchoServiceLocator esl = Boot();
+			esl.FTUEManager.CompleteGameFTUE();
+			return esl;
+		}
+
 		public static EchoServiceLocator Boot(string saveFolder = null, RuntimePlatform platform = RuntimePlatform.LinuxPlayer)
 		{
 			typeof(TaldevanSignalManager).GetField("s_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);

@@ -115,7 +115,7 @@ namespace Echo.Tests
 		[Fact]
 		public void MeterSignsShowTheirDistance()
 		{
-			Harness.Boot().FTUEManager.CompleteGameFTUE();
+			Harness.BootPastTutorial();
 			MeterMarker sign = null;
 			for (int i = 0; i < 3600 && sign == null; i++)
 			{

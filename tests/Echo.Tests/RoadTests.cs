@@ -9,13 +9,6 @@ namespace Echo.Tests
 	// Issue 9: the endless road, the traffic and the pickups.
 	public class RoadTests
 	{
-		static EchoServiceLocator BootPastTutorial()
-		{
-			EchoServiceLocator esl = Harness.Boot();
-			esl.FTUEManager.CompleteGameFTUE();
-			return esl;
-		}
-
 		static float PlayerZ(EchoServiceLocator esl) { return esl.PlayerCar.transform.position.z; }
 
 		// Long runs are played in god mode (a debug menu option), so that the enemies don't end them.
@@ -48,7 +41,7 @@ namespace Echo.Tests
 		[Fact]
 		public void MeterSignsMarkEachThousandMetres()
 		{
-			EchoServiceLocator esl = Immortal(BootPastTutorial());
+			EchoServiceLocator esl = Immortal(Harness.BootPastTutorial());
 			HashSet<string> marks = new HashSet<string>();
 			for (int i = 0; i < 40 * 60; i++)
 			{
@@ -67,7 +60,7 @@ namespace Echo.Tests
 		[Fact]
 		public void TrafficFillsTheRoadAheadAndIsRemovedBehind()
 		{
-			EchoServiceLocator esl = Immortal(BootPastTutorial());
+			EchoServiceLocator esl = Immortal(Harness.BootPastTutorial());
 			EndlessFodderSpawner spawner = esl.FodderSpawner;
 			bool sawRamp = false;
 			for (int i = 0; i < 30 * 60; i++)
@@ -96,7 +89,7 @@ namespace Echo.Tests
 		[Fact]
 		public void StaticHazardsComeByLevelAndAreRemoved()
 		{
-			EchoServiceLocator esl = Immortal(BootPastTutorial());
+			EchoServiceLocator esl = Immortal(Harness.BootPastTutorial());
 			esl.AiSpawner.m_SpawnAi = false;
 			Kit.Set(esl.AiSpawner, "m_totalWavesSpawned", 10);
 			EngineHost.Run(10f);
@@ -137,7 +130,7 @@ namespace Echo.Tests
 		[Fact]
 		public void PickupsDropAheadStopOnDeathAndResumeOnRevive()
 		{
-			EchoServiceLocator esl = BootPastTutorial();
+			EchoServiceLocator esl = Harness.BootPastTutorial();
 			EngineHost.Step();
 			EngineHost.Step();
 			List<GameObject> drops = Pickups();
@@ -166,7 +159,7 @@ namespace Echo.Tests
 		[Fact]
 		public void PickupsAreCollectedByThePlayer()
 		{
-			EchoServiceLocator esl = BootPastTutorial();
+			EchoServiceLocator esl = Harness.BootPastTutorial();
 			GameObject player = esl.PlayerCar.gameObject;
 			HealthComp health = player.GetComponent<HealthComp>();
 			health.Health = health.FullHealth / 2f;
@@ -191,7 +184,7 @@ namespace Echo.Tests
 		[Fact]
 		public void PickupsAvoidTheHazardLane()
 		{
-			EchoServiceLocator esl = BootPastTutorial();
+			EchoServiceLocator esl = Harness.BootPastTutorial();
 			WeaponPickupSpawner pickups = ((PrefabMap)esl.PrefabMap).GetComponentInChildren<WeaponPickupSpawner>();
 			GameObject barricade = esl.PrefabFactory.GetSpecific("Static Hazards", "Barricade", Vector3.zero);
 			esl.FodderSpawner.StaticHazards.Add(barricade);
@@ -213,7 +206,7 @@ namespace Echo.Tests
 		[Fact]
 		public void PickupsKeepOutOfABlockedCentreLane()
 		{
-			EchoServiceLocator esl = BootPastTutorial();
+			EchoServiceLocator esl = Harness.BootPastTutorial();
 			esl.AiSpawner.m_SpawnAi = false;
 			esl.GameInfo.AddInventoryItemToCategory(StatsManager.kStatsCategory, StatsManager.kExpLevel, "20");
 			WeaponPickupSpawner pickups = ((PrefabMap)esl.PrefabMap).GetComponentInChildren<WeaponPickupSpawner>();
