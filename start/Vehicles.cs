@@ -34,15 +34,6 @@ namespace Echo.Start
 			Kit.Add(map, "Weapons", WeaponPrefabs());
 		}
 
-		// A child added under a prefab (inactive, so nothing of it runs until it is instantiated).
-		static GameObject Part(GameObject parent, string name, params Type[] components)
-		{
-			GameObject go = Kit.Child(parent, name);
-			foreach (Type t in components)
-				go.AddComponent(t);
-			return go;
-		}
-
 		static T Comp<T>(GameObject go) where T : Component { return go.GetComponent<T>(); }
 
 		// A car's solid box, standing on the road (y 0 up).
@@ -56,7 +47,7 @@ namespace Echo.Start
 		// A blank mesh with a plain material of its own.
 		static GameObject Mesh(GameObject parent, string name)
 		{
-			GameObject go = Part(parent, name, typeof(MeshRenderer));
+			GameObject go = Kit.Child(parent, name, typeof(MeshRenderer));
 			go.GetComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null) { name = name };
 			return go;
 		}
@@ -97,7 +88,7 @@ namespace Echo.Start
 
 		static WeaponLauncher Launcher(GameObject car, string name, Vector3 pos, bool backwards)
 		{
-			GameObject go = Part(car, name, typeof(WeaponLauncher));
+			GameObject go = Kit.Child(car, name, typeof(WeaponLauncher));
 			go.transform.localPosition = pos;
 			if (backwards)
 				go.transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
@@ -131,7 +122,7 @@ namespace Echo.Start
 			Kit.Set(skins, "m_renderers", new List<Renderer> { body.GetComponent<MeshRenderer>() });
 
 			// Shots of other cars that pass close by leave this trigger: near misses.
-			GameObject nearMiss = Part(car, "NearMissZone");
+			GameObject nearMiss = Kit.Child(car, "NearMissZone");
 			nearMiss.tag = "Player";
 			nearMiss.layer = LayerMask.NameToLayer("Ignore Raycast");
 			Kit.Box(nearMiss, new Vector3(7f, 3f, 8f), true).center = new Vector3(0f, 1.5f, 0f);
@@ -140,20 +131,20 @@ namespace Echo.Start
 			WeaponLauncher right = Launcher(car, "LauncherRight", new Vector3(0.7f, 0.8f, 2.5f), false);
 			WeaponLauncher roof = Launcher(car, "LauncherRoof", new Vector3(0f, 1.5f, 1f), false);
 
-			FixedRateFireManager homing = Part(car, "HomingFire", typeof(FixedRateFireManager)).GetComponent<FixedRateFireManager>();
+			FixedRateFireManager homing = Kit.Child(car, "HomingFire", typeof(FixedRateFireManager)).GetComponent<FixedRateFireManager>();
 			homing.m_powerupCategory = "homingWeapon";
 			homing.FireInterval = 0.5f;
 			homing.m_managedShots.Add(Shot(left, "homingWeapon", 0.15f));
 			homing.m_managedShots.Add(Shot(right, "homingWeapon", 0.15f, 0.1f));
 
 			// The lob is lobbed by a double tap.
-			DoubleTapFireManager lob = Part(car, "LobFire", typeof(DoubleTapFireManager)).GetComponent<DoubleTapFireManager>();
+			DoubleTapFireManager lob = Kit.Child(car, "LobFire", typeof(DoubleTapFireManager)).GetComponent<DoubleTapFireManager>();
 			lob.m_powerupCategory = "lobWeapon";
 			lob.m_cooldown = 1f;
 			lob.m_managedShots.Add(Shot(roof, "lobWeapon"));
 			Kit.Set(lob, "m_weaponUpgradeCategory", 1);
 
-			LightningFireManager lightning = Part(car, "LightningFire", typeof(LightningFireManager)).GetComponent<LightningFireManager>();
+			LightningFireManager lightning = Kit.Child(car, "LightningFire", typeof(LightningFireManager)).GetComponent<LightningFireManager>();
 			lightning.m_powerupCategory = "lightningWeapon";
 			lightning.m_managedShots.Add(Shot(roof, "lightningWeapon"));
 			Kit.Set(lightning, "m_weaponUpgradeCategory", 2);

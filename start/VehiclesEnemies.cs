@@ -60,7 +60,7 @@ namespace Echo.Start
 			Solid(car, new Vector3(2f, 1.5f, 4.5f));
 			Health(car, health);
 			// A health bar over the car.
-			Kit.Set(car.GetComponent<HealthComp>(), "m_healthSlider", Part(car, "HealthBar", typeof(UnityEngine.UI.Slider)).GetComponent<UnityEngine.UI.Slider>());
+			Kit.Set(car.GetComponent<HealthComp>(), "m_healthSlider", Kit.Child(car, "HealthBar", typeof(UnityEngine.UI.Slider)).GetComponent<UnityEngine.UI.Slider>());
 			car.GetComponent<AiNavBrain>().m_buzziness = buzziness;
 			CarBody(car, new Vector3(2f, 1.2f, 4.5f));
 			if (shot != null)
@@ -70,7 +70,7 @@ namespace Echo.Start
 
 		static BurstFireManager Guns(GameObject car, string name, int weaponSlot, string shot, float burstInterval, int perBurst, params Vector3[] muzzles)
 		{
-			BurstFireManager guns = Part(car, name, typeof(BurstFireManager)).GetComponent<BurstFireManager>();
+			BurstFireManager guns = Kit.Child(car, name, typeof(BurstFireManager)).GetComponent<BurstFireManager>();
 			guns.BurstInterval = burstInterval;
 			guns.ProjectilesPerBurst = perBurst;
 			guns.ProjectilesPerSec = 4;
@@ -138,10 +138,10 @@ namespace Echo.Start
 
 			BurstFireManager mines = Guns(car, "Mines", 2, DropCone, 3f, 1, new Vector3(0f, 0.5f, -3f));
 			BurstFireManager missiles = Guns(car, "Missiles", 1, EnemyBullet, 2f, 2, new Vector3(-1f, 1.5f, -2f), new Vector3(1f, 1.5f, -2f));
-			GameObject undercarriage = Part(car, "Undercarriage");
-			GameObject turretMount = Part(undercarriage, "Turret");
+			GameObject undercarriage = Kit.Child(car, "Undercarriage");
+			GameObject turretMount = Kit.Child(undercarriage, "Turret");
 			BurstFireManager turret = Guns(turretMount, "TurretGun", 0, EnemyBullet, 0.8f, 3, new Vector3(0f, 2f, 3f));
-			GameObject dust = Part(car, "DustLoc");
+			GameObject dust = Kit.Child(car, "DustLoc");
 			dust.transform.localPosition = new Vector3(0f, 0f, -3f);
 
 			Kit.Set(brain, "m_body", car.transform.Find("Body").gameObject);
