@@ -27,8 +27,6 @@ namespace Echo.Tests
 			button.GetComponent<Button>().onClick.Invoke();
 		}
 
-		static bool Shown(string dialog) { return UIManager.singleton.GetChildDialog(dialog, false).gameObject.activeSelf; }
-
 		static Transform Find(Component dialog, string path) { return dialog.transform.Find(path); }
 
 		static GarageCarController2 CellCar(Garage garage, int index)
@@ -73,8 +71,8 @@ namespace Echo.Tests
 			Color chosen = CellCar(garage, 0).SkinColor;
 
 			Tap(Find(garage, "BackButton"));
-			Assert.False(Shown("GarageUI"));
-			Assert.True(Shown("TitleUI"));
+			Assert.False(Harness.Shown("GarageUI"));
+			Assert.True(Harness.Shown("TitleUI"));
 			Assert.Equal(chosen.g.ToString(), info.GetInventoryValueForKey("CarColors", "Spectre_skm_Spectre_RedG"));
 			EngineHost.Step();
 			Assert.StartsWith("Spectre", esl.PlayerCar.name);
@@ -84,8 +82,8 @@ namespace Echo.Tests
 
 			garage = Open<Garage>("GarageUI");
 			Tap(Find(garage, "CoinsButton"));
-			Assert.True(Shown("CoinPurchaseDialog"));
-			Assert.False(Shown("GarageUI"));
+			Assert.True(Harness.Shown("CoinPurchaseDialog"));
+			Assert.False(Harness.Shown("GarageUI"));
 		}
 
 		// Ownership: the garage answers from the cars the save file records; a locked car shows its
@@ -138,7 +136,7 @@ namespace Echo.Tests
 			Assert.Equal("More damage", dialog.WeaponStageDescriptionLabel.text);
 			Assert.Equal("100", dialog.WeaponStageCostLabel.text);
 			// The forced first upgrade: the pointer shows the upgrade button and nothing else can be tapped.
-			Assert.True(Shown("FTUEForceFlowPointer"));
+			Assert.True(Harness.Shown("FTUEForceFlowPointer"));
 			Assert.Equal(dialog.WeaponUpgradeButtonGameObject.transform.position + new Vector3(-300f, 0f, 0f), UIManager.singleton.GetChildDialog("FTUEForceFlowPointer", false).transform.position);
 			Assert.False(dialog.WeaponSelectScrollRect.content.GetChild(0).GetComponent<WeaponSelectCell>().BadgeImage.gameObject.activeSelf);
 			Assert.False(dialog.BackButton.interactable);
@@ -154,7 +152,7 @@ namespace Echo.Tests
 			Assert.Equal("Stage 1", dialog.WeaponStageTitleLabel.text);
 			Assert.Equal(dialog.WeaponStageEarnedColor, dialog.WeaponStageImages[0].color);
 			Assert.Equal("250", dialog.WeaponStageCostLabel.text);
-			Assert.False(Shown("FTUEForceFlowPointer"));
+			Assert.False(Harness.Shown("FTUEForceFlowPointer"));
 			Assert.True(dialog.BackButton.interactable);
 			Assert.Equal("True", info.GetInventoryValueForKey("FTUECategory", "HasSeenForceWeaponUpgradeFTUE"));
 
@@ -169,8 +167,8 @@ namespace Echo.Tests
 			EngineHost.Run(0.5f);
 			Tap(dialog.WeaponUpgradeButtonGameObject.GetComponent<Button>());
 			Assert.Equal(1, info.GetWeaponLevel("homingWeapon"));
-			Assert.True(Shown("CoinPurchaseDialog"));
-			Assert.False(Shown("WeaponsDialog"));
+			Assert.True(Harness.Shown("CoinPurchaseDialog"));
+			Assert.False(Harness.Shown("WeaponsDialog"));
 		}
 	
 		// Slip: leaving and reopening the garage rebuilt its cells beside the old ones (the old

@@ -18,6 +18,17 @@ namespace Echo.Tests
 
 		// Boots into a running level. Each call is a new program: the signal hubs, the store connection
 		// and Play Games start empty.
+		public static bool Shown(string dialog)
+		{
+			return VelvaLia.UIManager.singleton.GetChildDialog(dialog, false).gameObject.activeSelf;
+		}
+
+		// The sound manager's source playing the named clip, or null.
+		public static AudioSource Playing(EchoServiceLocator esl, string clip)
+		{
+			return System.Linq.Enumerable.FirstOrDefault(esl.SoundManager.GetComponents<AudioSource>(), s => s.isPlaying && s.clip != null && s.clip.name == clip);
+		}
+
 		// Boots and completes the first-run tutorial, as the player finishing it would: traffic, waves
 		// and stats are on.
 		public static EchoServiceLocator BootPastTutorial()

@@ -111,11 +111,6 @@ namespace Echo.Tests
 			Assert.Equal(missions.GetManifestPrefabs().Select(m => m.MissionId).OrderBy(id => id), offered.OrderBy(id => id));
 		}
 
-		static bool Shown(string dialog)
-		{
-			return UIManager.singleton.GetChildDialog(dialog, false).gameObject.activeSelf;
-		}
-
 		// New weapons are announced once each, at the level where they start to drop; the special
 		// weapon's tutorial waits for its unlock level; a weapon is flagged for an upgrade when newly
 		// unlocked or when the coins cover its next stage, until the flag is seen.
@@ -130,7 +125,7 @@ namespace Echo.Tests
 
 			gameInfo.AddInventoryItemToCategory(StatsManager.kStatsCategory, StatsManager.kExpLevel, "2");
 			Assert.True(ftue.TryShowNewWeaponFTUE());
-			Assert.True(Shown("FTUENewWeaponDialog"));
+			Assert.True(Harness.Shown("FTUENewWeaponDialog"));
 			Assert.Equal("True", gameInfo.GetInventoryValueForKey(GameInfo.kFTUECategory, "HasSeenWeaponUnlockFTUE_lobWeapon"));
 			// the lightning's drop curve rises from level 1 too
 			Assert.True(ftue.TryShowNewWeaponFTUE());
@@ -150,7 +145,7 @@ namespace Echo.Tests
 			gameInfo.SetInfoItem(GameInfo.kTotalCoins, "100");
 			Assert.Equal(new[] { 0, 1, 2 }, ftue.GetWeaponsWithUpgradeFTUENotifications());
 			Assert.True(ftue.TryShowForceWeaponUpgradeFTUE());
-			Assert.True(Shown("FTUEWeaponUpgradeDialog"));
+			Assert.True(Harness.Shown("FTUEWeaponUpgradeDialog"));
 			ftue.CompleteForceWeaponUpgradeFTUE();
 			Assert.False(ftue.TryShowForceWeaponUpgradeFTUE());
 			gameInfo.SetWeaponLevel("homingWeapon", 1);
@@ -172,7 +167,7 @@ namespace Echo.Tests
 			Assert.False(esl.FodderSpawner.SpawnFodder);
 			Assert.False(esl.AiSpawner.m_SpawnAi);
 			Assert.False(esl.StatsManager.RecordStats);
-			Assert.True(Shown("FTUEGameDragDialog"));
+			Assert.True(Harness.Shown("FTUEGameDragDialog"));
 			GameObject pauseButton = (GameObject)Kit.Get(esl.InGameHud, "m_pauseButton");
 			Assert.False(pauseButton.activeSelf);
 
@@ -189,8 +184,8 @@ namespace Echo.Tests
 			esl = Harness.Boot(folder);
 			Assert.True(esl.FodderSpawner.SpawnFodder);
 			Assert.True(esl.StatsManager.RecordStats);
-			Assert.False(Shown("FTUEGameDragDialog"));
-			Assert.True(Shown("FTUEGameFireSpecialDialog"));
+			Assert.False(Harness.Shown("FTUEGameDragDialog"));
+			Assert.True(Harness.Shown("FTUEGameFireSpecialDialog"));
 		}
 	}
 }

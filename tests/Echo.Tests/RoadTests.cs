@@ -120,11 +120,6 @@ namespace Echo.Tests
 				.Concat(Object.FindObjectsOfType<HealthPickupComp>().Select(p => p.gameObject)).ToList();
 		}
 
-		static bool Playing(EchoServiceLocator esl, string clip)
-		{
-			return esl.SoundManager.GetComponents<AudioSource>().Any(s => s.isPlaying && s.clip != null && s.clip.name == clip);
-		}
-
 		// Pickups drop ahead of the player (at level 1 no lob or lightning ammo, by the drop curves),
 		// stop when the player dies and start again on "Revive".
 		[Fact]
@@ -177,7 +172,7 @@ namespace Echo.Tests
 			Assert.Equal(1, coins);
 			Assert.True(ammo == null && coin == null && !heal.activeSelf, "collected pickups leave the road");
 			Assert.True(health.Health > health.FullHealth / 2f, "the health pickup heals");
-			Assert.True(Playing(esl, "Weapon Pickup") && Playing(esl, "Coin") && Playing(esl, "Health Charge"));
+			Assert.True(Harness.Playing(esl, "Weapon Pickup") != null && Harness.Playing(esl, "Coin") != null && Harness.Playing(esl, "Health Charge") != null);
 		}
 
 		// Drops keep out of the lane of a barricade near them.

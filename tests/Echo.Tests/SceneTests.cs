@@ -75,11 +75,6 @@ namespace Echo.Tests
 			Assert.True(Shake(chase) > 0.05f, "death shakes the camera");
 		}
 
-		static AudioSource Playing(EchoServiceLocator esl, string clip)
-		{
-			return esl.SoundManager.GetComponents<AudioSource>().FirstOrDefault(s => s.isPlaying && s.clip.name == clip);
-		}
-
 		// Named clips play for their length (also through the framework's "PlayAudioClip"); a
 		// looping clip plays once until its stop time; the music loops; the menu snapshot is there;
 		// every clip that a run asks for exists.
@@ -96,23 +91,23 @@ namespace Echo.Tests
 				SoundManager sound = esl.SoundManager;
 
 				TaldevanSignalManager.Instance.EmitSignal<string>(TaldevanSignalManager.kPlayAudioClip, "Level Up");
-				Assert.NotNull(Playing(esl, "Level Up"));
+				Assert.NotNull(Harness.Playing(esl, "Level Up"));
 				EngineHost.Run(1.6f);
-				Assert.Null(Playing(esl, "Level Up"));
+				Assert.Null(Harness.Playing(esl, "Level Up"));
 
 				sound.PlayClip("Results XP bar");
 				sound.PlayClip("Results XP bar");
 				Assert.Single(sound.GetComponents<AudioSource>(), s => s.isPlaying && s.clip.name == "Results XP bar");
 				sound.SetStopTimeForLoopingClip("Results XP bar", 0.5f);
 				EngineHost.Run(0.3f);
-				Assert.NotNull(Playing(esl, "Results XP bar"));
+				Assert.NotNull(Harness.Playing(esl, "Results XP bar"));
 				EngineHost.Run(0.3f);
-				Assert.Null(Playing(esl, "Results XP bar"));
+				Assert.Null(Harness.Playing(esl, "Results XP bar"));
 
 				sound.PlayClip("Coin", 128, 0.5f, false, true, true, true);
-				Assert.Equal(0.5f * sound.SFXVolume, Playing(esl, "Coin").volume);
+				Assert.Equal(0.5f * sound.SFXVolume, Harness.Playing(esl, "Coin").volume);
 				sound.StartBackgroundMusic("UI Music");
-				AudioSource music = Playing(esl, "UI Music");
+				AudioSource music = Harness.Playing(esl, "UI Music");
 				Assert.True(music.loop);
 				sound.MenuSnapshot.TransitionTo(1f);
 				Assert.Same(sound.MenuSnapshot, sound.MenuSnapshot.audioMixer.activeSnapshot);
