@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Linq;
 using Echo.Start;
 using SplineKitPro;
@@ -88,14 +89,17 @@ namespace Echo.Tests
 			Assert.Equal(esl.AiSpawner.m_waveSets.Count - 1, esl.AiSpawner.m_CurrentWaveRampIndex);
 		}
 
-		// A formation's cars wake one by one; cars that die meanwhile are skipped (the wake-up threw).
+		// The spawner's custom group (SpawnCustomGroup: private, and nothing in the game calls it or
+		// fills its list) spawns its first formation, whose cars wake one by one; cars that die
+		// meanwhile are skipped (the wake-up threw).
 		[Fact]
-		public void FormationWakesItsCarsAndSurvivesLosingThem()
+		public void CustomGroupSpawnsAFormationThatWakesItsCarsAndSurvivesLosingThem()
 		{
 			EchoServiceLocator esl = Harness.Boot();
 			List<string> errors = Errors();
-			AiFormationGroup group = UnityEngine.Object.Instantiate(Vehicles.FormationGroupPrefab((PrefabMap)esl.PrefabMap));
-			group.SpawnGroup();
+			((List<AiFormationGroup>)Kit.Get(esl.AiSpawner, "m_formationGroups")).Add(Vehicles.FormationGroupPrefab((PrefabMap)esl.PrefabMap));
+			typeof(AiChaserSpawnerScript).GetMethod("SpawnCustomGroup", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(esl.AiSpawner, null);
+			AiFormationGroup group = UnityEngine.Object.FindObjectOfType<AiFormationGroup>();
 			EngineHost.Step();
 			Transform cars = group.transform;
 			Assert.Equal(3, cars.childCount);
