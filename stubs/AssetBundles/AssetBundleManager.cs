@@ -33,9 +33,6 @@ namespace AssetBundles
 			assets[asset] = obj;
 		}
 
-		/// <summary>Host hook: forgets every registered bundle.</summary>
-		public static void ClearRegisteredAssets() { s_bundles.Clear(); }
-
 		public static void SetSourceAssetBundleDirectory(string relativePath)
 		{
 			s_sourceDirectory = relativePath;

@@ -23,8 +23,6 @@ namespace SKSignals
 			if(i >= 0) m_handlers.RemoveAt(i);
 		}
 
-		public int SubscriberCount { get { return m_handlers.Count; } }
-
 		protected TDelegate[] Snapshot() { return m_handlers.ToArray(); }
 	}
 

@@ -50,14 +50,6 @@ namespace SplineKitPro
 			}
 		}
 
-		/// <summary>World position at t (fraction of the length, clamped to 0..1).</summary>
-		public Vector3 GetPosition(float t)
-		{
-			Vector3 pos, tangent;
-			Sample(t, out pos, out tangent);
-			return pos;
-		}
-
 		/// <summary>Unit direction of travel at t (zero for a path with fewer than two distinct points).</summary>
 		public Vector3 GetTangent(float t)
 		{

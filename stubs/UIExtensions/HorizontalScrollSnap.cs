@@ -24,8 +24,6 @@ namespace UnityEngine.UI.Extensions
 		private float m_moveTime;
 		private float m_fromX, m_toX;
 
-		public int CurrentPage { get { return m_currentPage; } }
-
 		public void SetCurrentSnapItem(int index, bool animate)
 		{
 			Transform content = Content();

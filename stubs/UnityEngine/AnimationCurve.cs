@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
-
 	public struct Keyframe
 	{
 		public float time;
@@ -24,8 +22,6 @@ namespace UnityEngine
 	public class AnimationCurve
 	{
 		[SerializeField] List<Keyframe> m_keys = new List<Keyframe>();
-		[SerializeField] WrapMode m_preWrapMode = WrapMode.ClampForever;
-		[SerializeField] WrapMode m_postWrapMode = WrapMode.ClampForever;
 
 		public AnimationCurve() { }
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
@@ -41,8 +37,6 @@ namespace UnityEngine
 		}
 		public int length { get { return m_keys.Count; } }
 		public Keyframe this[int index] { get { return m_keys[index]; } }
-		public WrapMode preWrapMode { get { return m_preWrapMode; } set { m_preWrapMode = value; } }
-		public WrapMode postWrapMode { get { return m_postWrapMode; } set { m_postWrapMode = value; } }
 
 		public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
 		public int AddKey(Keyframe key)
@@ -59,10 +53,6 @@ namespace UnityEngine
 			float tangent = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
 			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
 		}
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-		}
 		public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
 		{
 			return new AnimationCurve(new Keyframe(timeStart, value, 0f, 0f), new Keyframe(timeEnd, value, 0f, 0f));
@@ -73,9 +63,7 @@ namespace UnityEngine
 			int n = m_keys.Count;
 			if(n == 0) return 0f;
 			if(n == 1) return m_keys[0].value;
-			float start = m_keys[0].time, end = m_keys[n - 1].time, len = end - start;
-			if(time < start) time = Wrap(time, start, len, m_preWrapMode);
-			else if(time > end) time = Wrap(time, start, len, m_postWrapMode);
+			float start = m_keys[0].time, end = m_keys[n - 1].time;
 			if(time <= start) return m_keys[0].value;
 			if(time >= end) return m_keys[n - 1].value;
 			int i = 1;
@@ -87,14 +75,6 @@ namespace UnityEngine
 			float s = (time - k0.time) / dt, s2 = s * s, s3 = s2 * s;
 			return (2f * s3 - 3f * s2 + 1f) * k0.value + (s3 - 2f * s2 + s) * k0.outTangent * dt
 				+ (-2f * s3 + 3f * s2) * k1.value + (s3 - s2) * k1.inTangent * dt;
-		}
-
-		static float Wrap(float time, float start, float len, WrapMode mode)
-		{
-			if(len <= 0f) return start;
-			if(mode == WrapMode.Loop) return start + Mathf.Repeat(time - start, len);
-			if(mode == WrapMode.PingPong) return start + Mathf.PingPong(time - start, len);
-			return time;
 		}
 	}
 }

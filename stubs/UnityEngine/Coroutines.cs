@@ -10,7 +10,6 @@ namespace UnityEngine
 	{
 		internal MonoBehaviour m_owner;
 		internal IEnumerator m_routine;
-		internal string m_methodName;
 		internal object m_wait;          // what the routine last yielded
 		internal float m_resumeTime;     // for WaitForSeconds, in Time.time
 		internal bool m_done;

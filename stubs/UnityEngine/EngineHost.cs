@@ -16,7 +16,6 @@ namespace UnityEngine
 		static readonly List<InvokeCall> s_invokes = new List<InvokeCall>();
 		static readonly List<PendingDestroy> s_destroyQueue = new List<PendingDestroy>();
 		static readonly Dictionary<string, Action> s_scenes = new Dictionary<string, Action>();
-		internal static readonly Dictionary<string, Object> s_resources = new Dictionary<string, Object>();
 		internal static string s_activeScene = "";
 		static string s_pendingScene;
 		static bool s_inFrame;
@@ -27,7 +26,6 @@ namespace UnityEngine
 			public MonoBehaviour target;
 			public string method;
 			public float time;
-			public float repeatRate;
 		}
 
 		class PendingDestroy
@@ -64,9 +62,6 @@ namespace UnityEngine
 
 		public static void RegisterScene(string name, Action build) { s_scenes[name] = build; }
 
-		// Resources.Load(path) returns this object.
-		public static void RegisterResource(string path, Object obj) { s_resources[path] = obj; }
-
 		// Delivers OnApplicationPause(paused) / OnApplicationFocus(focused) to every behaviour of the active objects.
 		public static void SendApplicationPause(bool paused) { SendToAll("OnApplicationPause", paused); }
 		public static void SendApplicationFocus(bool focused) { SendToAll("OnApplicationFocus", focused); }
@@ -89,7 +84,6 @@ namespace UnityEngine
 			s_invokes.Clear();
 			s_destroyQueue.Clear();
 			s_scenes.Clear();
-			s_resources.Clear();
 			s_activeScene = "";
 			s_pendingScene = null;
 			s_inFrame = false;
@@ -233,7 +227,7 @@ namespace UnityEngine
 				else
 				{
 					Deactivate(mb);
-					StopCoroutines(mb, co => true);
+					StopCoroutines(mb);
 				}
 			}
 			foreach(Transform child in go.m_transform.m_children.ToArray())
@@ -338,7 +332,7 @@ namespace UnityEngine
 			MonoBehaviour mb = c as MonoBehaviour;
 			if(mb == null) return;
 			s_behaviours.Remove(mb);
-			StopCoroutines(mb, co => true);
+			StopCoroutines(mb);
 			s_invokes.RemoveAll(i => i.target == mb);
 		}
 
@@ -361,7 +355,6 @@ namespace UnityEngine
 			foreach(GameObject go in s_objects.ToArray())
 				if(!go.m_destroyed && go.m_transform.m_parent == null && !go.m_dontDestroyOnLoad) DestroyNow(go);
 			s_activeScene = name;
-			Time.s_levelLoadTime = Time.s_time;
 			build();
 		}
 
@@ -378,7 +371,7 @@ namespace UnityEngine
 					mb.m_started = true;
 					any = true;
 					IEnumerator routine = ScriptMessages.Send(mb, "Start") as IEnumerator;
-					if(routine != null && !mb.m_destroyed && mb.m_gameObject.activeInHierarchy) StartCoroutine(mb, routine, "Start");
+					if(routine != null && !mb.m_destroyed && mb.m_gameObject.activeInHierarchy) StartCoroutine(mb, routine);
 				}
 				if(!any) return;
 			}
@@ -393,7 +386,7 @@ namespace UnityEngine
 
 		// ================= coroutines =================
 
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName = null)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			if(routine == null) return null;
 			if(owner.m_destroyed || !owner.m_gameObject.activeInHierarchy)
@@ -401,16 +394,16 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
-			Coroutine co = new Coroutine { m_owner = owner, m_routine = routine, m_methodName = methodName };
+			Coroutine co = new Coroutine { m_owner = owner, m_routine = routine };
 			s_coroutines.Add(co);
 			Advance(co);
 			return co;
 		}
 
-		internal static void StopCoroutines(MonoBehaviour owner, Predicate<Coroutine> match)
+		internal static void StopCoroutines(MonoBehaviour owner)
 		{
 			foreach(Coroutine co in s_coroutines.ToArray())
-				if(co.m_owner == owner && match(co))
+				if(co.m_owner == owner)
 				{
 					co.m_done = true;
 					s_coroutines.Remove(co);
@@ -469,19 +462,9 @@ namespace UnityEngine
 
 		// ================= Invoke =================
 
-		internal static void AddInvoke(MonoBehaviour target, string method, float time, float repeatRate)
+		internal static void AddInvoke(MonoBehaviour target, string method, float time)
 		{
-			s_invokes.Add(new InvokeCall { target = target, method = method, time = Time.s_time + time, repeatRate = repeatRate });
-		}
-
-		internal static void CancelInvokes(MonoBehaviour target, string method)
-		{
-			s_invokes.RemoveAll(i => i.target == target && (method == null || i.method == method));
-		}
-
-		internal static bool IsInvoking(MonoBehaviour target, string method)
-		{
-			return s_invokes.Exists(i => i.target == target && (method == null || i.method == method));
+			s_invokes.Add(new InvokeCall { target = target, method = method, time = Time.s_time + time });
 		}
 
 		static void RunInvokes()
@@ -489,8 +472,7 @@ namespace UnityEngine
 			foreach(InvokeCall call in s_invokes.ToArray())
 			{
 				if(call.time > Time.s_time || !s_invokes.Contains(call)) continue;
-				if(call.repeatRate > 0f) call.time += call.repeatRate;
-				else s_invokes.Remove(call);
+				s_invokes.Remove(call);
 				if(call.target.m_destroyed) continue;
 				object ignored;
 				if(!ScriptMessages.TryCall(call.target, call.method, null, false, out ignored))

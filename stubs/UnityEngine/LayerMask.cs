@@ -21,12 +21,6 @@ namespace UnityEngine
 		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
 		public static implicit operator LayerMask(int intVal) { LayerMask m; m.m_Mask = intVal; return m; }
 
-		public static string LayerToName(int layer)
-		{
-			if(layer < 0 || layer >= 32) return "";
-			return s_layerNames[layer] ?? "";
-		}
-
 		public static int NameToLayer(string layerName)
 		{
 			for(int i = 0; i < 32; i++)

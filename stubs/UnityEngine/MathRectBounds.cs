@@ -13,7 +13,6 @@ namespace UnityEngine
 		public Rect(Rect source) { this = source; }
 
 		public static Rect zero { get { return new Rect(0f, 0f, 0f, 0f); } }
-		public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) { return new Rect(xmin, ymin, xmax - xmin, ymax - ymin); }
 
 		public float x { get { return m_x; } set { m_x = value; } }
 		public float y { get { return m_y; } set { m_y = value; } }
@@ -39,10 +38,6 @@ namespace UnityEngine
 
 		public bool Contains(Vector2 point) { return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax; }
 		public bool Contains(Vector3 point) { return Contains(new Vector2(point.x, point.y)); }
-		public bool Overlaps(Rect other)
-		{
-			return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
-		}
 
 		public static bool operator ==(Rect a, Rect b) { return a.m_x == b.m_x && a.m_y == b.m_y && a.m_width == b.m_width && a.m_height == b.m_height; }
 		public static bool operator !=(Rect a, Rect b) { return !(a == b); }
@@ -87,8 +82,6 @@ namespace UnityEngine
 
 		public void Encapsulate(Vector3 point) { SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point)); }
 		public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
-		public void Expand(float amount) { m_extents += new Vector3(amount, amount, amount) * 0.5f; }
-		public void Expand(Vector3 amount) { m_extents += amount * 0.5f; }
 
 		public Vector3 ClosestPoint(Vector3 p)
 		{
@@ -97,31 +90,6 @@ namespace UnityEngine
 		}
 
 		public float SqrDistance(Vector3 p) { return (ClosestPoint(p) - p).sqrMagnitude; }
-
-		public bool IntersectRay(Ray ray) { float d; return IntersectRay(ray, out d); }
-		public bool IntersectRay(Ray ray, out float distance)
-		{
-			// slab test; a ray starting inside hits at distance 0
-			Vector3 o = ray.origin, d = ray.direction, lo = min, hi = max;
-			float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
-			distance = 0f;
-			for(int i = 0; i < 3; i++)
-			{
-				if(Math.Abs(d[i]) < 1e-8f)
-				{
-					if(o[i] < lo[i] || o[i] > hi[i]) return false;
-					continue;
-				}
-				float t1 = (lo[i] - o[i]) / d[i], t2 = (hi[i] - o[i]) / d[i];
-				if(t1 > t2) { float t = t1; t1 = t2; t2 = t; }
-				if(t1 > tmin) tmin = t1;
-				if(t2 < tmax) tmax = t2;
-				if(tmin > tmax) return false;
-			}
-			if(tmax < 0f) return false;
-			distance = Math.Max(0f, tmin);
-			return true;
-		}
 
 		public static bool operator ==(Bounds a, Bounds b) { return a.m_center == b.m_center && a.m_extents == b.m_extents; }
 		public static bool operator !=(Bounds a, Bounds b) { return !(a == b); }

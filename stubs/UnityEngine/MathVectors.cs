@@ -38,23 +38,11 @@ namespace UnityEngine
 		public static float Dot(Vector2 a, Vector2 b) { return a.x * b.x + a.y * b.y; }
 		public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return LerpUnclamped(a, b, t); }
 		public static Vector2 LerpUnclamped(Vector2 a, Vector2 b, float t) { return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t); }
-		public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDistanceDelta)
-		{
-			Vector2 d = target - current;
-			float m = d.magnitude;
-			if(m <= maxDistanceDelta || m == 0f) return target;
-			return current + d / m * maxDistanceDelta;
-		}
 		public static float Angle(Vector2 from, Vector2 to)
 		{
 			float den = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
 			if(den < 1e-15f) return 0f;
 			return (float)Math.Acos(Mathf.Clamp(Dot(from, to) / den, -1f, 1f)) * Mathf.Rad2Deg;
-		}
-		public static float SignedAngle(Vector2 from, Vector2 to)
-		{
-			float sign = Mathf.Sign(from.x * to.y - from.y * to.x);
-			return Angle(from, to) * sign;
 		}
 		public static Vector2 Scale(Vector2 a, Vector2 b) { return new Vector2(a.x * b.x, a.y * b.y); }
 		public static Vector2 ClampMagnitude(Vector2 v, float maxLength)
@@ -119,8 +107,6 @@ namespace UnityEngine
 		}
 		public void Scale(Vector3 s) { x *= s.x; y *= s.y; z *= s.z; }
 
-		public static float Magnitude(Vector3 v) { return v.magnitude; }
-		public static float SqrMagnitude(Vector3 v) { return v.sqrMagnitude; }
 		public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
 		public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
 		public static Vector3 Cross(Vector3 a, Vector3 b)
@@ -132,34 +118,13 @@ namespace UnityEngine
 		{
 			return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
 		}
-		public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
-		{
-			Vector3 d = target - current;
-			float m = d.magnitude;
-			if(m <= maxDistanceDelta || m == 0f) return target;
-			return current + d / m * maxDistanceDelta;
-		}
 		public static float Angle(Vector3 from, Vector3 to)
 		{
 			float den = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
 			if(den < 1e-15f) return 0f;
 			return (float)Math.Acos(Mathf.Clamp(Dot(from, to) / den, -1f, 1f)) * Mathf.Rad2Deg;
 		}
-		public static float SignedAngle(Vector3 from, Vector3 to, Vector3 axis)
-		{
-			float a = Angle(from, to);
-			float s = Mathf.Sign(Dot(axis, Cross(from, to)));
-			return a * s;
-		}
 		public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
-		public static Vector3 Project(Vector3 v, Vector3 onNormal)
-		{
-			float sq = Dot(onNormal, onNormal);
-			if(sq < Mathf.Epsilon) return zero;
-			return onNormal * (Dot(v, onNormal) / sq);
-		}
-		public static Vector3 ProjectOnPlane(Vector3 v, Vector3 planeNormal) { return v - Project(v, planeNormal); }
-		public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal) { return -2f * Dot(inNormal, inDirection) * inNormal + inDirection; }
 		public static Vector3 ClampMagnitude(Vector3 v, float maxLength)
 		{
 			if(v.sqrMagnitude > maxLength * maxLength) return v.normalized * maxLength;
@@ -192,39 +157,6 @@ namespace UnityEngine
 			}
 			currentVelocity = vel;
 			return result;
-		}
-
-		public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadiansDelta, float maxMagnitudeDelta)
-		{
-			float cm = current.magnitude, tm = target.magnitude;
-			if(cm < 1e-5f || tm < 1e-5f) return MoveTowards(current, target, maxMagnitudeDelta);
-			float angle = Angle(current, target) * Mathf.Deg2Rad;
-			float newMag = Mathf.MoveTowards(cm, tm, maxMagnitudeDelta);
-			Vector3 dir;
-			if(angle <= maxRadiansDelta) dir = target / tm;
-			else
-			{
-				Vector3 axis = Cross(current, target);
-				if(axis.sqrMagnitude < 1e-12f) axis = OrthoNormal(current);
-				dir = Quaternion.AngleAxis(maxRadiansDelta * Mathf.Rad2Deg, axis) * (current / cm);
-			}
-			return dir * newMag;
-		}
-
-		public static Vector3 Slerp(Vector3 a, Vector3 b, float t) { return SlerpUnclamped(a, b, Mathf.Clamp01(t)); }
-		public static Vector3 SlerpUnclamped(Vector3 a, Vector3 b, float t)
-		{
-			float am = a.magnitude, bm = b.magnitude;
-			if(am < 1e-5f || bm < 1e-5f) return LerpUnclamped(a, b, t);
-			float mag = am + (bm - am) * t;
-			float angle = Angle(a, b);
-			Vector3 axis = Cross(a, b);
-			if(axis.sqrMagnitude < 1e-12f)
-			{
-				if(angle < 90f) return LerpUnclamped(a, b, t);
-				axis = OrthoNormal(a);
-			}
-			return (Quaternion.AngleAxis(angle * t, axis) * (a / am)) * mag;
 		}
 
 		internal static Vector3 OrthoNormal(Vector3 v)

@@ -27,11 +27,8 @@ namespace UnityEngine
 		public static float Log(float f) { return (float)Math.Log(f); }
 		public static float Log(float f, float p) { return (float)Math.Log(f, p); }
 		public static float Log10(float f) { return (float)Math.Log10(f); }
-		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
 		public static float Floor(float f) { return (float)Math.Floor(f); }
 		public static float Round(float f) { return (float)Math.Round(f); }
-		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
-		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
 		public static int RoundToInt(float f) { return (int)Math.Round(f); }
 		public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
 
@@ -74,43 +71,12 @@ namespace UnityEngine
 
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
 		public static float LerpUnclamped(float a, float b, float t) { return a + (b - a) * t; }
+		public static float Repeat(float t, float length) { return Clamp(t - Floor(t / length) * length, 0f, length); }
 		public static float LerpAngle(float a, float b, float t)
 		{
 			float d = Repeat(b - a, 360f);
 			if(d > 180f) d -= 360f;
 			return a + d * Clamp01(t);
-		}
-		public static float InverseLerp(float a, float b, float value)
-		{
-			if(a == b) return 0f;
-			return Clamp01((value - a) / (b - a));
-		}
-		public static float MoveTowards(float current, float target, float maxDelta)
-		{
-			if(Math.Abs(target - current) <= maxDelta) return target;
-			return current + Sign(target - current) * maxDelta;
-		}
-		public static float DeltaAngle(float current, float target)
-		{
-			float d = Repeat(target - current, 360f);
-			if(d > 180f) d -= 360f;
-			return d;
-		}
-		public static float MoveTowardsAngle(float current, float target, float maxDelta)
-		{
-			float d = DeltaAngle(current, target);
-			if(-maxDelta < d && d < maxDelta) return target;
-			return MoveTowards(current, current + d, maxDelta);
-		}
-		public static bool Approximately(float a, float b)
-		{
-			return Math.Abs(b - a) < Math.Max(1E-06f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
-		}
-		public static float SmoothStep(float from, float to, float t)
-		{
-			t = Clamp01(t);
-			t = -2f * t * t * t + 3f * t * t;
-			return to * t + from * (1f - t);
 		}
 
 		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)
@@ -142,66 +108,6 @@ namespace UnityEngine
 				currentVelocity = deltaTime > 0f ? (output - originalTo) / deltaTime : 0f;
 			}
 			return output;
-		}
-		public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime)
-		{
-			target = current + DeltaAngle(current, target);
-			return SmoothDamp(current, target, ref currentVelocity, smoothTime);
-		}
-
-		public static float Repeat(float t, float length) { return Clamp(t - Floor(t / length) * length, 0f, length); }
-		public static float PingPong(float t, float length)
-		{
-			t = Repeat(t, length * 2f);
-			return length - Math.Abs(t - length);
-		}
-
-		public static bool IsPowerOfTwo(int value) { return value > 0 && (value & (value - 1)) == 0; }
-		public static int NextPowerOfTwo(int value)
-		{
-			int p = 1;
-			while(p < value) p <<= 1;
-			return p;
-		}
-		public static int ClosestPowerOfTwo(int value)
-		{
-			if(value <= 1) return 1;
-			int next = NextPowerOfTwo(value);
-			int prev = next >> 1;
-			return value - prev < next - value ? prev : next;
-		}
-
-		// classic gradient noise over a fixed permutation, mapped to about 0..1
-		static readonly int[] s_perm = BuildPerm();
-		static int[] BuildPerm()
-		{
-			int[] p = new int[512];
-			int[] b = new int[256];
-			for(int i = 0; i < 256; i++) b[i] = i;
-			System.Random r = new System.Random(1234);
-			for(int i = 255; i > 0; i--) { int j = r.Next(i + 1); int t = b[i]; b[i] = b[j]; b[j] = t; }
-			for(int i = 0; i < 512; i++) p[i] = b[i & 255];
-			return p;
-		}
-		static float Fade(float t) { return t * t * t * (t * (t * 6f - 15f) + 10f); }
-		static float Grad(int h, float x, float y)
-		{
-			switch(h & 7)
-			{
-				case 0: return x + y; case 1: return -x + y; case 2: return x - y; case 3: return -x - y;
-				case 4: return x; case 5: return -x; case 6: return y; default: return -y;
-			}
-		}
-		public static float PerlinNoise(float x, float y)
-		{
-			int xi = FloorToInt(x) & 255, yi = FloorToInt(y) & 255;
-			float xf = x - Floor(x), yf = y - Floor(y);
-			float u = Fade(xf), v = Fade(yf);
-			int aa = s_perm[s_perm[xi] + yi], ab = s_perm[s_perm[xi] + yi + 1];
-			int ba = s_perm[s_perm[xi + 1] + yi], bb = s_perm[s_perm[xi + 1] + yi + 1];
-			float x1 = LerpUnclamped(Grad(aa, xf, yf), Grad(ba, xf - 1f, yf), u);
-			float x2 = LerpUnclamped(Grad(ab, xf, yf - 1f), Grad(bb, xf - 1f, yf - 1f), u);
-			return Clamp01((LerpUnclamped(x1, x2, v) + 1f) * 0.5f);
 		}
 	}
 }

@@ -1,5 +1,5 @@
 // Stands in for UnityEngine.MonoBehaviour of the Unity engine: the base of the game's scripts, with coroutines,
-// delayed and repeated Invoke, and print. The player loop (EngineHost) sends it its messages.
+// delayed Invoke, and print. The player loop (EngineHost) sends it its messages.
 using System.Collections;
 
 namespace UnityEngine
@@ -20,19 +20,11 @@ namespace UnityEngine
 				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
 				return null;
 			}
-			return EngineHost.StartCoroutine(this, routine, methodName);
+			return EngineHost.StartCoroutine(this, routine);
 		}
-		public void StopCoroutine(IEnumerator routine) { EngineHost.StopCoroutines(this, c => c.m_routine == routine); }
-		public void StopCoroutine(Coroutine routine) { EngineHost.StopCoroutines(this, c => c == routine); }
-		public void StopCoroutine(string methodName) { EngineHost.StopCoroutines(this, c => c.m_methodName == methodName); }
-		public void StopAllCoroutines() { EngineHost.StopCoroutines(this, c => true); }
+		public void StopAllCoroutines() { EngineHost.StopCoroutines(this); }
 
-		public void Invoke(string methodName, float time) { EngineHost.AddInvoke(this, methodName, time, -1f); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineHost.AddInvoke(this, methodName, time, repeatRate); }
-		public void CancelInvoke() { EngineHost.CancelInvokes(this, null); }
-		public void CancelInvoke(string methodName) { EngineHost.CancelInvokes(this, methodName); }
-		public bool IsInvoking() { return EngineHost.IsInvoking(this, null); }
-		public bool IsInvoking(string methodName) { return EngineHost.IsInvoking(this, methodName); }
+		public void Invoke(string methodName, float time) { EngineHost.AddInvoke(this, methodName, time); }
 
 		public static void print(object message) { Debug.Log(message); }
 	}

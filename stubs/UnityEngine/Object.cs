@@ -62,16 +62,6 @@ namespace UnityEngine
 			}
 			EngineHost.QueueDestroy(obj, t);
 		}
-		public static void DestroyImmediate(Object obj)
-		{
-			if(IsNull(obj)) return;
-			if(obj is Transform)
-			{
-				Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject '" + obj.name + "' instead.");
-				return;
-			}
-			EngineHost.DestroyNow(obj);
-		}
 
 		public static void DontDestroyOnLoad(Object target)
 		{
@@ -99,5 +89,4 @@ namespace UnityEngine
 			return new List<Object>(EngineHost.FindActive(type)).ToArray();
 		}
 	}
-
 }

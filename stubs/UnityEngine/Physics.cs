@@ -33,7 +33,6 @@ namespace UnityEngine
 				return rb != null ? rb.transform : m_collider.transform;
 			}
 		}
-		public Rigidbody rigidbody { get { return m_collider != null ? m_collider.attachedRigidbody : null; } }
 	}
 
 	public struct ContactPoint
@@ -71,15 +70,10 @@ namespace UnityEngine
 		}
 
 		public Collider collider { get { return m_collider; } }
-		public Rigidbody rigidbody { get { return m_rigidbody; } }
 		public GameObject gameObject { get { return m_rigidbody != null ? m_rigidbody.gameObject : (m_collider != null ? m_collider.gameObject : null); } }
 		public Transform transform { get { return m_rigidbody != null ? m_rigidbody.transform : (m_collider != null ? m_collider.transform : null); } }
 		public ContactPoint[] contacts { get { return m_contacts; } }
-		public int contactCount { get { return m_contacts.Length; } }
-		public ContactPoint GetContact(int index) { return m_contacts[index]; }
 		public Vector3 relativeVelocity { get { return m_relativeVelocity; } }
-		// no solver pushes the bodies apart, so no impulse is ever applied
-		public Vector3 impulse { get { return Vector3.zero; } }
 	}
 
 	public static class Physics

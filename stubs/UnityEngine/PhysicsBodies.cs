@@ -40,7 +40,6 @@ namespace UnityEngine
 		}
 
 		public Vector3 ClosestPoint(Vector3 position) { return bounds.ClosestPoint(position); }
-		public Vector3 ClosestPointOnBounds(Vector3 position) { return bounds.ClosestPoint(position); }
 
 		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
 		{
@@ -117,11 +116,9 @@ namespace UnityEngine
 	{
 		[SerializeField] Vector3 m_center = Vector3.zero;
 		[SerializeField] Vector3 m_size = Vector3.one;
-		[SerializeField] bool m_convex;
 
 		public Vector3 center { get { return m_center; } set { m_center = value; } }
 		public Vector3 size { get { return m_size; } set { m_size = value; } }
-		public bool convex { get { return m_convex; } set { m_convex = value; } }
 
 		internal override void LocalBox(out Vector3 center, out Vector3 halfSize) { center = m_center; halfSize = m_size * 0.5f; }
 	}
@@ -135,20 +132,14 @@ namespace UnityEngine
 		[SerializeField] float m_mass = 1f;
 		[SerializeField] float m_drag;
 		[SerializeField] float m_angularDrag = 0.05f;
-		bool m_sleeping;
 
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-		public Vector3 velocity { get { return m_velocity; } set { m_velocity = value; m_sleeping = false; } }
-		public Vector3 angularVelocity { get { return m_angularVelocity; } set { m_angularVelocity = value; m_sleeping = false; } }
+		public Vector3 velocity { get { return m_velocity; } set { m_velocity = value; } }
+		public Vector3 angularVelocity { get { return m_angularVelocity; } set { m_angularVelocity = value; } }
 		public bool isKinematic { get { return m_isKinematic; } set { m_isKinematic = value; } }
 		public bool useGravity { get { return m_useGravity; } set { m_useGravity = value; } }
 		public float mass { get { return m_mass; } set { m_mass = Math.Max(1e-7f, value); } }
-		public float drag { get { return m_drag; } set { m_drag = value; } }
-		public float angularDrag { get { return m_angularDrag; } set { m_angularDrag = value; } }
-
-		public void MovePosition(Vector3 position) { transform.position = position; }
-		public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
 
 		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
 		public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z), ForceMode.Force); }
@@ -197,14 +188,10 @@ namespace UnityEngine
 			}
 		}
 
-		public void Sleep() { m_sleeping = true; m_velocity = Vector3.zero; m_angularVelocity = Vector3.zero; }
-		public void WakeUp() { m_sleeping = false; }
-		public bool IsSleeping() { return m_sleeping; }
-
 		// one fixed step of free motion
 		internal void Step(float dt)
 		{
-			if(m_isKinematic || m_sleeping) return;
+			if(m_isKinematic) return;
 			if(m_useGravity) m_velocity += Physics.gravity * dt;
 			m_velocity *= 1f / (1f + m_drag * dt);
 			m_angularVelocity *= 1f / (1f + m_angularDrag * dt);

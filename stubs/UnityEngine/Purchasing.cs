@@ -154,8 +154,6 @@ namespace UnityEngine.Purchasing
 		static readonly Dictionary<string, ProductMetadata> s_metadata = new Dictionary<string, ProductMetadata>();
 		static int s_transactions;
 
-		public static void SetMetadata(string productId, ProductMetadata metadata) { s_metadata[productId] = metadata; }
-
 		public static void Reset()
 		{
 			ConfiguredProducts.Clear();

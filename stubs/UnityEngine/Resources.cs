@@ -1,6 +1,5 @@
 // Stands in for UnityEngine.Resources and UnityEngine.TextAsset of the Unity engine: Resources.Load reads the
-// game's data files from EngineHost.ResourcesPath (path without extension; .json, .txt or .bytes give a TextAsset)
-// and returns the objects the host registered with EngineHost.RegisterResource.
+// game's data files from EngineHost.ResourcesPath (path without extension; .json, .txt or .bytes give a TextAsset).
 using System;
 using System.IO;
 using System.Text;
@@ -27,9 +26,6 @@ namespace UnityEngine
 		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 		public static Object Load(string path, Type systemTypeInstance)
 		{
-			Object registered;
-			if(EngineHost.s_resources.TryGetValue(path, out registered) && registered != null && systemTypeInstance.IsInstanceOfType(registered))
-				return registered;
 			if(!systemTypeInstance.IsAssignableFrom(typeof(TextAsset)) || EngineHost.ResourcesPath == null) return null;
 			foreach(string ext in s_extensions)
 			{

@@ -2,16 +2,8 @@
 // DontDestroyOnLoad and runs the scene builder that the host registered under that name (EngineHost.RegisterScene).
 namespace UnityEngine.SceneManagement
 {
-	public struct Scene
-	{
-		readonly string m_name;
-		internal Scene(string name) { m_name = name; }
-		public string name { get { return m_name; } }
-	}
-
 	public static class SceneManager
 	{
 		public static void LoadScene(string sceneName) { EngineHost.LoadScene(sceneName); }
-		public static Scene GetActiveScene() { return new Scene(EngineHost.s_activeScene); }
 	}
 }

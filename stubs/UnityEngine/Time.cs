@@ -11,18 +11,15 @@ namespace UnityEngine
 		internal static float s_fixedDeltaTime = 0.02f;
 		internal static float s_timeScale = 1f;
 		internal static float s_maximumDeltaTime = 1f / 3f;
-		internal static float s_levelLoadTime;
 		internal static int s_frameCount;
 		internal static bool s_inFixedStep;
 
 		// Inside FixedUpdate Unity answers the fixed step, as here.
 		public static float deltaTime { get { return s_inFixedStep ? s_fixedDeltaTime : s_deltaTime; } }
 		public static float unscaledDeltaTime { get { return s_unscaledDeltaTime; } }
-		public static float smoothDeltaTime { get { return s_deltaTime; } }
 		public static float time { get { return s_time; } }
 		public static float unscaledTime { get { return s_unscaledTime; } }
 		public static float realtimeSinceStartup { get { return s_realtime; } }
-		public static float timeSinceLevelLoad { get { return s_time - s_levelLoadTime; } }
 		public static int frameCount { get { return s_frameCount; } }
 		public static float fixedDeltaTime { get { return s_fixedDeltaTime; } set { s_fixedDeltaTime = value; } }
 		public static float timeScale { get { return s_timeScale; } set { s_timeScale = value; } }
@@ -30,7 +27,7 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			s_deltaTime = s_unscaledDeltaTime = s_time = s_unscaledTime = s_realtime = s_levelLoadTime = 0f;
+			s_deltaTime = s_unscaledDeltaTime = s_time = s_unscaledTime = s_realtime = 0f;
 			s_fixedDeltaTime = 0.02f;
 			s_timeScale = 1f;
 			s_maximumDeltaTime = 1f / 3f;

@@ -172,7 +172,6 @@ namespace UnityEngine
 			return t;
 		}
 
-		public int GetSiblingIndex() { return m_parent == null ? 0 : m_parent.m_children.IndexOf(this); }
 		public void SetSiblingIndex(int index)
 		{
 			if(m_parent == null) return;
@@ -181,11 +180,6 @@ namespace UnityEngine
 			if(index < 0) index = 0;
 			if(index > list.Count) index = list.Count;
 			list.Insert(index, this);
-		}
-
-		public void DetachChildren()
-		{
-			foreach(Transform c in m_children.ToArray()) c.SetParent(null, true);
 		}
 
 		public IEnumerator GetEnumerator() { return m_children.ToArray().GetEnumerator(); }

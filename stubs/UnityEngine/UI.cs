@@ -84,9 +84,6 @@ namespace UnityEngine
 		}
 
 		// Changing the anchors or the pivot keeps anchoredPosition, as in Unity.
-		public Vector2 anchorMin { get { return m_anchorMin; } set { Vector2 p = anchoredPosition; m_anchorMin = value; anchoredPosition = p; } }
-		public Vector2 anchorMax { get { return m_anchorMax; } set { Vector2 p = anchoredPosition; m_anchorMax = value; anchoredPosition = p; } }
-		public Vector2 pivot { get { return m_pivot; } set { Vector2 p = anchoredPosition; m_pivot = value; anchoredPosition = p; } }
 		public Vector2 sizeDelta { get { return m_sizeDelta; } set { m_sizeDelta = value; } }
 
 		/// <summary>The lower left corner relative to the lower left anchor.</summary>
