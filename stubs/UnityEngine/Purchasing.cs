@@ -5,8 +5,7 @@
 // The store answers UNPAID: every configured product is available, none has a receipt (nothing is owned),
 // every purchase fails with PaymentDeclined, and no receipt validates. Only a test's own call to the hook
 // FakeStore.NextPurchaseSucceeds changes the outcome of the next purchase. FakeStore records what the game
-// asked (ConfiguredProducts, PurchasesInitiated, RestoreRequests); FakeStore.SetMetadata gives a product a
-// price; FakeStore.Reset() clears it all.
+// asked (ConfiguredProducts, PurchasesInitiated, RestoreRequests); FakeStore.Reset() clears it all.
 using System;
 using System.Collections.Generic;
 
@@ -140,7 +139,7 @@ namespace UnityEngine.Purchasing
 	/// the game configured), PurchasesInitiated (product ids, in order), RestoreRequests.
 	/// Test hook: NextPurchaseSucceeds = true makes the next InitiatePurchase deliver the product through
 	/// ProcessPurchase with a receipt set (it resets itself after one use); such a receipt still does not
-	/// validate. SetMetadata lets a test give a product a price.
+	/// validate.
 	/// </summary>
 	public static class FakeStore
 	{
@@ -151,7 +150,6 @@ namespace UnityEngine.Purchasing
 		public static IStoreListener Listener { get; private set; }
 		public static IStoreController Controller { get; private set; }
 
-		static readonly Dictionary<string, ProductMetadata> s_metadata = new Dictionary<string, ProductMetadata>();
 		static int s_transactions;
 
 		public static void Reset()
@@ -162,7 +160,6 @@ namespace UnityEngine.Purchasing
 			NextPurchaseSucceeds = false;
 			Listener = null;
 			Controller = null;
-			s_metadata.Clear();
 			s_transactions = 0;
 		}
 
@@ -173,9 +170,7 @@ namespace UnityEngine.Purchasing
 			foreach(ProductDefinition definition in builder.products)
 			{
 				ConfiguredProducts.Add(definition);
-				ProductMetadata metadata;
-				if(!s_metadata.TryGetValue(definition.id, out metadata)) metadata = new ProductMetadata();
-				products.Add(new Product(definition, metadata));
+				products.Add(new Product(definition, new ProductMetadata()));
 			}
 			if(products.Count == 0)
 			{

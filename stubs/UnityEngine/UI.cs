@@ -83,7 +83,6 @@ namespace UnityEngine
 			set { Vector2 r = AnchorReference; m_localPosition = new Vector3(r.x + value.x, r.y + value.y, m_localPosition.z); }
 		}
 
-		// Changing the anchors or the pivot keeps anchoredPosition, as in Unity.
 		public Vector2 sizeDelta { get { return m_sizeDelta; } set { m_sizeDelta = value; } }
 
 		/// <summary>The lower left corner relative to the lower left anchor.</summary>
