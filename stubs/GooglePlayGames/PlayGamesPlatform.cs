@@ -2,8 +2,8 @@
 // platform that Activate() makes UnityEngine.Social's active one. Sign-in, scores, achievements
 // and users are handed on to the platform that Social had before (Unity's local one); the Play
 // Games calls of its own are kept for tests to read: LeaderboardUIShown (the board ids asked
-// for), Increments (every IncrementAchievement call, in order) and AchievementSteps (steps added
-// up per achievement id). With DebugLogEnabled each call is logged. Reset() drops the instance.
+// for) and AchievementSteps (steps added up per achievement id). With DebugLogEnabled each call
+// is logged. Reset() drops the instance.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -43,7 +43,6 @@ namespace GooglePlayGames
 		ISocialPlatform m_inner;
 
 		public readonly List<string> LeaderboardUIShown = new List<string>();
-		public readonly List<KeyValuePair<string, int>> Increments = new List<KeyValuePair<string, int>>();
 		public readonly Dictionary<string, int> AchievementSteps = new Dictionary<string, int>();
 
 		ISocialPlatform Inner
@@ -65,7 +64,6 @@ namespace GooglePlayGames
 		public void IncrementAchievement(string achievementID, int steps, Action<bool> callback)
 		{
 			Log("IncrementAchievement(" + achievementID + ", " + steps + ")");
-			Increments.Add(new KeyValuePair<string, int>(achievementID, steps));
 			int have;
 			AchievementSteps.TryGetValue(achievementID, out have);
 			AchievementSteps[achievementID] = have + steps;

@@ -38,16 +38,6 @@ namespace UnityEngine
 		public int length { get { return m_keys.Count; } }
 		public Keyframe this[int index] { get { return m_keys[index]; } }
 
-		public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
-		public int AddKey(Keyframe key)
-		{
-			int i = 0;
-			while(i < m_keys.Count && m_keys[i].time < key.time) i++;
-			if(i < m_keys.Count && m_keys[i].time == key.time) return -1;
-			m_keys.Insert(i, key);
-			return i;
-		}
-
 		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
 		{
 			float tangent = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);

@@ -80,9 +80,6 @@ namespace UnityEngine
 			return lo.x <= bhi.x && hi.x >= blo.x && lo.y <= bhi.y && hi.y >= blo.y && lo.z <= bhi.z && hi.z >= blo.z;
 		}
 
-		public void Encapsulate(Vector3 point) { SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point)); }
-		public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
-
 		public Vector3 ClosestPoint(Vector3 p)
 		{
 			Vector3 lo = min, hi = max;

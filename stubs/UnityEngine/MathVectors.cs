@@ -45,11 +45,6 @@ namespace UnityEngine
 			return (float)Math.Acos(Mathf.Clamp(Dot(from, to) / den, -1f, 1f)) * Mathf.Rad2Deg;
 		}
 		public static Vector2 Scale(Vector2 a, Vector2 b) { return new Vector2(a.x * b.x, a.y * b.y); }
-		public static Vector2 ClampMagnitude(Vector2 v, float maxLength)
-		{
-			if(v.sqrMagnitude > maxLength * maxLength) return v.normalized * maxLength;
-			return v;
-		}
 		public static Vector2 Min(Vector2 a, Vector2 b) { return new Vector2(Math.Min(a.x, b.x), Math.Min(a.y, b.y)); }
 		public static Vector2 Max(Vector2 a, Vector2 b) { return new Vector2(Math.Max(a.x, b.x), Math.Max(a.y, b.y)); }
 
@@ -125,39 +120,8 @@ namespace UnityEngine
 			return (float)Math.Acos(Mathf.Clamp(Dot(from, to) / den, -1f, 1f)) * Mathf.Rad2Deg;
 		}
 		public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
-		public static Vector3 ClampMagnitude(Vector3 v, float maxLength)
-		{
-			if(v.sqrMagnitude > maxLength * maxLength) return v.normalized * maxLength;
-			return v;
-		}
 		public static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z)); }
 		public static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z)); }
-
-		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime)
-		{
-			return SmoothDamp(current, target, ref currentVelocity, smoothTime, Mathf.Infinity, Time.deltaTime);
-		}
-		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed)
-		{
-			return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
-		}
-		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
-		{
-			// each axis damped on its own, with the change clamped to maxSpeed * smoothTime as a whole
-			Vector3 change = current - target;
-			change = ClampMagnitude(change, maxSpeed * smoothTime);
-			Vector3 clampedTarget = current - change;
-			Vector3 result = zero;
-			Vector3 vel = currentVelocity;
-			for(int i = 0; i < 3; i++)
-			{
-				float v = vel[i];
-				result[i] = Mathf.SmoothDamp(current[i], clampedTarget[i], ref v, smoothTime, Mathf.Infinity, deltaTime);
-				vel[i] = v;
-			}
-			currentVelocity = vel;
-			return result;
-		}
 
 		internal static Vector3 OrthoNormal(Vector3 v)
 		{

@@ -1,4 +1,4 @@
-// Stands in for the Unity engine's physics queries and contact messages: Physics (Raycast, RaycastAll,
+// Stands in for the Unity engine's physics queries and contact messages: Physics (Raycast,
 // OverlapSphere, the fixed step), RaycastHit, Collision, ContactPoint. Every shape is its collider's world
 // axis-aligned box; overlapping boxes are contacts, and nothing is pushed apart.
 using System;
@@ -123,17 +123,6 @@ namespace UnityEngine
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
 		{
 			return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
-		}
-
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-		{
-			List<RaycastHit> hits = Cast(origin, direction, maxDistance, layerMask, queryTriggerInteraction);
-			hits.Sort((a, b) => a.distance.CompareTo(b.distance));
-			return hits.ToArray();
-		}
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-		{
-			return RaycastAll(ray.origin, ray.direction, maxDistance, layerMask, queryTriggerInteraction);
 		}
 
 		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)

@@ -4,8 +4,6 @@ using System;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
-
 	public abstract class Collider : Component
 	{
 		[SerializeField] bool m_enabled = true;
@@ -126,79 +124,20 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		[SerializeField] Vector3 m_velocity;
-		[SerializeField] Vector3 m_angularVelocity;
 		[SerializeField] bool m_isKinematic;
 		[SerializeField] bool m_useGravity = true;
-		[SerializeField] float m_mass = 1f;
-		[SerializeField] float m_drag;
-		[SerializeField] float m_angularDrag = 0.05f;
 
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 		public Vector3 velocity { get { return m_velocity; } set { m_velocity = value; } }
-		public Vector3 angularVelocity { get { return m_angularVelocity; } set { m_angularVelocity = value; } }
 		public bool isKinematic { get { return m_isKinematic; } set { m_isKinematic = value; } }
 		public bool useGravity { get { return m_useGravity; } set { m_useGravity = value; } }
-		public float mass { get { return m_mass; } set { m_mass = Math.Max(1e-7f, value); } }
-
-		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
-		public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z), ForceMode.Force); }
-		public void AddForce(Vector3 force, ForceMode mode)
-		{
-			if(m_isKinematic) return;
-			velocity += VelocityChange(force, mode, m_mass);
-		}
-
-		public void AddTorque(Vector3 torque) { AddTorque(torque, ForceMode.Force); }
-		public void AddTorque(Vector3 torque, ForceMode mode)
-		{
-			// unit inertia: torque acts on angular velocity as force does on velocity
-			if(m_isKinematic) return;
-			angularVelocity += VelocityChange(torque, mode, m_mass);
-		}
-
-		public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius)
-		{
-			AddExplosionForce(explosionForce, explosionPosition, explosionRadius, 0f, ForceMode.Force);
-		}
-		public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier)
-		{
-			AddExplosionForce(explosionForce, explosionPosition, explosionRadius, upwardsModifier, ForceMode.Force);
-		}
-		public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier, ForceMode mode)
-		{
-			// pushes away from the blast point (moved down by upwardsModifier), falling off linearly to the radius
-			Vector3 from = explosionPosition - Vector3.up * upwardsModifier;
-			Vector3 d = position - from;
-			float dist = (position - explosionPosition).magnitude;
-			if(explosionRadius > 0f && dist > explosionRadius) return;
-			float falloff = explosionRadius > 0f ? 1f - dist / explosionRadius : 1f;
-			Vector3 dir = d.sqrMagnitude > 1e-12f ? d.normalized : Vector3.up;
-			AddForce(dir * explosionForce * falloff, mode);
-		}
-
-		static Vector3 VelocityChange(Vector3 f, ForceMode mode, float mass)
-		{
-			switch(mode)
-			{
-				case ForceMode.Force: return f / mass * Time.fixedDeltaTime;
-				case ForceMode.Acceleration: return f * Time.fixedDeltaTime;
-				case ForceMode.Impulse: return f / mass;
-				default: return f;
-			}
-		}
 
 		// one fixed step of free motion
 		internal void Step(float dt)
 		{
 			if(m_isKinematic) return;
 			if(m_useGravity) m_velocity += Physics.gravity * dt;
-			m_velocity *= 1f / (1f + m_drag * dt);
-			m_angularVelocity *= 1f / (1f + m_angularDrag * dt);
-			Transform t = transform;
-			if(m_velocity.sqrMagnitude > 0f) t.position += m_velocity * dt;
-			float w = m_angularVelocity.magnitude;
-			if(w > 0f) t.rotation = Quaternion.AngleAxis(w * dt * Mathf.Rad2Deg, m_angularVelocity) * t.rotation;
+			if(m_velocity.sqrMagnitude > 0f) transform.position += m_velocity * dt;
 		}
 	}
 }

@@ -5,7 +5,7 @@
 // The store answers UNPAID: every configured product is available, none has a receipt (nothing is owned),
 // every purchase fails with PaymentDeclined, and no receipt validates. Only a test's own call to the hook
 // FakeStore.NextPurchaseSucceeds changes the outcome of the next purchase. FakeStore records what the game
-// asked (ConfiguredProducts, PurchasesInitiated, RestoreRequests); FakeStore.Reset() clears it all.
+// asked (ConfiguredProducts, PurchasesInitiated); FakeStore.Reset() clears it all.
 using System;
 using System.Collections.Generic;
 
@@ -136,7 +136,7 @@ namespace UnityEngine.Purchasing
 
 	/// <summary>
 	/// The store behind UnityPurchasing: answers unpaid. Records for tests: ConfiguredProducts (every product
-	/// the game configured), PurchasesInitiated (product ids, in order), RestoreRequests.
+	/// the game configured), PurchasesInitiated (product ids, in order).
 	/// Test hook: NextPurchaseSucceeds = true makes the next InitiatePurchase deliver the product through
 	/// ProcessPurchase with a receipt set (it resets itself after one use); such a receipt still does not
 	/// validate.
@@ -145,9 +145,7 @@ namespace UnityEngine.Purchasing
 	{
 		public static readonly List<ProductDefinition> ConfiguredProducts = new List<ProductDefinition>();
 		public static readonly List<string> PurchasesInitiated = new List<string>();
-		public static int RestoreRequests;
 		public static bool NextPurchaseSucceeds;
-		public static IStoreListener Listener { get; private set; }
 		public static IStoreController Controller { get; private set; }
 
 		static int s_transactions;
@@ -156,16 +154,13 @@ namespace UnityEngine.Purchasing
 		{
 			ConfiguredProducts.Clear();
 			PurchasesInitiated.Clear();
-			RestoreRequests = 0;
 			NextPurchaseSucceeds = false;
-			Listener = null;
 			Controller = null;
 			s_transactions = 0;
 		}
 
 		internal static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
 		{
-			Listener = listener;
 			List<Product> products = new List<Product>();
 			foreach(ProductDefinition definition in builder.products)
 			{
@@ -211,7 +206,6 @@ namespace UnityEngine.Purchasing
 			// Nothing was ever bought, so nothing is restored: no ProcessPurchase follows.
 			public void RestoreTransactions(Action<bool> callback)
 			{
-				RestoreRequests++;
 				if(callback != null) callback(true);
 			}
 		}

@@ -2,8 +2,7 @@
 // ILocalUser, IUserProfile, ILeaderboard, IScore, IAchievement, IAchievementDescription, Range).
 // The default platform is LocalSocialPlatform, a plain local one: sign-in succeeds with a local player,
 // reported scores and achievement progress are kept and read back, and the Show*UI calls are recorded.
-// Test hooks: LocalSocialPlatform.ReportedScores / Scores / Achievements / AchievementsUIShown /
-// LeaderboardUIShown; Social.Active is settable (a Play Games stand-in puts its own platform there);
+// Test hooks: LocalSocialPlatform.Scores / Achievements / LeaderboardUIShown; Social.Active is settable (a Play Games stand-in puts its own platform there);
 // Social.Reset() puts back a fresh local platform and clears what was kept.
 using System;
 using System.Collections.Generic;
@@ -185,26 +184,22 @@ namespace UnityEngine.SocialPlatforms
 
 	/// <summary>
 	/// Unity's default platform, local only. What the game reported stays here for tests to read:
-	/// ReportedScores (every ReportScore call, in order), Scores (best score per user per leaderboard id),
-	/// Achievements (progress per achievement id, in percent), AchievementsUIShown / LeaderboardUIShown.
+	/// Scores (best score per user per leaderboard id), Achievements (progress per achievement id, in
+	/// percent), LeaderboardUIShown.
 	/// Reporting before sign-in fails (callback false), as on a real platform.
 	/// </summary>
 	public class LocalSocialPlatform : ISocialPlatform
 	{
-		public static readonly List<LocalScore> ReportedScores = new List<LocalScore>();
 		public static readonly Dictionary<string, List<LocalScore>> Scores = new Dictionary<string, List<LocalScore>>();
 		public static readonly Dictionary<string, double> Achievements = new Dictionary<string, double>();
-		public static int AchievementsUIShown;
 		public static int LeaderboardUIShown;
 
 		readonly LocalUser m_localUser = new LocalUser();
 
 		public static void Clear()
 		{
-			ReportedScores.Clear();
 			Scores.Clear();
 			Achievements.Clear();
-			AchievementsUIShown = 0;
 			LeaderboardUIShown = 0;
 		}
 
@@ -261,7 +256,6 @@ namespace UnityEngine.SocialPlatforms
 		{
 			if(!m_localUser.authenticated) { if(callback != null) callback(false); return; }
 			LocalScore reported = new LocalScore { leaderboardID = board, value = score, userID = m_localUser.id };
-			ReportedScores.Add(reported);
 			if(!Scores.ContainsKey(board)) Scores[board] = new List<LocalScore>();
 			LocalScore kept = Scores[board].Find(s => s.userID == reported.userID);
 			if(kept == null) Scores[board].Add(new LocalScore { leaderboardID = board, value = score, userID = reported.userID });
@@ -271,7 +265,7 @@ namespace UnityEngine.SocialPlatforms
 
 		public ILeaderboard CreateLeaderboard() { return new LocalLeaderboard(); }
 
-		public void ShowAchievementsUI() { AchievementsUIShown++; }
+		public void ShowAchievementsUI() { }
 		public void ShowLeaderboardUI() { LeaderboardUIShown++; }
 	}
 }

@@ -75,7 +75,6 @@ namespace UnityEngine
 			Vector3 p = m_parent == null ? point : m_parent.InverseTransformPoint(point);
 			return DivideScale(Quaternion.Inverse(m_localRotation) * (p - m_localPosition), m_localScale);
 		}
-		public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
 
 		static Vector3 DivideScale(Vector3 v, Vector3 s)
 		{
@@ -83,13 +82,6 @@ namespace UnityEngine
 		}
 
 		// ---- moving ----
-		public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
-		public void Translate(Vector3 translation, Space relativeTo)
-		{
-			position += relativeTo == Space.World ? translation : TransformDirection(translation);
-		}
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
-
 		public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
 		public void Rotate(Vector3 eulers, Space relativeTo)
 		{
@@ -104,14 +96,6 @@ namespace UnityEngine
 			Quaternion q = Quaternion.AngleAxis(angle, axis);
 			if(relativeTo == Space.Self) m_localRotation = m_localRotation * q;
 			else rotation = q * rotation;
-		}
-
-		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
-		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-		{
-			Vector3 dir = worldPosition - position;
-			if(dir.sqrMagnitude > 0f) rotation = Quaternion.LookRotation(dir, worldUp);
 		}
 
 		// ---- hierarchy ----
