@@ -1,13 +1,11 @@
 namespace Echo
 {
 	/// <summary>
-	/// The player's input of this frame, read by PlayerDyn (steering) and the fire managers
-	/// (tap, double tap, swipes, held input).
+	/// The player's input of this frame, read by the fire managers (tap, double tap, swipes, held
+	/// input).
 	/// </summary>
 	public interface IESPInput
 	{
-		/// <summary>Horizontal drag this frame, as a fraction of the screen width (right positive).</summary>
-		float SteerDelta { get; }
 		/// <summary>A finger or the fire key is held.</summary>
 		bool IsInputDown { get; }
 		bool Tapped { get; }

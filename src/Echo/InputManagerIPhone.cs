@@ -3,9 +3,9 @@ using UnityEngine;
 namespace Echo
 {
 	/// <summary>
-	/// Touch input (iPhone, Android): the first finger's horizontal drag steers; a short touch that
-	/// hardly moves is a tap (two within the double-tap time are a double tap); a mostly vertical
-	/// stroke is a swipe up or down when the finger lifts.
+	/// Touch input (iPhone, Android), the first finger's: a short touch that hardly moves is a tap
+	/// (two within the double-tap time are a double tap); a mostly vertical stroke is a swipe up or
+	/// down when the finger lifts.
 	/// </summary>
 	public class InputManagerIPhone : MonoBehaviour, IESPInput
 	{
@@ -22,7 +22,6 @@ namespace Echo
 		private float m_touchStartTime;
 		private float m_lastTapTime = -1000f;
 
-		public float SteerDelta { get; private set; }
 		public bool IsInputDown { get; private set; }
 		public bool Tapped { get; private set; }
 		public bool DoubleTapped { get; private set; }
@@ -31,7 +30,6 @@ namespace Echo
 
 		void Update()
 		{
-			SteerDelta = 0f;
 			Tapped = false;
 			DoubleTapped = false;
 			SwipedUp = false;
@@ -47,10 +45,6 @@ namespace Echo
 			{
 				m_touchStartPos = touch.position;
 				m_touchStartTime = Time.time;
-			}
-			else if (touch.phase == TouchPhase.Moved)
-			{
-				SteerDelta = touch.deltaPosition.x / Screen.width;
 			}
 			else if (touch.phase == TouchPhase.Ended)
 			{

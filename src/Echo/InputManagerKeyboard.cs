@@ -3,19 +3,16 @@ using UnityEngine;
 namespace Echo
 {
 	/// <summary>
-	/// Keyboard input (editor and desktop): left/right or A/D steer, space taps (twice quickly for a
+	/// Keyboard input (editor and desktop): space taps (twice quickly for a
 	/// double tap) and is the held input, up/W and down/S are swipes up and down.
 	/// </summary>
 	public class InputManagerKeyboard : MonoBehaviour, IESPInput
 	{
 		[SerializeField]
-		private float m_steerRate = 0.5f;		// screen widths per second while a steer key is held
-		[SerializeField]
 		private float m_doubleTapTime = 0.3f;
 
 		private float m_lastTapTime = -1000f;
 
-		public float SteerDelta { get; private set; }
 		public bool IsInputDown { get; private set; }
 		public bool Tapped { get; private set; }
 		public bool DoubleTapped { get; private set; }
@@ -24,17 +21,6 @@ namespace Echo
 
 		void Update()
 		{
-			float dir = 0f;
-			if (Input.GetKey(KeyCode.LeftArrow) || Input.GetKey(KeyCode.A))
-			{
-				dir -= 1f;
-			}
-			if (Input.GetKey(KeyCode.RightArrow) || Input.GetKey(KeyCode.D))
-			{
-				dir += 1f;
-			}
-			SteerDelta = dir * m_steerRate * Time.deltaTime;
-
 			IsInputDown = Input.GetKey(KeyCode.Space);
 			Tapped = Input.GetKeyDown(KeyCode.Space);
 			DoubleTapped = false;

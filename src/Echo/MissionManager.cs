@@ -176,10 +176,9 @@ namespace Echo
 
             // Check the current progress
             TimeSpan timeDif = DateTime.Now - refreshTime;
-            // Whole periods in the elapsed minutes (TotalMinutes, not the minutes part of the span),
-            // at most one per slot, as with no timer (zero ticks) the span is ages. With 5 minutes
-            // and 12 elapsed minutes this gives 2, plus 1 makes 3 missions allowed.
-            int numToRefresh = (int) Math.Min(timeDif.TotalMinutes / RefreshTimeInMinutes, kMaxNumActiveMissions);
+            // Whole periods in the elapsed minutes. With 5 minutes and 12 elapsed minutes this
+            // gives 2, plus 1 makes 3 missions allowed.
+            int numToRefresh = (int) (timeDif.TotalMinutes / RefreshTimeInMinutes);
             numToRefresh += 1;
 
             // Get the remainder time span which we'll use to wait for more missions

@@ -35,10 +35,9 @@ namespace Echo.Tests
 			Assert.StartsWith("Spectre", Harness.Boot(folder).PlayerCar.name);
 		}
 
-		// Propulsion drives the car forward and reports the distance; the keyboard (the desktop's
-		// input manager) steers it through PlayerDyn.
+		// Propulsion drives the car forward and reports the distance.
 		[Fact]
-		public void CarDrivesForwardAndSteersByKeyboard()
+		public void CarDrivesForwardAndReportsItsDistance()
 		{
 			EchoServiceLocator esl = Harness.Boot();
 			CarScript car = esl.PlayerCar;
@@ -48,18 +47,10 @@ namespace Echo.Tests
 			EngineHost.Run(1f);
 			Assert.InRange(car.transform.position.z - z, 70f, 80f);
 			Assert.Equal(car.transform.position.z - z, moved, 1);
-
-			Assert.IsType<InputManagerKeyboard>(esl.InputManager);
-			car.GetComponent<AiNavBrain>().enabled = false;
-			car.GetComponent<PlayerDyn>().enabled = true;
-			Input.SetKey(KeyCode.RightArrow, true);
-			EngineHost.Run(0.5f);
-			Input.SetKey(KeyCode.RightArrow, false);
-			Assert.True(car.transform.position.x > 1f, "steered right");
 		}
 
-		// The phone's input, which the locator chooses on a phone: a drag steers by its share of the
-		// screen width, a vertical stroke is a swipe, two quick short touches are a double tap.
+		// The phone's input, which the locator chooses on a phone: a vertical stroke is a swipe, two
+		// quick short touches are a double tap.
 		[Fact]
 		public void PhoneInputReadsDragsSwipesAndTaps()
 		{
@@ -67,7 +58,6 @@ namespace Echo.Tests
 			Assert.NotNull(phone);
 			Touch(TouchPhase.Began, new Vector2(100f, 100f), Vector2.zero);
 			Touch(TouchPhase.Moved, new Vector2(228f, 100f), new Vector2(128f, 0f));
-			Assert.Equal(128f / Screen.width, phone.SteerDelta, 4);
 			Assert.True(phone.IsInputDown);
 			Touch(TouchPhase.Ended, new Vector2(228f, 300f), Vector2.zero);
 			Assert.True(phone.SwipedUp);

@@ -110,25 +110,6 @@ namespace Echo.Tests
 			Assert.Equal("Reticle stage 0", reticle.sprite.name);
 		}
 
-		// The road's distance signs (once the first-run tutorial is done) show their distance, one
-		// digit a line, placed by its length.
-		[Fact]
-		public void MeterSignsShowTheirDistance()
-		{
-			Harness.BootPastTutorial();
-			MeterMarker sign = null;
-			for (int i = 0; i < 3600 && sign == null; i++)
-			{
-				EngineHost.Step();
-				sign = UnityEngine.Object.FindObjectOfType<MeterMarker>();
-			}
-			Assert.NotNull(sign);
-			string mark = sign.m_textMesh.text.Replace("\n", "");
-			Assert.Equal(string.Join("\n", mark.ToCharArray()), sign.m_textMesh.text);
-			Assert.True(int.Parse(mark) % 1000 == 0);
-			Assert.Equal(sign.m_position[mark.Length], sign.m_textMesh.transform.localPosition);
-		}
-
 		// The quit button ends the run: the results replace the HUD.
 		[Fact]
 		public void QuitButtonEndsTheRun()

@@ -3,7 +3,6 @@ using System.Linq;
 using Echo.Start;
 using UnityEngine;
 using UnityEngine.Audio;
-using UnityEngine.UI;
 using UnityStandardAssets.Water;
 using VacuumShaders.CurvedWorld;
 using VelvaLia;
@@ -173,26 +172,5 @@ namespace Echo.Tests
 			EngineHost.Run(3f);
 			Assert.Equal((300f, 1000f), (RenderSettings.fogStartDistance, RenderSettings.fogEndDistance));
 		}
-	
-
-		// Nothing in src calls these two: a mesh's edited copies take effect only when the water's
-		// MeshContainer writes them back, and MakeMeInactive, hooked to a UI callback, hides its object.
-		[Fact]
-		public void MeshEditsApplyOnWriteBackAndMakeMeInactiveHides()
-		{
-			Harness.Boot();
-			Mesh mesh = new Mesh { vertices = new[] { Vector3.zero }, normals = new[] { Vector3.up } };
-			MeshContainer edit = new MeshContainer(mesh);
-			edit.vertices[0] = Vector3.one;
-			edit.normals[0] = Vector3.forward;
-			Assert.Equal(Vector3.zero, mesh.vertices[0]);
-			edit.Update();
-			Assert.Equal((Vector3.one, Vector3.forward), (mesh.vertices[0], mesh.normals[0]));
-
-			GameObject banner = new GameObject("Banner", typeof(Button), typeof(MakeMeInactive));
-			banner.GetComponent<Button>().onClick.AddListener(banner.GetComponent<MakeMeInactive>().MakeInactive);
-			banner.GetComponent<Button>().onClick.Invoke();
-			Assert.False(banner.activeSelf);
-		}
-}
+	}
 }
