@@ -1,10 +1,10 @@
-namespace VelvaLia.Util.API
-{
-	/// <summary>
-	/// How a pool grows when it has no inactive copy left: INCREMENT adds one copy at a time.
-	/// </summary>
-	public enum PoolExpandType
-	{
-		INCREMENT
-	}
+namespace VelvaLia.Util.API {
+    //--------------------------------------
+    // Pool Expand Type
+    //
+    // How a pool grows when it has no inactive copy left: INCREMENT adds one copy at a time.
+    //--------------------------------------
+    public enum PoolExpandType {
+        INCREMENT
+    }
 }
