@@ -32,7 +32,9 @@ namespace Echo.Start
 			FTUEForceFlowPointer(root);
 			DailyGiftDialog(root);
 			LootCrateDialog(root);
-			foreach (string name in new[] { "TitleUI", "FTUEGameDragDialog", "FTUEGameFireSpecialDialog", "FTUENewWeaponDialog", "FTUEWeaponUpgradeDialog", "PopupMenuLeft", "PopupMenuRight", "CoinPurchaseDialog" })
+			TitleUI(root);
+			CoinPurchaseDialog(root);
+			foreach (string name in new[] { "FTUEGameDragDialog", "FTUEGameFireSpecialDialog", "FTUENewWeaponDialog", "FTUEWeaponUpgradeDialog", "PopupMenuLeft", "PopupMenuRight" })
 				Dialog<UIDialogBase>(root, name);
 			return root;
 		}
@@ -154,6 +156,24 @@ namespace Echo.Start
 			Kit.Set(dialog, "m_rewardText", Label(dialog.gameObject, "Reward"));
 			Kit.Set(dialog, "m_coinsText", Label(dialog.gameObject, "Coins"));
 			SignalButton(dialog.gameObject, "OKButton", Echo.LootCrateDialog.kOkButton);
+		}
+
+		public static void TitleUI(GameObject root)
+		{
+			GameObject go = Dialog<TitleDialog>(root, "TitleUI").gameObject;
+			SignalButton(go, "PlayButton", TitleDialog.kPlayButton);
+			SignalButton(go, "GarageButton", TitleDialog.kGarageButton);
+			SignalButton(go, "WeaponsButton", TitleDialog.kWeaponsButton);
+		}
+
+		// The coin store stays a placeholder (the store sells no coins); its back button returns to the title.
+		public static void CoinPurchaseDialog(GameObject root)
+		{
+			Button(Dialog<UIDialogBase>(root, "CoinPurchaseDialog").gameObject, "BackButton", () =>
+			{
+				UIManager.singleton.CloseDialog("CoinPurchaseDialog");
+				EchoSignalManager.Instance.EmitSignal<string>("SetStateTrigger", "Exit Coin Store");
+			});
 		}
 	}
 }

@@ -61,6 +61,7 @@ namespace Echo
 
 				case "End Game Complete":
 				case "Exit Garage":
+				case "Exit Coin Store":
 					SetState("Title", trigger);
 					UIManager.singleton.ShowDialog("TitleUI");
 					break;

@@ -151,6 +151,46 @@ namespace Echo.Tests
 			Assert.True(Dialog("TitleUI").gameObject.activeSelf);
 		}
 
+		// From the results' done the title leads on: garage and weapons open and come back, the coin
+		// store's back returns to the title, a gift due meanwhile is given on the title, play starts a run.
+		[Fact]
+		public void TheTitleLeadsToTheScreensTheGiftAndARun()
+		{
+			EchoServiceLocator esl = Harness.Boot();
+			Session(esl, 2, 0, 50, 0);
+			UIManager.singleton.ShowDialog("ResultsDialog2");
+			EngineHost.Run(2.9f);
+			GarageTests.Tap(Dialog("ResultsDialog2").transform.Find("OKButtons/DoneButton"));
+			Transform title = Dialog("TitleUI").transform;
+			GarageTests.Tap(title.Find("WeaponsButton"));
+			Assert.False(title.gameObject.activeSelf);
+			GarageTests.Tap(Dialog("WeaponsDialog").transform.Find("BackButton"));
+			GarageTests.Tap(title.Find("GarageButton"));
+			Assert.True(Harness.Shown("GarageUI"));
+			GarageTests.Tap(Dialog("GarageUI").transform.Find("CoinsButton"));
+			GarageTests.Tap(Dialog("CoinPurchaseDialog").transform.Find("BackButton"));
+			Assert.False(Harness.Shown("CoinPurchaseDialog"));
+			Assert.True(title.gameObject.activeSelf);
+			Assert.Equal("Title", esl.GetComponent<EchoStateMachine>().CurrentState);
+
+			GarageTests.Tap(title.Find("GarageButton"));
+			esl.GameInfo.SetInfoItem(GameInfo.kNextDailyGift, System.DateTime.UtcNow.AddHours(-1).ToBinary().ToString());
+			EngineHost.Run(0.1f);
+			int coins = esl.GameInfo.GetRequiredInfoItemInt(GameInfo.kTotalCoins);
+			GarageTests.Tap(Dialog("GarageUI").transform.Find("BackButton"));
+			Assert.False(title.gameObject.activeSelf);
+			GarageTests.Tap(Dialog("DailyGiftDialog").transform.Find("CollectButton"));
+			Assert.Equal(coins + esl.GameInfo.GetDailyGiftAmount(), esl.GameInfo.GetRequiredInfoItemInt(GameInfo.kTotalCoins));
+			Assert.True(title.gameObject.activeSelf);
+
+			CarScript car = esl.PlayerCar;
+			GarageTests.Tap(title.Find("PlayButton"));
+			Assert.False(title.gameObject.activeSelf);
+			Assert.True(Harness.Shown("GameHud"));
+			EngineHost.Run(2f);
+			Assert.True(esl.PlayerCar != car && esl.PlayerCar.transform.position.z > 20f);
+		}
+
 		// The older screen counts distance, destruction and bonus into the total frame by frame,
 		// then the XP, shows the level-up panel and the buttons.
 		[Fact]
