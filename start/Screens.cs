@@ -89,10 +89,18 @@ namespace Echo.Start
 			UIDialogBase hud = Dialog<UIDialogBase>(root, "GameHud");
 			GameObject go = hud.gameObject;
 			InGameHudInputHandler input = go.AddComponent<InGameHudInputHandler>();
-			Kit.Set(input, "m_pauseButton", Button(go, "PauseButton", null).gameObject);
+			Kit.Set(input, "m_pauseButton", Button(go, "PauseButton", input.PauseButtonPressed).gameObject);
+			Kit.Set(input, "m_flyUpTextPrefab", FlyUpTextPrefab());
+			Kit.Set(input, "m_scoreLabel", Label(go, "Score", "0"));
 
 			QuitButtonPressed quit = Ui(go, "QuitButton", typeof(Image), typeof(Button), typeof(QuitButtonPressed)).GetComponent<QuitButtonPressed>();
 			quit.GetComponent<Button>().onClick.AddPersistentListener(quit.Quit);
+
+			// The pause dialog, a blank placeholder: resume counts down back into the run, quit ends it.
+			GameObject pause = Dialog<UIDialogBase>(root, "PauseDialog").gameObject;
+			Button(pause, "ResumeButton", input.PauseResumeButtonPressed);
+			QuitButtonPressed pauseQuit = Button(pause, "QuitButton", input.PauseQuitButtonPressed).gameObject.AddComponent<QuitButtonPressed>();
+			pauseQuit.GetComponent<Button>().onClick.AddPersistentListener(pauseQuit.Quit);
 
 			// The lock-on reticle: three stages, each held for its duration while the target is in sight.
 			Reticle reticle = Ui(go, "Reticle", typeof(Image)).AddComponent<Reticle>();

@@ -38,6 +38,35 @@ namespace Echo.Tests
 			Assert.True(flyUp == null);
 		}
 
+		// After the tutorial the pause button stops the car and the clock under the pause dialog, whose
+		// resume button counts 3, 2, 1 back into the run; a kill flies up its score, which the HUD's
+		// score label then shows.
+		[Fact]
+		public void PauseResumesByTheCountdownAndAKillFliesUpItsScore()
+		{
+			EchoServiceLocator esl = Harness.BootPastTutorial();
+			Transform car = esl.PlayerCar.transform;
+			GarageTests.Tap(Hud().transform.Find("PauseButton"));
+			(float z, float time) = (car.position.z, Time.time);
+			EngineHost.Run(1f);
+			Assert.Equal((z, time), (car.position.z, Time.time));
+			GarageTests.Tap(UIManager.singleton.GetChildDialog("PauseDialog", false).transform.Find("ResumeButton"));
+			Text count = UIManager.singleton.GetChildDialog("ResumeCountdownDialog", false).GetComponentInChildren<Text>();
+			string counted = "";
+			for (int i = 0; i < 300 && Harness.Shown("ResumeCountdownDialog"); i++, EngineHost.Step())
+				counted += counted.EndsWith(count.text) ? "" : count.text;
+			Assert.Equal("321", counted);
+			EngineHost.Run(0.5f);
+			Assert.True(Hud().activeSelf && car.position.z > z && Time.time > time);
+
+			GameObject ai = esl.PrefabFactory.GetSpecific("AI Behemoths", "Behemoth", car.position + new Vector3(0f, 0f, 30f));
+			string points = ai.GetComponent<ScoreData>().OnDestroyPoints.ToString();
+			ai.GetComponent<HealthComp>().TakeDamage(1000f, ai.transform.position, car.gameObject, "homingWeapon");
+			Assert.Equal(points, Hud().GetComponentInChildren<HudFlyUpText>().m_text.text);
+			EngineHost.Run(1f);
+			Assert.Equal(points, Hud().transform.Find("Score").GetComponent<Text>().text);
+		}
+
 		// The width slider sizes its bar between its widths by its value.
 		[Fact]
 		public void WidthSliderSizesItsBar()
