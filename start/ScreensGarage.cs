@@ -70,6 +70,11 @@ namespace Echo.Start
 			garage.m_ColorHue = Ui(customize, "Hue", typeof(Slider)).GetComponent<Slider>();
 			garage.m_ColorSaturation = Ui(customize, "Saturation", typeof(Slider)).GetComponent<Slider>();
 			garage.m_ColorValue = Ui(customize, "Value", typeof(Slider)).GetComponent<Slider>();
+			// The sliders start at white (Awake's SetColorizor(Color.white), before the cars exist, moves none); a drag recolours the car.
+			garage.m_ColorValue.value = 1f;
+			garage.m_ColorHue.onValueChanged.AddPersistentListener(garage.OnHueChange);
+			garage.m_ColorSaturation.onValueChanged.AddPersistentListener(garage.OnSaturationChange);
+			garage.m_ColorValue.onValueChanged.AddPersistentListener(garage.OnValueChange);
 			GameObject price = Ui(panels, "PriceToPay");
 			garage.m_buyMessageText = Label(price, "BuyMessage");
 			garage.m_buyButton = Button(price, "BuyButton", garage.OnBuyButtonPressed);

@@ -57,10 +57,11 @@ namespace Echo.Start
 			fsm.FsmName = "Results";
 			dialog.m_fsm = fsm;
 			fsm.AddState("Idle").On("BeginResults", "CountScore");
-			// Count the total score up, the total's label enlarged meanwhile.
+			// Count the total score up from the best so far, the total's label enlarged meanwhile.
 			fsm.AddState("CountScore")
 				.Do(f => Debug.Log("Results: score " + Int(f, "scoreTotal") + " (distance " + Int(f, "scoreDistance") + ", enemies " + Int(f, "scoreEnemies")
 					+ "), high score before " + Int(f, "highScore") + ", xp +" + Int(f, "xpTotal") + (f.FsmVariables.GetFsmBool("rollover").Value ? ", level up" : "")))
+				.Do(f => dialog.m_highScoreText.text = "High score " + Int(f, "highScore").ToString("N0"))
 				.Do(f => dialog.MakeBig(dialog.m_scoreTotalText.gameObject, 1f))
 				.CallMethod("UpdateTotalScore")
 				.SendEventAfter("FINISHED", 1.25f)

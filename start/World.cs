@@ -47,7 +47,8 @@ namespace Echo.Start
 		public static GameObject PerformanceManagerPrefab()
 		{
 			GameObject go = Kit.Prefab("EchoPerformanceManager", typeof(EchoPerformanceManager));
-			Kit.Set(go.GetComponent<EchoPerformanceManager>(), "m_deviceLevel", EchoPerformanceManager.DevicePerformanceLevel.High);
+			// Low below 1 GB of memory, Medium from 1 GB, High from 2 GB.
+			Kit.Set(go.GetComponent<EchoPerformanceManager>(), "m_minMemorySizes", new[] { 0, 1024, 2048 });
 			return go;
 		}
 

@@ -4,8 +4,8 @@ namespace Echo
 {
 	/// <summary>
 	/// Device performance tier and what follows from it: how far the fog (and so the road built
-	/// ahead) reaches, and the render resolution divisor. The stand-in has no device query, so the
-	/// tier is the serialized one.
+	/// ahead) reaches, and the render resolution divisor. The tier is chosen from the device's
+	/// memory.
 	/// </summary>
 	public class EchoPerformanceManager : MonoBehaviour
 	{
@@ -17,8 +17,9 @@ namespace Echo
 			High
 		}
 
+		// Least system memory (MB) for each level, indexed by DevicePerformanceLevel.
 		[SerializeField]
-		private DevicePerformanceLevel m_deviceLevel = DevicePerformanceLevel.High;
+		private int[] m_minMemorySizes;
 
 		// Fog end distance per level, indexed by DevicePerformanceLevel.
 		[SerializeField]
@@ -37,14 +38,19 @@ namespace Echo
 		{
 			set
 			{
+				// Back to the full size, then down by the new divisor.
+				Screen.SetResolution(Screen.width * m_resolutionDivisor / value, Screen.height * m_resolutionDivisor / value, true);
 				m_resolutionDivisor = value;
-				if (Debug.isDebugBuild) Debug.Log("EchoPerformanceManager: resolution " + (Screen.width / m_resolutionDivisor) + "x" + (Screen.height / m_resolutionDivisor));
+				if (Debug.isDebugBuild) Debug.Log("EchoPerformanceManager: resolution " + Screen.width + "x" + Screen.height);
 			}
 		}
 
 		void Awake()
 		{
-			CurrentDPL = m_deviceLevel;
+			// The strongest level whose least memory the device has.
+			for (int i = 0; i < m_minMemorySizes.Length; i++)
+				if (SystemInfo.systemMemorySize >= m_minMemorySizes[i])
+					CurrentDPL = (DevicePerformanceLevel)i;
 		}
 
 		public void StartUp()

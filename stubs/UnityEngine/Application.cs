@@ -1,5 +1,6 @@
 // Stands in for UnityEngine.Application of the Unity engine: platform, data folders, product name,
 // frame rate, the device language (English) and the log callback. The host sets the platform and the persistent data folder (EngineHost).
+// Also UnityEngine.SystemInfo: the device's memory size in MB (set by the host, EngineHost.SystemMemorySize).
 using System.IO;
 
 namespace UnityEngine
@@ -53,5 +54,12 @@ namespace UnityEngine
 			LogCallback cb = logMessageReceived;
 			if(cb != null) cb(condition, stackTrace, type);
 		}
+	}
+
+	public static class SystemInfo
+	{
+		internal static int s_systemMemorySize = 8192;
+
+		public static int systemMemorySize { get { return s_systemMemorySize; } }
 	}
 }

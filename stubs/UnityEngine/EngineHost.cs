@@ -54,6 +54,13 @@ namespace UnityEngine
 
 		public static string ResourcesPath { get; set; }
 
+		// The device's memory in MB, as SystemInfo.systemMemorySize reports it.
+		public static int SystemMemorySize
+		{
+			get { return SystemInfo.s_systemMemorySize; }
+			set { SystemInfo.s_systemMemorySize = value; }
+		}
+
 		public static void SetScreen(int width, int height)
 		{
 			Screen.s_width = width;
@@ -73,7 +80,7 @@ namespace UnityEngine
 		}
 
 		// Destroys every object (DontDestroyOnLoad ones too) and clears scenes, coroutines, invokes, the clock,
-		// the screen and platform, and the modules' state (EngineModules.Reset).
+		// the screen, platform and memory size, and the modules' state (EngineModules.Reset).
 		public static void Reset()
 		{
 			foreach(GameObject go in s_objects.ToArray())
@@ -92,6 +99,7 @@ namespace UnityEngine
 			SetScreen(1280, 720);
 			Screen.orientation = ScreenOrientation.LandscapeLeft;
 			Application.s_platform = RuntimePlatform.LinuxPlayer;
+			SystemInfo.s_systemMemorySize = 8192;
 			EngineModules.Reset();
 		}
 

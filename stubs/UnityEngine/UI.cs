@@ -189,14 +189,30 @@ namespace UnityEngine.UI
 		public ButtonClickedEvent onClick { get { return m_OnClick; } }
 	}
 
-	/// <summary>value is kept within minValue..maxValue (set by the host, 0..1 by default).</summary>
+	/// <summary>value is kept within minValue..maxValue (set by the host, 0..1 by default); a change of value raises
+	/// onValueChanged (its listeners, wired as the Inspector's no-parameter calls, are not handed the value).</summary>
 	public class Slider : Selectable
 	{
+		[Serializable]
+		public class SliderEvent : UnityEvent { }
+
 		public float minValue = 0f;
 		public float maxValue = 1f;
 		[SerializeField] float m_Value;
+		[SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
 
-		public float value { get { return m_Value; } set { m_Value = Mathf.Clamp(value, minValue, maxValue); } }
+		public float value
+		{
+			get { return m_Value; }
+			set
+			{
+				float v = Mathf.Clamp(value, minValue, maxValue);
+				if(v == m_Value) return;
+				m_Value = v;
+				m_OnValueChanged.Invoke();
+			}
+		}
+		public SliderEvent onValueChanged { get { return m_OnValueChanged; } }
 	}
 
 	public class ScrollRect : MonoBehaviour

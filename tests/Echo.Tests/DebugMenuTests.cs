@@ -178,7 +178,7 @@ namespace Echo.Tests
 			EngineHost.Step();
 			Assert.Equal(ScreenOrientation.Portrait, Screen.orientation);
 			Assert.True(fps.enabled);
-			Assert.Equal(2, Kit.Get(esl.PerformanceManager, "m_resolutionDivisor"));
+			Assert.Equal(640, Screen.width);
 			Assert.Equal(1f / 60f, Time.maximumDeltaTime);
 			EngineHost.Step();
 			Assert.Contains(GUIHost.Drawn, c => c.Text.StartsWith("FPS: "));

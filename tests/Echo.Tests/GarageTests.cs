@@ -34,8 +34,8 @@ namespace Echo.Tests
 			return garage.CarSelectScrollRect.content.GetChild(index).GetComponentInChildren<GarageCarController2>();
 		}
 
-		// Garage: choosing a car, buying a skin and the colorizer spend coins and are saved, and the
-		// next run's car is the chosen one; back returns to the title.
+		// Garage: choosing a car, buying a skin and the colorizer spend coins and are saved, a slider
+		// drag recolours the shown car, and the next run's car is the chosen one; back returns to the title.
 		[Fact]
 		public void GarageChoicesAreBoughtSavedAndDriveTheNextRun()
 		{
@@ -66,9 +66,11 @@ namespace Echo.Tests
 			Assert.Equal(750, info.GetRequiredInfoItemInt(GameInfo.kTotalCoins));
 			Assert.True(info.IsKeyInInventory("CarColorizerCategory", "Spectre"));
 			Assert.True(garage.m_ColorHue.gameObject.activeSelf);
+			Color before = CellCar(garage, 0).SkinColor;
 			garage.m_ColorHue.value = 0.5f;
-			garage.OnHueChange();
 			Color chosen = CellCar(garage, 0).SkinColor;
+			Assert.NotEqual(before, chosen);
+			Assert.Equal(chosen, garage.m_selectedCarParent.GetComponentInChildren<GarageCarController2>().SkinColor);
 
 			Tap(Find(garage, "BackButton"));
 			Assert.False(Harness.Shown("GarageUI"));

@@ -125,6 +125,19 @@ namespace Echo.Tests
 			Assert.False(dialog.gameObject.activeSelf);
 		}
 
+		// A run below the best shows the best so far, not a new high score.
+		[Fact]
+		public void ALowerRunShowsTheEarlierBest()
+		{
+			EchoServiceLocator esl = Harness.Boot();
+			Session(esl, 2, 0, 50, 0).prevHighScore = 2000;
+			UIManager.singleton.ShowDialog("ResultsDialog2");
+			ResultsDialog2Controller dialog = (ResultsDialog2Controller)Dialog("ResultsDialog2");
+			EngineHost.Run(1.5f);
+			Assert.Equal("1,550", dialog.m_scoreTotalText.text);
+			Assert.Equal("High score 2,000", dialog.m_highScoreText.text);
+		}
+
 		// Without a level-up there is no loot; without bonus coins the buttons appear straight
 		// after the fill; done ends the game and goes to the title.
 		[Fact]

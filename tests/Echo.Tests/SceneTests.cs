@@ -122,8 +122,8 @@ namespace Echo.Tests
 			}
 		}
 
-		// The device's level sets the fog (so the road built ahead) and hides detail that a weaker
-		// device doesn't show.
+		// The device's level, from its memory, sets the fog (so the road built ahead) and hides detail
+		// that a weaker device doesn't show.
 		[Fact]
 		public void DevicePerformanceSetsFogAndDetail()
 		{
@@ -133,12 +133,13 @@ namespace Echo.Tests
 			GameObjectDPLController detail = Object.FindObjectOfType<GameObjectDPLController>();
 			Assert.True(detail.gameObject.activeSelf);
 
-			GameObject prefab = World.PerformanceManagerPrefab();
-			Kit.Set(prefab.GetComponent<EchoPerformanceManager>(), "m_deviceLevel", EchoPerformanceManager.DevicePerformanceLevel.Medium);
-			EchoPerformanceManager medium = Object.Instantiate(prefab).GetComponent<EchoPerformanceManager>();
-			Kit.Set(esl, "m_performanceManager", medium);
+			// A phone with 512 MB: level Low.
+			EngineHost.SystemMemorySize = 512;
+			EchoPerformanceManager small = Object.Instantiate(World.PerformanceManagerPrefab()).GetComponent<EchoPerformanceManager>();
+			Assert.Equal(EchoPerformanceManager.DevicePerformanceLevel.Low, small.CurrentDPL);
+			Kit.Set(esl, "m_performanceManager", small);
 			EchoSignalManager.Instance.EmitSignal("PrepForGameRestart");
-			Assert.Equal(700f, RenderSettings.fogEndDistance);
+			Assert.Equal(400f, RenderSettings.fogEndDistance);
 			detail.UpdateActiveState();
 			Assert.False(detail.gameObject.activeSelf);
 		}
