@@ -6,7 +6,7 @@ namespace Echo
 {
 	/// <summary>
 	/// The game flow, driven by "SetStateTrigger". After boot it loads the level scene and starts
-	/// the first run; the player's death (or the quit button) ends the run with the results
+	/// the first run (each run that starts spends a life); the player's death (or the quit button) ends the run with the results
 	/// dialog over the stopped game; the results dialog restarts a run itself (it emits
 	/// "PrepForGameRestart" and "StartGame"), or leads back to the title screen.
 	/// Created by EchoServiceLocator at boot, on its object, so it lives through scene loads.
@@ -56,6 +56,7 @@ namespace Echo
 				case "Player Restart":
 					// The results dialog emits "PrepForGameRestart" and "StartGame" right after this.
 					SetState("Running", trigger);
+					EchoServiceLocator.singleton.GameInfo.DecrementLives();
 					UIManager.singleton.ShowDialog("GameHud");
 					break;
 
@@ -90,6 +91,7 @@ namespace Echo
 				yield return null;
 			}
 			SetState("Running", "level loaded");
+			EchoServiceLocator.singleton.GameInfo.DecrementLives();
 			EchoSignalManager.Instance.EmitSignal("StartGame");
 			UIManager.singleton.ShowDialog("GameHud");
 		}

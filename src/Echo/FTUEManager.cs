@@ -114,6 +114,7 @@ namespace Echo
 			EchoServiceLocator.singleton.AiSpawner.ResetTimeSinceStart();
 			EchoServiceLocator.singleton.StatsManager.RecordStats = true;
 			((InGameHudInputHandler)EchoServiceLocator.singleton.InGameHud).EnablePauseButton( true );
+			VelvaLia.UIManager.singleton.CloseDialog( "FTUEGameDragDialog" );
 			
 			// Restore pickups
 			WeaponPickupSpawner weaponPickupSpawner = ((PrefabMap)EchoServiceLocator.singleton.PrefabMap).GetComponentInChildren<WeaponPickupSpawner>();

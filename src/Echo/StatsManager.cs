@@ -246,6 +246,8 @@ namespace Echo
 					{
 						missionExp += missionManager.GetExperienceForDifficulty(mission.Difficulty);
 						AddRunStat(kTotalMissionsCompleted, 1);
+						// rewarded, so its slot opens and refills after the refresh time
+						missionManager.RemoveMission(mission);
 					}
 				}
 			}

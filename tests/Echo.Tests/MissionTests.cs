@@ -111,6 +111,38 @@ namespace Echo.Tests
 			Assert.Equal(missions.GetManifestPrefabs().Select(m => m.MissionId).OrderBy(id => id), offered.OrderBy(id => id));
 		}
 
+		// Over runs: the tutorial's dialog goes with the tutorial; each run that starts spends a life,
+		// which the timer gives back; a mission completed in a run leaves its slot once rewarded, and
+		// the slot refills after the refresh time.
+		[Fact]
+		public void RunsSpendLivesAndCompletedMissionsMakeWay()
+		{
+			EchoServiceLocator esl = Harness.Boot();
+			Assert.Equal(GameInfo.MAX_LIVES - 1, esl.GameInfo.GetNumLives());
+			EchoSignalManager.Instance.EmitSignal<string>("SetStateTrigger", "End Game");
+			Assert.False(Harness.Shown("FTUEGameDragDialog"));
+
+			ResultsDialog2Controller results = (ResultsDialog2Controller)UIManager.singleton.GetChildDialog("ResultsDialog2", false);
+			results.ResultsPlayButtonPressedDoIt();
+			Assert.Equal(GameInfo.MAX_LIVES - 2, esl.GameInfo.GetNumLives());
+			esl.GameInfo.SetInfoItem(GameInfo.kNextEarnedLife, DateTime.UtcNow.AddSeconds(-1).ToBinary().ToString());
+			EngineHost.Step();
+			Assert.Equal(GameInfo.MAX_LIVES - 1, esl.GameInfo.GetNumLives());
+
+			MissionManager missions = esl.MissionManager;
+			MissionManifest done = missions.GetActiveManifests()[1];
+			foreach (KeyValuePair<string, float> stat in Share(done, 1f))
+				((Dictionary<string, float>)Kit.Get(esl.StatsManager, "m_runStats"))[stat.Key] = stat.Value;
+			EchoSignalManager.Instance.EmitSignal<string>("SetStateTrigger", "End Game");
+			EngineHost.Step();
+			Assert.Null(missions.GetActiveManifests()[1]);
+			Assert.True(missions.IsMissionComplete(done.MissionId));
+			Assert.True(esl.StatsManager.LastSessionStats.expPtsFromMissionsEarned > 0);
+			missions.SetRefreshTime(DateTime.Now.AddSeconds(-1));
+			EngineHost.Step();
+			Assert.NotNull(missions.GetActiveManifests()[1]);
+		}
+
 		// New weapons are announced once each, at the level where they start to drop; the special
 		// weapon's tutorial waits for its unlock level; a weapon is flagged for an upgrade when newly
 		// unlocked or when the coins cover its next stage, until the flag is seen.

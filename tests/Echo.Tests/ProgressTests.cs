@@ -47,8 +47,8 @@ namespace Echo.Tests
 		public void LivesRefillOverTime()
 		{
 			string folder = Harness.NewSaveFolder();
-			GameInfo gameInfo = Harness.Boot(folder).GameInfo;
-			gameInfo.DecrementLives(4);
+			GameInfo gameInfo = Harness.Boot(folder).GameInfo;   // the first run spent one
+			gameInfo.DecrementLives(3);
 			Assert.Equal(3, gameInfo.GetNumLives());
 			Assert.InRange(gameInfo.GetTimeToNextLife().TotalSeconds, 590, 600);
 
@@ -67,7 +67,7 @@ namespace Echo.Tests
 			gameInfo.RefillLives();
 			Assert.Equal(GameInfo.MAX_LIVES, gameInfo.GetNumLives());
 			gameInfo.SetLives(2);
-			Assert.Equal(2, Harness.Boot(folder).GameInfo.GetNumLives());
+			Assert.Equal(1, Harness.Boot(folder).GameInfo.GetNumLives());   // kept, less the next run's
 		}
 
 		// The gift is due a day after the last, "DailyGiftReady" comes once, the dialog adds the gift

@@ -47,8 +47,8 @@ namespace Echo.Tests
 		[Fact]
 		public void PauseSchedulesRemindersAndResumeCancelsThem()
 		{
-			GameInfo gameInfo = Harness.Boot().GameInfo;
-			gameInfo.DecrementLives(3);
+			GameInfo gameInfo = Harness.Boot().GameInfo;   // the first run spent one
+			gameInfo.DecrementLives(2);
 			AndroidJavaClass.Calls.Clear();
 			EngineHost.SendApplicationPause(true);
 			List<AndroidJavaCall> scheduled = AndroidJavaClass.Calls.Where(c => c.methodName == "SetNotification").ToList();
