@@ -57,7 +57,8 @@ namespace Echo.Start
 			fsm.FsmName = "Results";
 			dialog.m_fsm = fsm;
 			fsm.AddState("Idle").On("BeginResults", "CountScore");
-			// Count the total score up from the best so far, the total's label enlarged meanwhile.
+			// Count the total score up, the total's label enlarged meanwhile; the high score label
+			// shows the best so far until the count passes it.
 			fsm.AddState("CountScore")
 				.Do(f => Debug.Log("Results: score " + Int(f, "scoreTotal") + " (distance " + Int(f, "scoreDistance") + ", enemies " + Int(f, "scoreEnemies")
 					+ "), high score before " + Int(f, "highScore") + ", xp +" + Int(f, "xpTotal") + (f.FsmVariables.GetFsmBool("rollover").Value ? ", level up" : "")))

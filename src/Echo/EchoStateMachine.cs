@@ -6,9 +6,9 @@ namespace Echo
 {
 	/// <summary>
 	/// The game flow, driven by "SetStateTrigger". After boot it loads the level scene and starts
-	/// the first run (each run that starts spends a life); the player's death (or the quit button) ends the run with the results
-	/// dialog over the stopped game; the results dialog restarts a run itself (it emits
-	/// "PrepForGameRestart" and "StartGame"), or leads back to the title screen.
+	/// the first run (each run that starts spends a life); the player's death (or the quit button)
+	/// ends the run with the results dialog over the stopped game; the results dialog restarts a
+	/// run itself (it emits "PrepForGameRestart" and "StartGame"), or leads back to the title screen.
 	/// Created by EchoServiceLocator at boot, on its object, so it lives through scene loads.
 	/// </summary>
 	public class EchoStateMachine : MonoBehaviour
