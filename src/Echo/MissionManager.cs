@@ -100,8 +100,9 @@ namespace Echo
                 if (!string.IsNullOrEmpty(manifestId))
                 {
                     MissionManifest manifestPrefab = GetManifest(manifestId);
-                    // The id must match a prefab in Manifests. An unknown id makes GetManifest
-                    // return null.
+                    // An id that no prefab in Manifests has any more leaves its slot open.
+                    if (manifestPrefab == null)
+                        continue;
                     MissionManifest newManifest = Instantiate(manifestPrefab) as MissionManifest;
                     newManifest.transform.SetParent(transform);
                     newManifest.Load();

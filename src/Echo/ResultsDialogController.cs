@@ -325,6 +325,13 @@ namespace Echo
                     // screen.
                     m_xpEarned.text =  m_lastSession.expPtsFromDestructionEarned.ToString();
                     m_okButtonGameObject.SetActive(true);
+
+                    // The truncated steps can stop short of a level-up that the session holds.
+                    if (!m_anim_overranLevel && m_lastSession.baseExpPtsLevel + m_lastSession.expPtsFromDestructionEarned > m_lastSession.expPtsNeededForThis)
+                    {
+                        m_anim_level += 1;
+                        m_anim_overranLevel = true;
+                    }
                     
 		    if (m_anim_overranLevel)
                     {

@@ -31,8 +31,7 @@ namespace Echo
 
         private void Update()
         {
-            // The .gameObject access throws if PlayerCar itself is null.
-            if(EchoServiceLocator.singleton.PlayerCar.gameObject == null ||
+            if(EchoServiceLocator.singleton.PlayerCar == null ||
                 EchoServiceLocator.singleton.Target == null) { return; }
 
             UpdateLos();

@@ -53,10 +53,10 @@ namespace VelvaLia {
                     {
                                 if(Debug.isDebugBuild) Debug.Log( "TaldevanNotificationManager OnApplicationFocus: isFocus = " + isFocus );
                                 
-                                // If we are losing focus...
-                               if(!isFocus)
+                                // If we are gaining focus...
+                               if(isFocus)
                                {
-                                                // ... clear any outstanding notifications
+                                                // ... clear any outstanding notifications, as on resume
                                                 CancelLocalNotifications();
                                }
                    }
@@ -146,7 +146,7 @@ namespace VelvaLia {
                     /// </summary>
                     protected void ScheduleLocalNotification( int id, long secsDelay, string title, string message, Color32 bgColor, bool sound = false, bool vibrate = false, bool lights = true, string bigIcon = "", NotificationExecuteMode executeMode = NotificationExecuteMode.Inexact)
                     {       
-                                var notificationManager = new AndroidJavaClass( fullClassName );
+                                using var notificationManager = new AndroidJavaClass( fullClassName );
                                 if( notificationManager != null)
                                 {
                                                 // The argument order and types must match the Java
@@ -176,7 +176,7 @@ namespace VelvaLia {
                     {
                                 if(Debug.isDebugBuild) Debug.Log( "TaldevanNotificationManager CancelLocalNotifications" );
                                 
-                                var notificationManager = new AndroidJavaClass( fullClassName );
+                                using var notificationManager = new AndroidJavaClass( fullClassName );
                                 if( notificationManager != null)
                                 {
                                                 // Notifications are cancelled one id at a time. With

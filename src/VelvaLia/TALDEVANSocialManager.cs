@@ -294,19 +294,19 @@ namespace VelvaLia {
                                                                 // true only while a request is outstanding.
                                                                 m_isAchievementReporting = true;
                                                                 // Between 0 and 1, progress becomes whole steps:
-                                                                // 0.456 gives 45. IncrementAchievement adds these
-                                                                // steps to the stored count rather than setting it,
-                                                                // so repeated calls accumulate.
+                                                                // 0.456 gives 45. SetStepsAtLeast raises the stored
+                                                                // count to these steps, so a repeated report of the
+                                                                // same progress adds nothing.
                                                                 if (progress > 0.0 && progress < 1.0) {
-                                                                                // Use 'IncrementAchievement' method for PGP, because it displays proper progress popup.
-                                                                                GooglePlayGames.PlayGamesPlatform.Instance.IncrementAchievement(achievementID, (int)Mathf.Floor((float)progress * 100.0f), (bool success) => {
+                                                                                // Use the incremental steps of PGP, because it displays proper progress popup.
+                                                                                GooglePlayGames.PlayGamesPlatform.Instance.SetStepsAtLeast(achievementID, (int)Mathf.Floor((float)progress * 100.0f), (bool success) => {
                                                                                                 // Reset flag
                                                                                                 m_isAchievementReporting = false;
                                                                                                 if (success) {
-                                                                                                                if(Debug.isDebugBuild) Debug.Log( string.Format( "TaldevanSocialManager PGP.IncrementAchievement({0}, {1}) Success", achievementID, progress ) );
+                                                                                                                if(Debug.isDebugBuild) Debug.Log( string.Format( "TaldevanSocialManager PGP.SetStepsAtLeast({0}, {1}) Success", achievementID, progress ) );
                                                                                                 }
                                                                                                 else {
-                                                                                                                if(Debug.isDebugBuild) Debug.Log( string.Format( "TaldevanSocialManager PGP.IncrementAchievement({0}, {1}) Failed", achievementID, progress ) );
+                                                                                                                if(Debug.isDebugBuild) Debug.Log( string.Format( "TaldevanSocialManager PGP.SetStepsAtLeast({0}, {1}) Failed", achievementID, progress ) );
                                                                                                 }       
                                                                                 });
                                                                 }

@@ -2,7 +2,7 @@
 // platform that Activate() makes UnityEngine.Social's active one. Sign-in, scores, achievements
 // and users are handed on to the platform that Social had before (Unity's local one); the Play
 // Games calls of its own are kept for tests to read: LeaderboardUIShown (the board ids asked
-// for) and AchievementSteps (steps added up per achievement id). With DebugLogEnabled each call
+// for) and AchievementSteps (the steps reached per achievement id). With DebugLogEnabled each call
 // is logged. Reset() drops the instance.
 using System;
 using System.Collections.Generic;
@@ -60,13 +60,13 @@ namespace GooglePlayGames
 			LeaderboardUIShown.Add(leaderboardId);
 		}
 
-		/// <summary>Adds steps to the achievement's count and reports success.</summary>
-		public void IncrementAchievement(string achievementID, int steps, Action<bool> callback)
+		/// <summary>Raises the achievement's count to steps, if it is below, and reports success.</summary>
+		public void SetStepsAtLeast(string achievementID, int steps, Action<bool> callback)
 		{
-			Log("IncrementAchievement(" + achievementID + ", " + steps + ")");
+			Log("SetStepsAtLeast(" + achievementID + ", " + steps + ")");
 			int have;
 			AchievementSteps.TryGetValue(achievementID, out have);
-			AchievementSteps[achievementID] = have + steps;
+			AchievementSteps[achievementID] = Math.Max(have, steps);
 			if(callback != null) callback(true);
 		}
 

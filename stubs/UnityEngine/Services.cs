@@ -61,7 +61,7 @@ namespace UnityEngine
 	}
 
 	/// <summary>A Java class reached through JNI. No Java runs here: every static call is recorded in Calls.</summary>
-	public class AndroidJavaClass
+	public class AndroidJavaClass : IDisposable
 	{
 		public static readonly List<AndroidJavaCall> Calls = new List<AndroidJavaCall>();
 
@@ -75,5 +75,8 @@ namespace UnityEngine
 		}
 
 		public static void Reset() { Calls.Clear(); }
+
+		// No native handle here to release.
+		public void Dispose() { }
 	}
 }

@@ -39,6 +39,8 @@ namespace Echo.Tests
 			missions.RemoveMission(active[1]);
 			missions.RemoveMission(active[2]);
 			EngineHost.Step();
+			// A saved mission that the game no longer has leaves its slot open (the load stopped).
+			EchoServiceLocator.singleton.GameInfo.AddInventoryItemToCategory("MissionsCategory", string.Format(MissionManager.kActiveMissionKey, 1), "Retired");
 
 			missions = Harness.Boot(folder).MissionManager;
 			active = missions.GetActiveManifests();

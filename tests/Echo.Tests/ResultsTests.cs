@@ -249,6 +249,15 @@ namespace Echo.Tests
 			GarageTests.Tap(dialog.transform.Find("OKButtons/DoneButton"));
 			Assert.False(dialog.gameObject.activeSelf);
 			Assert.True(Dialog("TitleUI").gameObject.activeSelf);
+
+			// Fewer XP than frames still level up (the truncated steps never moved).
+			Session(esl, 1, 80, 50, 0);
+			dialog.transform.Find("LevelUp").gameObject.SetActive(false);
+			UIManager.singleton.ShowDialog("ResultsDialog2");
+			EngineHost.Run(3.3f);
+			Assert.Equal("2", dialog.transform.Find("Level").GetComponent<Text>().text);
+			Assert.Equal("10/250", dialog.transform.Find("NextLevelXP").GetComponent<Text>().text);
+			Assert.True(dialog.transform.Find("LevelUp").gameObject.activeSelf);
 		}
 
 		// ResultsLightning draws a bolt between its two points, alive from its delay for its

@@ -42,8 +42,8 @@ namespace Echo.Tests
 		}
 
 		// On pause the refuel reminder (lives below the maximum) and the daily-gift reminder are
-		// scheduled with their texts; resuming or losing focus cancels them; with full lives and the
-		// gift waiting nothing is scheduled.
+		// scheduled with their texts; resuming or regaining focus cancels them; with full lives and
+		// the gift waiting nothing is scheduled.
 		[Fact]
 		public void PauseSchedulesRemindersAndResumeCancelsThem()
 		{
@@ -64,9 +64,12 @@ namespace Echo.Tests
 			EngineHost.SendApplicationPause(false);
 			Assert.Equal(scheduled.Select(c => c.args[0]), AndroidJavaClass.Calls.Where(c => c.methodName == "CancelNotification").Select(c => c.args[0]));
 
+			// The focus lost with the pause keeps them (it cancelled them); regaining it cancels them.
 			EngineHost.SendApplicationPause(true);
 			AndroidJavaClass.Calls.Clear();
 			EngineHost.SendApplicationFocus(false);
+			Assert.Empty(AndroidJavaClass.Calls);
+			EngineHost.SendApplicationFocus(true);
 			Assert.Equal(2, AndroidJavaClass.Calls.Count(c => c.methodName == "CancelNotification"));
 
 			gameInfo.RefillLives();
@@ -79,7 +82,7 @@ namespace Echo.Tests
 
 		// Sign-in through Play Games loads the main leaderboard; scores and the 24 tiered
 		// achievements are reported from the stats totals: done tiers as reports of 100 %, tiers
-		// under way as Play Games increments, untouched ones not at all.
+		// under way as Play Games steps, untouched ones not at all.
 		[Fact]
 		public void SignInReportsScoresAndAchievements()
 		{
@@ -104,6 +107,12 @@ namespace Echo.Tests
 			Assert.Equal(new Dictionary<string, int> { { "ACHIEVEMENT_ID_BOSS_KILLS_2", 40 }, { "ACHIEVEMENT_ID_BOSS_KILLS_3", 4 }, { "ACHIEVEMENT_ID_DISTANCE_2", 25 }, { "ACHIEVEMENT_ID_DISTANCE_3", 2 } },
 				PlayGamesPlatform.Instance.AchievementSteps);
 			Assert.Equal(2, LocalSocialPlatform.Achievements.Count);
+
+			// Progress is reported as it stands, not added up (40 and then 60 made 100).
+			esl.GameInfo.AddInventoryItemToCategory(StatsManager.kStatsCategory, StatsManager.kTotalBossKills, "6");
+			social.ReportEndOfTurnAchievementProgress();
+			EngineHost.Step();
+			Assert.Equal(60, PlayGamesPlatform.Instance.AchievementSteps["ACHIEVEMENT_ID_BOSS_KILLS_2"]);
 		}
 	}
 }
