@@ -107,11 +107,14 @@ namespace Echo
 
 
             HorizontalScrollSnap scrollSnap = CarSelectScrollRect.GetComponent<HorizontalScrollSnap>();
-            // These handlers are added on every OnShow and never removed here, so each reopening
-            // adds another copy of each.
+            // Unsubscribed first, so each reopening keeps one copy of each handler.
+            scrollSnap.OnScreenChange -= OnScrollCellChange;
             scrollSnap.OnScreenChange += OnScrollCellChange;
+            scrollSnap.OnMoving -= OnMoving;
             scrollSnap.OnMoving += OnMoving;
+            scrollSnap.OnStopped -= OnStopped;
             scrollSnap.OnStopped += OnStopped;
+            scrollSnap.OnStarted -= OnStarted;
             scrollSnap.OnStarted += OnStarted;
 
             // The snap position, selection and orientation are applied one frame later, after the
@@ -246,11 +249,12 @@ namespace Echo
 
         /// <summary>
         /// Keeps manifest order and looks for a prefab named CodeName + "_Garage". A manifest with
-        /// no match adds nothing, which shifts later prototypes against their manifests.
+        /// no match is dropped, so each prototype stays paired with its manifest.
         /// </summary>
         private void  CreatCarPrototypesPrefabsList()
         {
             List<GameObject> garageCars = EchoServiceLocator.singleton.PrefabMap.GetAllPrefabsOfCatagory("Garage Cars");
+            m_carManifests.RemoveAll(manifest => !garageCars.Exists(car => car.name == manifest.CodeName + "_Garage"));
 
             foreach (CarManifest manifest in m_carManifests)
             {
@@ -391,14 +395,12 @@ namespace Echo
                 }
 
                 SkinManifest entry = skinController.GetSkin(lastskin);
+                // Only a matched skin is applied and coloured; OnColorizerChange reads the entry.
                 if(entry != null)
                 {
                     car.ChangeSkin(entry);
+                    OnColorizerChange(_carIndex, entry);
                 }
-
-                // Runs even if no skin matched; OnColorizerChange then reads a member of the null
-                // entry.
-                OnColorizerChange(_carIndex, entry);
             }
             else
             {

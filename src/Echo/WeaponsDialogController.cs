@@ -63,14 +63,15 @@ namespace Echo
 			SetupScrollViewContent();
 			RefreshUI();
 
-			// This subscribes on every show and nothing shown here unsubscribes, so repeated shows
-			// add more handlers.
+			// OnClose removes this handler, so reopening the dialog does not add another.
 			WeaponSelectScrollRect.GetComponent<HorizontalScrollSnap>().OnScreenChange += OnScrollCellChange;
 		}
 		
 		public override void OnClose()
 		{
 			base.OnClose();
+
+			WeaponSelectScrollRect.GetComponent<HorizontalScrollSnap>().OnScreenChange -= OnScrollCellChange;
 
 			// This undoes the ortho switch made in OnShow. The two calls must stay paired or the
 			// shared camera stays orthographic.
@@ -243,8 +244,8 @@ namespace Echo
 		}
 
 		/// <summary>
-		/// Destroy is deferred to the end of the frame, so the old children still count in
-		/// childCount until then.
+		/// Destroy is deferred to the end of the frame, so the old children are detached first and
+		/// no longer count in childCount.
 		/// </summary>
 		void ClearScrollViewContent()
 		{
@@ -258,11 +259,16 @@ namespace Echo
 			//Iterate over the cached gameobjects and destroy them
 			for(int i = 0; i < destroyList.Count; ++i)
 			{
+				destroyList[i].SetParent(null);
 				GameObject.Destroy(destroyList[i].gameObject);
 			}
 
 			// The preview clones are parented under WeaponImage and not under the scroll content,
-			// so clearing the dictionary does not destroy them.
+			// so they are destroyed here before the dictionary is cleared.
+			foreach(GameObject preview in weaponImage3DObjects.Values)
+			{
+				GameObject.Destroy(preview);
+			}
 			weaponImage3DObjects.Clear();
 		}
 

@@ -34,6 +34,12 @@ namespace Echo.Tests
 			return garage.CarSelectScrollRect.content.GetChild(index).GetComponentInChildren<GarageCarController2>();
 		}
 
+		// How many of the sound manager's sources are playing the named clip.
+		static int Plays(EchoServiceLocator esl, string clip)
+		{
+			return System.Linq.Enumerable.Count(esl.SoundManager.GetComponents<AudioSource>(), s => s.isPlaying && s.clip != null && s.clip.name == clip);
+		}
+
 		// Garage: choosing a car, buying a skin and the colorizer spend coins and are saved, a slider
 		// drag recolours the shown car, and the next run's car is the chosen one; back returns to the title.
 		[Fact]
@@ -174,11 +180,12 @@ namespace Echo.Tests
 		}
 	
 		// Slip: leaving and reopening the garage rebuilt its cells beside the old ones (the old
-		// cells' Transforms were destroyed, which the engine refuses) and kept the first visit's cars.
+		// cells' Transforms were destroyed, which the engine refuses) and kept the first visit's cars;
+		// and each opening added its carousel handlers again, so one swipe played the cycle sound twice.
 		[Fact]
 		public void ReopeningTheGarageReplacesItsCellsAndCars()
 		{
-			Harness.Boot();
+			EchoServiceLocator esl = Harness.Boot();
 			Garage garage = Open<Garage>("GarageUI");
 			Tap(Find(garage, "BackButton"));
 			garage = Open<Garage>("GarageUI");
@@ -189,6 +196,51 @@ namespace Echo.Tests
 			foreach (Transform copy in garage.m_selectedCarParent)
 				if (copy.gameObject.activeSelf) shown++;
 			Assert.Equal("1 of 3", shown + " of " + copies);
+
+			int playing = Plays(esl, "Garage Car cycle");
+			Tap(garage.CarSelectScrollRect.content.GetChild(0));
+			Assert.Equal(playing + 1, Plays(esl, "Garage Car cycle"));
+		}
+
+		// Slip: reopening the weapon screen added its strip handler again (one swipe played the cycle
+		// sound twice), kept the old large previews, and cleared the badge of the selected weapon (its
+		// upgrade now affordable) on a dying old cell instead of the new one.
+		[Fact]
+		public void ReopeningTheWeaponsDialogReplacesItsCellsAndPreviews()
+		{
+			EchoServiceLocator esl = Harness.Boot();
+			esl.GameInfo.SetInfoItem(GameInfo.kTotalCoins, "50");
+			esl.GameInfo.AddInventoryItemToCategory("FTUECategory", "HasSeenForceWeaponUpgradeFTUE", true.ToString());
+			WeaponsDialogController dialog = Open<WeaponsDialogController>("WeaponsDialog");
+			Tap(dialog.BackButton);
+			esl.GameInfo.SetInfoItem(GameInfo.kTotalCoins, "300");
+			dialog = Open<WeaponsDialogController>("WeaponsDialog");
+			Assert.Equal(4, dialog.WeaponSelectScrollRect.content.childCount);
+			Assert.Equal(3, dialog.WeaponImage.transform.childCount);
+			Assert.False(dialog.WeaponSelectScrollRect.content.GetChild(0).GetComponent<WeaponSelectCell>().BadgeImage.gameObject.activeSelf);
+
+			Tap(dialog.WeaponSelectScrollRect.content.GetChild(1));
+			Assert.Equal(1, Plays(esl, "Garage Car cycle"));
+		}
+
+		// Slip: a saved skin that no car has any more stopped the garage from opening, and a car with
+		// no garage model shifted the later cars onto the wrong names.
+		[Fact]
+		public void TheGarageOpensWithAGoneSkinOrAMissingGarageModel()
+		{
+			EchoServiceLocator esl = Harness.Boot();
+			esl.GameInfo.AddInventoryItemToCategory("LastCarSkins", "Spectre_lastskin", "Spectre_Blue");
+			CarManifest phantom = ScriptableObject.CreateInstance<CarManifest>();
+			phantom.CodeName = "Phantom";
+			phantom.DisplayName = "loc_car_Phantom";
+			phantom.GarageIndex = -1;
+			esl.InventoryManager.AddAvailableCarManifest(phantom);
+			Garage garage = Open<Garage>("GarageUI");
+			Assert.Equal(3, garage.CarSelectScrollRect.content.childCount);
+			Assert.Equal("Roadster", garage.m_selectedCarNameText.text);
+
+			Tap(garage.CarSelectScrollRect.content.GetChild(0));
+			Assert.Equal("Spectre", garage.m_selectedCarNameText.text);
 		}
 
 		// Slip: with a weapon that has no 3D icon, the preview loops stopped at the number of icons,
