@@ -196,10 +196,11 @@ namespace Echo
 				 		float fInterval;
 						if ( float.TryParse ( burstInterval, out fInterval ) )
 						{
-				 			burstFireManager.BurstInterval = fInterval;
-							// The timer is reset together with the interval, so a new interval
+							// The timer is reset when the interval changes, so a new interval
 							// takes effect at once and not after the old countdown ends.
-							burstFireManager.BurstTimer = fInterval;
+							if ( fInterval != burstFireManager.BurstInterval )
+								burstFireManager.BurstTimer = fInterval;
+				 			burstFireManager.BurstInterval = fInterval;
 						}
 						else
 							burstFireManager.BurstInterval = -1000;
@@ -229,13 +230,13 @@ namespace Echo
 				}
 				
 				GUILayout.BeginHorizontal ( );
-				// A new shot starts with the first launcher and the first projectile type and
-				// becomes the selected shot. This needs both lists to be non-empty.
+				// A new shot starts with the first launcher and the first projectile type, if there
+				// are any, and becomes the selected shot.
 				if ( GUILayout.Button ( "Add Managed Shot" ) )
 				{
 					ManagedShot managedShot = new ManagedShot ( );
-					managedShot.m_launcher = m_weapLaunchers[0];
-					managedShot.m_projectileType = m_projectileTypes[0];
+					managedShot.m_launcher = m_weapLaunchers.Count > 0 ? m_weapLaunchers[0] : null;
+					managedShot.m_projectileType = m_projectileTypes.Count > 0 ? m_projectileTypes[0] : null;
 					fireManager.m_managedShots.Add ( managedShot );
 					m_managedShotIndex = fireManager.m_managedShots.Count - 1;
 				}
@@ -307,8 +308,9 @@ namespace Echo
 					managedShot.m_launcher = m_weapLaunchers[0];
 				}
 				
-				if ( managedShot.m_launcher != null && 
-					m_weapLaunchers.Count > 0 )
+				// A launcher not among those found on the car hides the selector, as an unknown
+				// type does.
+				if ( m_weapLaunchers.Contains ( managedShot.m_launcher ) )
 				{
 					GUILayout.BeginHorizontal ( );
 					m_weapLauncherIndex = m_weapLaunchers.IndexOf ( managedShot.m_launcher );

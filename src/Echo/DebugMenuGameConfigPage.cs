@@ -114,8 +114,7 @@ namespace Echo
                     m_levelTypeOverride = LevelTypeOverride.Day;
                 }
                 
-                // Choosing None leaves both override flags as they were, so the last Night or Day
-                // override stays in effect.
+                // Choosing None clears both override flags.
                 if (m_levelTypeOverride == LevelTypeOverride.Day)
                 {
                     EchoServiceLocator.singleton.GameInfo.DayLevelOverride = true;
@@ -123,6 +122,10 @@ namespace Echo
                 } else if (m_levelTypeOverride == LevelTypeOverride.Night)
                 {
                     EchoServiceLocator.singleton.GameInfo.NightLevelOverride = true;
+                    EchoServiceLocator.singleton.GameInfo.DayLevelOverride = false;
+                } else
+                {
+                    EchoServiceLocator.singleton.GameInfo.NightLevelOverride = false;
                     EchoServiceLocator.singleton.GameInfo.DayLevelOverride = false;
                 }
             }                
@@ -141,6 +144,10 @@ namespace Echo
                 } else if (m_levelTypeOverride == LevelTypeOverride.Night)
                 {
                     EchoServiceLocator.singleton.GameInfo.NightLevelOverride = true;
+                    EchoServiceLocator.singleton.GameInfo.DayLevelOverride = false;
+                } else
+                {
+                    EchoServiceLocator.singleton.GameInfo.NightLevelOverride = false;
                     EchoServiceLocator.singleton.GameInfo.DayLevelOverride = false;
                 }
             }            

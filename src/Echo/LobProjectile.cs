@@ -102,13 +102,13 @@ namespace Echo
                 HealthComp hc = other_go.GetComponent<HealthComp>();
                 if (hc != null)
                 {
-                    // Hit a fodder
-                    m_directHitObj = other_go;
                     CarScript targetCarScript = other_go.GetComponentInParent<CarScript>();
                     // Hits on the firing car are ignored; with no owner, every tagged target
                     // counts.
                     if (m_car == null || m_car != targetCarScript)
                     {
+                        // Hit a fodder
+                        m_directHitObj = other_go;
                         SimpleLogChannels.SLC.Log("PROJECTILE HIT: " + other_go.name, "Lob", LogType.Log);
                         float directHitDamageModifier = EchoServiceLocator.singleton.GameInfo.GetWeaponDirectHitDamageModifier(m_weaponId);
                         // A zero direct-hit modifier means unset, and the general damage modifier

@@ -143,10 +143,13 @@ namespace Echo
             foreach (PlaySessionInvoiceEntry entry in m_playSessionInvoice)
             {
                 var request = AssetBundleManager.LoadAssetAsync(entry.BundleName, entry.AssetName, entry.AssetType);
-                // A null request ends the coroutine early. The loaded-bundle set and the invoice
-                // are then left unchanged.
+                // A null request ends the coroutine early. The invoice is then left unchanged,
+                // and the bundles it may have loaded so far join the loaded set.
                 if (request == null)
+                {
+                    m_loadedBundles.UnionWith(newBundles);
                     yield break;
+                }
                 yield return StartCoroutine(request);
             
 
