@@ -199,11 +199,12 @@ namespace Echo
 			_waveSet = m_waveSets[waveRampIndex];
 			// Rerolls until the pick differs from the last boss or helicopter type, so the same
 			// one never comes twice in a row. If every entry in the set has the type just spawned,
-			// this loop never ends.
-			while ( (m_prevTypeSpawned == AiType.BossCream && _waveSet.m_waveDefs[randomWaveIndex].m_type == AiType.BossCream) 
+			// the pick is kept.
+			while ( ((m_prevTypeSpawned == AiType.BossCream && _waveSet.m_waveDefs[randomWaveIndex].m_type == AiType.BossCream) 
 			       || (m_prevTypeSpawned == AiType.BossGhost && _waveSet.m_waveDefs[randomWaveIndex].m_type == AiType.BossGhost)
 			       || (m_prevTypeSpawned == AiType.BossJet && _waveSet.m_waveDefs[randomWaveIndex].m_type == AiType.BossJet)
 			       || (m_prevTypeSpawned == AiType.Copter && _waveSet.m_waveDefs[randomWaveIndex].m_type == AiType.Copter))
+			       && _waveSet.m_waveDefs.Exists(d => d.m_type != m_prevTypeSpawned))
 			{
 				randomWaveIndex = UnityEngine.Random.Range(0, numWavesInSet);
 			}
@@ -218,11 +219,12 @@ namespace Echo
 			int randomWaveIndex = UnityEngine.Random.Range(0, numWavesInSet);
 			
 			// Same rule as the pick for the next wave, applied to the current set. A set made only
-			// of the last spawned boss or copter type would spin here forever.
-			while ( (m_prevTypeSpawned == AiType.BossCream && m_curWaveSet.m_waveDefs[randomWaveIndex].m_type == AiType.BossCream) 
+			// of the last spawned boss or copter type keeps its pick.
+			while ( ((m_prevTypeSpawned == AiType.BossCream && m_curWaveSet.m_waveDefs[randomWaveIndex].m_type == AiType.BossCream) 
 			       || (m_prevTypeSpawned == AiType.BossGhost && m_curWaveSet.m_waveDefs[randomWaveIndex].m_type == AiType.BossGhost)
 			       || (m_prevTypeSpawned == AiType.BossJet && m_curWaveSet.m_waveDefs[randomWaveIndex].m_type == AiType.BossJet)
 			       || (m_prevTypeSpawned == AiType.Copter && m_curWaveSet.m_waveDefs[randomWaveIndex].m_type == AiType.Copter))
+			       && m_curWaveSet.m_waveDefs.Exists(d => d.m_type != m_prevTypeSpawned))
 			{   
 				randomWaveIndex = UnityEngine.Random.Range(0, m_curWaveSet.m_waveDefs.Count);
 			}
@@ -239,17 +241,19 @@ namespace Echo
 			    || m_prevTypeSpawned == AiType.Copter )
 			{
 				// After a boss or copter, a Behemoth is also refused, though Behemoth is never
-				// recorded as the previous type by this rule. The loop does not end if the current
-				// set holds only these types.
-				while ( m_typeToSpawn == AiType.BossCream 
+				// recorded as the previous type by this rule. If the current set holds only these
+				// types, the type in hand is kept.
+				while ( (m_typeToSpawn == AiType.BossCream 
 				       || m_typeToSpawn == AiType.BossGhost 
 				       || m_typeToSpawn == AiType.BossJet
 					   || m_typeToSpawn == AiType.Copter
 					   || m_typeToSpawn == AiType.Behemoth)
+					   && m_curWaveSet.m_waveDefs.Exists(d => d.m_type != AiType.BossCream && d.m_type != AiType.BossGhost && d.m_type != AiType.BossJet && d.m_type != AiType.Copter && d.m_type != AiType.Behemoth))
 				{
 					// randomly pick another from this wave.
 					int randomWaveIndex = UnityEngine.Random.Range(0, m_curWaveSet.m_waveDefs.Count);
-					m_typeToSpawn = m_curWaveSet.m_waveDefs[randomWaveIndex].m_type;
+					m_curWaveDef = m_curWaveSet.m_waveDefs[randomWaveIndex];
+					m_typeToSpawn = m_curWaveDef.m_type;
 				}
 			}
 		}
@@ -306,8 +310,10 @@ namespace Echo
 					
 					// Rerolls from the current set until the road layout allows the type. The next
 					// type was saved first so the hazard checks in createSmartAi still see it. If
-					// the layout blocks every type in the set, this loop does not end.
-					while ( IsSpawnTypeIsRestrictedByCurrentBuildOut() )
+					// the layout blocks every type in the set (each is tried in turn as the type to
+					// spawn, then the pick is put back), the pick is kept.
+					while ( IsSpawnTypeIsRestrictedByCurrentBuildOut()
+					       && m_curWaveSet.m_waveDefs.Exists(d => { AiType picked = m_typeToSpawn; m_typeToSpawn = d.m_type; bool allowed = !IsSpawnTypeIsRestrictedByCurrentBuildOut(); m_typeToSpawn = picked; return allowed; }) )
 					{
 						m_typeToSpawn = PickAnotherWaveOutOfCurrentSet();
 					}

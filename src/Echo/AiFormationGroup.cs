@@ -107,7 +107,12 @@ namespace Echo
         /// </summary>
         public void FormationAiDied(GameObject _fai)
         {
+            int index = m_fCars.IndexOf( _fai );
             m_fCars.Remove( _fai );
+            // Later cars shift down one, so the next car to wake does too.
+            if ( index < m_wakeUpIndex ) {
+                m_wakeUpIndex--;
+            }
             if ( m_fCars.Count == 0 ) {
                 Destroy( gameObject );
             }

@@ -96,6 +96,18 @@ namespace Echo
         /// </summary>
         void Start()
         {
+            // A car disabled while stunned comes back unstunned, as at the stun's expiry, so the
+            // cache below finds its weapons enabled and no leftover stun blows it up.
+            if (m_stunTimer > 0)
+            {
+                m_stunTimer = 0.0f;
+                m_enabledFireManagers.ForEach(x => x.enabled = true);
+                if (m_stunPFX != null)
+                {
+                    VelvaLia.Util.Impl.TALDEVANGameObject.Exterminate(m_stunPFX);
+                }
+            }
+
             // Caches only the FireManagers enabled at spawn. A stun disables these and its expiry
             // re-enables them, so managers that started disabled stay disabled.
             m_enabledFireManagers = gameObject.GetComponentsInChildren<FireManager>().ToList().FindAll(x =>

@@ -208,8 +208,10 @@ namespace Echo
 			m_splineAnim.tVal = 0f;
 			m_splineAnim.Evaluate();
 
-			m_leftFireManager.ClearDelayedShots();
-			m_rightFireManager.ClearDelayedShots();
+			if( m_leftFireManager != null )
+				m_leftFireManager.ClearDelayedShots();
+			if( m_rightFireManager != null )
+				m_rightFireManager.ClearDelayedShots();
 
 			// Pending spline commands are dropped so no queued Shoot call reaches a destroyed
 			// helicopter.
@@ -233,8 +235,10 @@ namespace Echo
 			m_splineAnim.tVal = 0f;
 			m_splineAnim.Evaluate();
 
-			m_leftFireManager.ClearDelayedShots();
-			m_rightFireManager.ClearDelayedShots();
+			if( m_leftFireManager != null )
+				m_leftFireManager.ClearDelayedShots();
+			if( m_rightFireManager != null )
+				m_rightFireManager.ClearDelayedShots();
 
 			m_splineAnim.ClearDelayedCommands();
 

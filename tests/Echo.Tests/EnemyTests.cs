@@ -2,11 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Linq;
+using System.Threading.Tasks;
 using Echo.Start;
 using SplineKitPro;
 using UnityEngine;
 using Xunit;
 using AiType = Echo.AiChaserSpawnerScript.AiType;
+using WaveDef = Echo.AiChaserSpawnerScript.WaveDef;
 
 namespace Echo.Tests
 {
@@ -89,9 +91,40 @@ namespace Echo.Tests
 			Assert.Equal(esl.AiSpawner.m_waveSets.Count - 1, esl.AiSpawner.m_CurrentWaveRampIndex);
 		}
 
+		// A set of copters only, refused by a tunnel and then by the copter just spawned, still
+		// spawns a copter (the rerolls never ended); a reroll after it takes its pick's car count.
+		[Fact]
+		public void WaveRerollsEndWhenTheSetHasNothingElseAndCountTheirPick()
+		{
+			EchoServiceLocator esl = Harness.BootPastTutorial();
+			AiChaserSpawnerScript spawner = esl.AiSpawner;
+			AiChaserSpawnerScript.WaveSet set = new AiChaserSpawnerScript.WaveSet { m_time = 1000f };
+			set.m_waveDefs.Add(new WaveDef { m_type = AiType.Copter, m_min = 1, m_max = 1 });
+			spawner.m_waveSets = new List<AiChaserSpawnerScript.WaveSet> { set };
+			Kit.Set(Kit.Set(spawner, "m_nextWaveSet", set), "m_nextWaveDef", set.m_waveDefs[0]);
+			GameObject tunnel = new GameObject("Tunnel");
+			esl.LaneBuilder.TunnelBlocks.Add(tunnel);
+			for (int wave = 1; wave <= 2; wave++)
+			{
+				Task task = Task.Run(() => { while (spawner.NumAiWavesSpawned < wave) EngineHost.Step(); });
+				Assert.True(task.Wait(5000), "wave " + wave + " froze");
+				Assert.Equal(AiType.Copter, spawner.CurrentSpawnType);
+				UnityEngine.Object.Destroy(spawner.AiCars[0]);
+			}
+			Task pick = Task.Run(() => typeof(AiChaserSpawnerScript).GetMethod("PickAnotherWaveOutOfCurrentSet", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(spawner, null));
+			Assert.True(pick.Wait(5000), "the pick froze");
+			esl.LaneBuilder.TunnelBlocks.Remove(tunnel);
+			set.m_waveDefs.Add(new WaveDef { m_type = AiType.Chaser, m_min = 3, m_max = 3 });
+			while (spawner.NumAiWavesSpawned < 3)
+				EngineHost.Step();
+			Assert.Equal(AiType.Chaser, spawner.CurrentSpawnType);
+			Assert.Equal(3, Kit.Get(spawner, "m_numSmartAiToSpawn"));
+		}
+
 		// The spawner's custom group (SpawnCustomGroup: private, and nothing in the game calls it or
 		// fills its list) spawns its first formation, whose cars wake one by one; cars that die
-		// meanwhile are skipped (the wake-up threw).
+		// meanwhile are skipped (the wake-up threw), and the car after them still wakes (it was
+		// skipped too).
 		[Fact]
 		public void CustomGroupSpawnsAFormationThatWakesItsCarsAndSurvivesLosingThem()
 		{
@@ -104,8 +137,12 @@ namespace Echo.Tests
 			Transform cars = group.transform;
 			Assert.Equal(3, cars.childCount);
 			Assert.Equal(esl.PlayerCar.Speed * 1.25f, cars.GetChild(0).GetComponent<CarScript>().Speed, 1);
+			CarScript last = cars.GetChild(2).GetComponent<CarScript>();
 			UnityEngine.Object.Destroy(cars.GetChild(0).gameObject);
 			UnityEngine.Object.Destroy(cars.GetChild(1).gameObject);
+			for (int f = 0; f < 90 && last.Speed != esl.PlayerCar.Speed * 1.25f; f++)
+				EngineHost.Step();
+			Assert.Equal(esl.PlayerCar.Speed * 1.25f, last.Speed);
 			EngineHost.Run(2f);
 			Assert.Empty(errors);
 			UnityEngine.Object.Destroy(cars.GetChild(0).gameObject);
@@ -134,6 +171,13 @@ namespace Echo.Tests
 			Assert.False(guns.enabled);
 			EngineHost.Run(0.6f);
 			Assert.True(guns.enabled);
+			// A car disabled while stunned comes back armed and unstunned.
+			brain.HitByLightning(null, null, 0.2f, true);
+			ai.SetActive(false);
+			ai.SetActive(true);
+			EngineHost.Run(0.3f);
+			Assert.True(guns.enabled);
+			Assert.False(ai.GetComponent<CarScript>().Tumbling);
 
 			brain.HitByLightning(null, null, 0.2f, true);
 			EngineHost.Run(0.3f);
@@ -273,6 +317,16 @@ namespace Echo.Tests
 			EngineHost.Run(2f);
 			Assert.Equal(2, done.Count);
 			Assert.True(cone == null);
+			// Without its left gun it is still removed when shot down, and one without its right gun
+			// at its spline's end (their teardown threw).
+			GameObject other = esl.PrefabFactory.GetRandom("AI Helicopters", esl.PlayerCar.transform.position + new Vector3(0f, 30f, 80f));
+			other.GetComponent<SKSplineAnimator>().Run = false;
+			Kit.Set(other.GetComponent<EnemyHeliBrain>(), "m_rightFireManager", null);
+			EngineHost.Step();
+			Kill(copter);
+			other.SendMessage("SplineAnimatorFinish");
+			EngineHost.Step();
+			Assert.True(copter == null && other == null, "removed");
 		}
 	}
 }
