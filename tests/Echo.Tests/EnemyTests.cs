@@ -15,13 +15,6 @@ namespace Echo.Tests
 	// Issue 10: waves, lane navigation, bosses, the copter and the droppers.
 	public class EnemyTests
 	{
-		static List<string> Errors()
-		{
-			List<string> errors = new List<string>();
-			Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(text); };
-			return errors;
-		}
-
 		static void Kill(GameObject ai)
 		{
 			ai.GetComponent<HealthComp>().TakeDamage(10000f, ai.transform.position, EchoServiceLocator.singleton.PlayerCar.gameObject, "homingWeapon");
@@ -129,7 +122,7 @@ namespace Echo.Tests
 		public void CustomGroupSpawnsAFormationThatWakesItsCarsAndSurvivesLosingThem()
 		{
 			EchoServiceLocator esl = Harness.Boot();
-			List<string> errors = Errors();
+			List<string> errors = Harness.Errors();
 			((List<AiFormationGroup>)Kit.Get(esl.AiSpawner, "m_formationGroups")).Add(Vehicles.FormationGroupPrefab((PrefabMap)esl.PrefabMap));
 			typeof(AiChaserSpawnerScript).GetMethod("SpawnCustomGroup", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(esl.AiSpawner, null);
 			AiFormationGroup group = UnityEngine.Object.FindObjectOfType<AiFormationGroup>();

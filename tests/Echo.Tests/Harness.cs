@@ -1,6 +1,7 @@
 // Boots the game through the start's own scene builders, as a fresh program would, in a save
 // folder of the test's own.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using Echo.Start;
@@ -21,6 +22,14 @@ namespace Echo.Tests
 		public static bool Shown(string dialog)
 		{
 			return VelvaLia.UIManager.singleton.GetChildDialog(dialog, false).gameObject.activeSelf;
+		}
+
+		// The exceptions and errors logged from now on.
+		public static List<string> Errors()
+		{
+			List<string> errors = new List<string>();
+			Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(text); };
+			return errors;
 		}
 
 		// The sound manager's source playing the named clip, or null.

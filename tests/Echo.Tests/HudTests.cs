@@ -139,11 +139,10 @@ namespace Echo.Tests
 			Assert.Equal("Reticle stage 0", reticle.sprite.name);
 
 			// With no player car it waits (it threw on the car's gameObject).
-			int exceptions = 0;
-			Application.logMessageReceived += (text, stack, type) => exceptions += type == LogType.Exception ? 1 : 0;
+			List<string> errors = Harness.Errors();
 			esl.PlayerCar = null;
 			reticle.SendMessage("Update");
-			Assert.Equal(0, exceptions);
+			Assert.Empty(errors);
 		}
 
 		// The quit button ends the run: the results replace the HUD.
