@@ -155,7 +155,7 @@ namespace VelvaLia {
                                                 // becomes 3600000.
                                                 notificationManager.CallStatic ("SetNotification", new object[]{
                                                                 id,                                                             // schedule id
-                                                                (long)secsDelay * 1000,                // schedule time
+                                                                secsDelay * 1000,        // schedule time
                                                                 title,                                                          // title
                                                                 message,                                        // msg
                                                                 message,                                        // msg shows in notification bar

@@ -90,7 +90,7 @@ namespace VelvaLia.Math {
             // becomes 2 pi minus it and the direction flips. Example: from 0.1 to 6.0, the gap of
             // 5.9 becomes about 0.383, moving downward.
             absDistance = Select(diff, (float)(2 * System.Math.PI - absDistance), absDistance);
-            sign = Select(diff, (int)-sign, (int)sign);
+            sign = Select(diff, -sign, sign);
 
             // Multiply the absolute distance by the percentage to move.
             // Clamp it so it never overshoots (max) and if it's really small, 
@@ -195,7 +195,7 @@ namespace VelvaLia.Math {
             // or the absolute distance substracted from the max angle available for the absolute distance (2*Pi) (and thus the sign changes as well)
             float diff = absDistance - Mathf.PI;
             absDistance = Select(diff, Mathf.PI * 2.0f - absDistance, absDistance);
-            sign = Select(diff, (int)-sign, (int)sign);
+            sign = Select(diff, -sign, sign);
 
             // Multiply the absolute distance by the percentage to move.
             // Clamp it so it never overshoots (max) and if it's really small, 

@@ -125,7 +125,7 @@ namespace VelvaLia.Util.Impl {
 
         GameObject CreateCopy(GameObject prefab)
         {
-            GameObject obj = Instantiate(prefab, transform) as GameObject;
+            GameObject obj = Instantiate(prefab, transform);
             obj.SetActive(false);
             m_copies.Add(obj, new PooledCopy { prefab = prefab });
             foreach(IPoolable poolable in obj.GetComponents<IPoolable>())
