@@ -19,8 +19,8 @@ public class CarCameraMgr : MonoBehaviour
 	
 	public void StartUp() 
 	{
-		m_portraitChaseCamera = Instantiate(portraitChaseCameraPrefab) as GameObject;
-		m_landscapeChaseCamera = Instantiate(landscapeChaseCameraPrefab) as GameObject;
+		m_portraitChaseCamera = Instantiate(portraitChaseCameraPrefab);
+		m_landscapeChaseCamera = Instantiate(landscapeChaseCameraPrefab);
 
 		m_portraitChaseCamera.transform.parent = gameObject.transform;
 		m_landscapeChaseCamera.transform.parent = gameObject.transform;

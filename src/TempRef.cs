@@ -6,8 +6,4 @@ using UnityEngine;
 public class TempRef : MonoBehaviour
 {
     public GameObject[] m_prefabs;
-
-    public TempRef ()
-    {
-    }
 }

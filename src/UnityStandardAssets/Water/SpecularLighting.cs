@@ -9,10 +9,6 @@ namespace UnityStandardAssets.Water
 		public Transform specularLight;
 		private WaterBase m_WaterBase;
 
-		public SpecularLighting ()
-		{
-		}
-
 		public void Start ()
 		{
 			m_WaterBase = (WaterBase)gameObject.GetComponent (typeof(WaterBase));
