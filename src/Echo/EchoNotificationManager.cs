@@ -43,13 +43,13 @@ namespace Echo
             // Only schedules while lives are below the cap of 7; at or above it there is nothing
             // to refill.
             int numLives = EchoServiceLocator.singleton.GameInfo.GetNumLives();
-            if(numLives < 7) {
-                int maxNumLives = 7;
+            if(numLives < GameInfo.MAX_LIVES) {
+                int maxNumLives = GameInfo.MAX_LIVES;
                 GameInfo gi = EchoServiceLocator.singleton.GameInfo;
                 System.TimeSpan timeToFullLives = gi.GetTimeToNextLife();
                 // Each life after the next one takes 600 seconds. Example: 4 lives and 120 s to
                 // the next gives (7-4-1)*600+120 = 1320 s until full.
-                long newTime = (maxNumLives - numLives - 1) * 600 + (long) timeToFullLives.TotalSeconds;
+                long newTime = (maxNumLives - numLives - 1) * GameInfo.LIVES_EARNED_TIME + (long) timeToFullLives.TotalSeconds;
                 string mString = EchoServiceLocator.singleton.LocMgr.GetLocalizedString("loc_Refueled_Notification_1");
                 ScheduleLocalNotification(newTime, mString);
             }
