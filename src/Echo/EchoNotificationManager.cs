@@ -46,10 +46,10 @@ namespace Echo
             if(numLives < GameInfo.MAX_LIVES) {
                 int maxNumLives = GameInfo.MAX_LIVES;
                 GameInfo gi = EchoServiceLocator.singleton.GameInfo;
-                System.TimeSpan timeToFullLives = gi.GetTimeToNextLife();
+                System.TimeSpan timeToNextLife = gi.GetTimeToNextLife();
                 // Each life after the next one takes 600 seconds. Example: 4 lives and 120 s to
                 // the next gives (7-4-1)*600+120 = 1320 s until full.
-                long newTime = (maxNumLives - numLives - 1) * GameInfo.LIVES_EARNED_TIME + (long) timeToFullLives.TotalSeconds;
+                long newTime = (maxNumLives - numLives - 1) * GameInfo.LIVES_EARNED_TIME + (long) timeToNextLife.TotalSeconds;
                 string mString = EchoServiceLocator.singleton.LocMgr.GetLocalizedString("loc_Refueled_Notification_1");
                 ScheduleLocalNotification(newTime, mString);
             }
