@@ -669,21 +669,18 @@ namespace Echo
 
         public void OnHueChange()
         {
-            float hue = m_ColorHue.value;
             Color c = HSVSlidersToColor();
             PushColorChange(c);
         }
 
         public void OnSaturationChange()
         {
-            float s = m_ColorSaturation.value;
             Color c = HSVSlidersToColor();
             PushColorChange(c);
         }
 
         public void OnValueChange()
         {
-            float value = m_ColorValue.value;
             Color c = HSVSlidersToColor();
             PushColorChange(c);
         }
