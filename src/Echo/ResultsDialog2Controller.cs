@@ -140,7 +140,7 @@ namespace Echo
         public void SpawnLootParticle()
         {
             // Spawns at zero scale under the parent and grows to 6 over one second.
-            GameObject lootfx = Instantiate(m_lootPrizeFx) as GameObject;
+            GameObject lootfx = Instantiate(m_lootPrizeFx);
             lootfx.transform.parent = m_lookPrizeFxParent;
             lootfx.transform.localPosition = Vector3.zero;
             lootfx.transform.localScale = Vector3.zero;
