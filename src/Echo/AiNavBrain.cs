@@ -110,11 +110,7 @@ namespace Echo
 
             // Caches only the FireManagers enabled at spawn. A stun disables these and its expiry
             // re-enables them, so managers that started disabled stay disabled.
-            m_enabledFireManagers = gameObject.GetComponentsInChildren<FireManager>().ToList().FindAll(x =>
-            {
-                bool y = true;
-                return x.enabled == y;
-            });
+            m_enabledFireManagers = gameObject.GetComponentsInChildren<FireManager>().ToList().FindAll(x => x.enabled);
 
             //lets not apply random steering behaviors to boss spawns, it makes that fight way too easy
             if (m_type == AiChaserSpawnerScript.AiType.BossGhost)
@@ -551,7 +547,7 @@ namespace Echo
             }
 
             //find how far away the first blocker was
-            int firstBlockedLane = 3;
+            int firstBlockedRow = 3;
 
             // Reads column m_currentLane, which is assumed to be 0 to 4 from calculateLane. Any
             // other value would index outside the grid.
@@ -559,12 +555,12 @@ namespace Echo
             {
                 if (ourGrid.getNode(m_currentLane, z).getBlocked())
                 {
-                    firstBlockedLane = z;
+                    firstBlockedRow = z;
                     break;
                 }
             }
 
-            float modifier = 3 - firstBlockedLane;
+            float modifier = 3 - firstBlockedRow;
             return modifier;
         }
 
