@@ -221,7 +221,7 @@ namespace Echo
 
             // Out-of-range lanes or rows are ignored. A later blocker in the same cell replaces
             // the recorded blocker object.
-            if (x >= 0 && x < 5 && z >= 0 && z < AiNavGridZSize)
+            if (x >= 0 && x < AiNavGridXSize && z >= 0 && z < AiNavGridZSize)
             {
                 m_grid[x, z].setBlocked(true, _interactive);
             }
