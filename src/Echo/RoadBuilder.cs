@@ -447,7 +447,7 @@ namespace Echo
 			UnityEngine.GameObject roadSegment = null;
 
 			int expLevel = EchoServiceLocator.singleton.StatsManager.GetIntItem("kExpLevel");
-			AiChaserSpawnerScript.AiType spawnType = EchoServiceLocator.singleton.AiSpawner.CurrentSpawnType;;
+			AiChaserSpawnerScript.AiType spawnType = EchoServiceLocator.singleton.AiSpawner.CurrentSpawnType;
 			int rndInt = UnityEngine.Random.Range(0,100);
 			if (expLevel < 6 || rndInt < 50 || !_allowDividedHighway)
 			{
