@@ -49,7 +49,7 @@ namespace Echo
 		/// Returns the nearest untargeted fodder ahead of the helicopter on the requested side, or
 		/// null when none qualifies.
 		/// </summary>
-		private GameObject FindClosetFodder( bool left )
+		private GameObject FindClosestFodder( bool left )
 		{
 			GameObject closestFodder = null;
 			float closestDist = float.MaxValue;
@@ -167,7 +167,7 @@ namespace Echo
 		{
 			if( m_leftFodderFireManager != null )
 			{
-				GameObject target = FindClosetFodder(true);
+				GameObject target = FindClosestFodder(true);
 				if( target != null )
 				{
 					// This only makes sense if every fodder left only shoots at one target. Going with it though, as it adds variation.
@@ -185,7 +185,7 @@ namespace Echo
 		{
 			if( m_rightFodderFireManager != null )
 			{
-				GameObject target = FindClosetFodder(false);
+				GameObject target = FindClosestFodder(false);
 				if( target != null )
 				{
 					// This only makes sense if every fodder right only shoots at one target. Going with it though, as it adds variation.
