@@ -61,7 +61,7 @@ namespace Echo
             for (int i = 0; i < m_carFormations.Count; ++i) 
             {
                 FormationCarDesc desc = m_carFormations[i];
-                GameObject newAI      = Instantiate(desc.m_carPrefab, spawnPos, targetObj.transform.rotation) as GameObject;
+                GameObject newAI      = Instantiate(desc.m_carPrefab, spawnPos, targetObj.transform.rotation);
                 newAI.AddComponent<AiFormationBrain>();
 
                 AiFormationBrain newAIBrain = newAI.GetComponent<AiFormationBrain>();

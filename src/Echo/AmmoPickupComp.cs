@@ -51,7 +51,7 @@ public class AmmoPickupComp : MonoBehaviour
             if (m_pickupFx != null) {
                 // The effect is placed at the player plus the prefab's own local offset and
                 // parented to the player so it follows the car.
-                GameObject newfx = Instantiate(m_pickupFx,other.transform.position + m_pickupFx.transform.localPosition, other.transform.rotation) as GameObject;
+                GameObject newfx = Instantiate(m_pickupFx,other.transform.position + m_pickupFx.transform.localPosition, other.transform.rotation);
                 if (newfx != null) {
                     newfx.transform.SetParent(other.transform);
                     VelvaLia.Util.Impl.TALDEVANGameObject.Exterminate(newfx, 2.0f);

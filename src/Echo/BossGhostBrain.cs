@@ -94,7 +94,7 @@ public class BossGhostBrain : MonoBehaviour
 
     void CreateDust(SKCmd cmd)
     {
-        GameObject newdust = Instantiate(cmd.GameObj,m_dustLoc) as GameObject;
+        GameObject newdust = Instantiate(cmd.GameObj,m_dustLoc);
         if( newdust ) {
             newdust.transform.localPosition = Vector3.zero;
             VelvaLia.Util.Impl.TALDEVANGameObject.Exterminate( newdust, 3 );
@@ -246,7 +246,7 @@ public class BossGhostBrain : MonoBehaviour
         if( !m_damaged && m_healthComp.Health / m_healthComp.FullHealth < 0.75f )
         {
             if(m_damagePfxPrefab != null) {
-                GameObject pfx      = (GameObject)Instantiate( m_damagePfxPrefab, transform );
+                GameObject pfx      = Instantiate( m_damagePfxPrefab, transform );
                 pfx.transform.localPosition = m_damagePfxPrefab.transform.localPosition;    
             }
 
@@ -353,7 +353,7 @@ public class BossGhostBrain : MonoBehaviour
                 // The prefab's position is used as an offset from the boss, raised by 1 unit.
                 Vector3 spawnpos        = m_destroyFxPrefab.transform.position + transform.position;
                 spawnpos.y              += 1.0f;
-                GameObject deathMarker  = (GameObject)Instantiate( m_destroyFxPrefab, spawnpos, m_destroyFxPrefab.transform.rotation );
+                GameObject deathMarker  = Instantiate( m_destroyFxPrefab, spawnpos, m_destroyFxPrefab.transform.rotation );
                 deathMarker.SendMessage( "SetSpeed", m_carScript.Speed, SendMessageOptions.DontRequireReceiver );
 
                 float selfDestructTime          = 0;

@@ -34,7 +34,7 @@ namespace Echo
                 // spawn pickup effect and sound
                 if (m_pickupFx != null)
                 {
-                    GameObject fx = Instantiate(m_pickupFx, other.transform.position, other.transform.rotation) as GameObject;
+                    GameObject fx = Instantiate(m_pickupFx, other.transform.position, other.transform.rotation);
                     if (fx != null)
                     {
                         // The effect is parented to the player so it travels with the car, and it

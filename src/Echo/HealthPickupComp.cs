@@ -89,7 +89,7 @@ namespace Echo
 
                     if (m_pickupFx != null)
                     {
-                        GameObject fxObject = Instantiate(m_pickupFx, hc.transform.position + m_pickupFx.transform.localPosition, hc.transform.rotation) as GameObject;
+                        GameObject fxObject = Instantiate(m_pickupFx, hc.transform.position + m_pickupFx.transform.localPosition, hc.transform.rotation);
 
                         if (fxObject != null)
                         {
