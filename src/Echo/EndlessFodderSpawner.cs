@@ -209,22 +209,22 @@ namespace Echo
 
                     // The barricade goes in the lane that has gone longest without a car. A tie
                     // goes to the lowest lane.
-                    int maxNumCarsSinceLastSpawn = 0;
+                    int longestUnusedLane = 0;
                     for (int i = 0; i < 5; ++i)
                     {
-                        if (m_numCarsSinceLastSpawn[i] > m_numCarsSinceLastSpawn[maxNumCarsSinceLastSpawn])
+                        if (m_numCarsSinceLastSpawn[i] > m_numCarsSinceLastSpawn[longestUnusedLane])
                         {
-                            maxNumCarsSinceLastSpawn = i;
+                            longestUnusedLane = i;
                         }
                     }
 
                     // Lanes 0..4 map to -20, -10, 0, 10, 20 feet, which is then converted to
                     // metres. Lane 2 is the centre.
-                    float xxx = (maxNumCarsSinceLastSpawn * 10) - 20;
-                    xxx *= MathHelper.FeetToMeters;
+                    float laneX = (longestUnusedLane * 10) - 20;
+                    laneX *= MathHelper.FeetToMeters;
 
                     //calc z
-                    Vector3 start = new Vector3(xxx, 0.25f, m_lastCreatedFodderZ + m_FodderSpread + 120);
+                    Vector3 start = new Vector3(laneX, 0.25f, m_lastCreatedFodderZ + m_FodderSpread + 120);
                     m_lastChaseFodderSpawned = EchoServiceLocator.singleton.PrefabFactory.GetRandom("Static Hazards", start, transform.rotation);
                     Animator animatorComp = m_lastChaseFodderSpawned.GetComponent<Animator>();
                     if (animatorComp != null)
@@ -258,12 +258,12 @@ namespace Echo
 
 
             bool validLane = false;
-            int iii = 0;
+            int tries = 0;
             while (!validLane)
             {
                 // The search gives up after about 21 tries and falls back to lane 0, even if lane
                 // 0 breaks the rules.
-                if (iii++ > 20)
+                if (tries++ > 20)
                     break;
 
                 // Range(0, 99) returns 0..98, so lanes 0..3 come up slightly more often than lane
@@ -311,26 +311,26 @@ namespace Echo
             }
 
             // The chosen lane resets to 0 and every other lane ages by one.
-            for (int jjj = 0; jjj < 5; ++jjj)
+            for (int lane = 0; lane < 5; ++lane)
             {
-                if (jjj == spawnLane)
+                if (lane == spawnLane)
                 {
-                    m_numCarsSinceLastSpawn[jjj] = 0;
+                    m_numCarsSinceLastSpawn[lane] = 0;
                 }
 
                 else
                 {
-                    m_numCarsSinceLastSpawn[jjj]++;
+                    m_numCarsSinceLastSpawn[lane]++;
                 }
             }
             return spawnLane;
         }
         GameObject createFodder(float _distanceAheadOfPlayer, int _spawnLane)
         {
-            float xxx = (_spawnLane * 10) - 20;
-            xxx *= MathHelper.FeetToMeters;
+            float laneX = (_spawnLane * 10) - 20;
+            laneX *= MathHelper.FeetToMeters;
 
-            Vector3 start = new Vector3(xxx, 0.0f, _distanceAheadOfPlayer);
+            Vector3 start = new Vector3(laneX, 0.0f, _distanceAheadOfPlayer);
             bool satRampEligible = true;
             if (EchoServiceLocator.singleton.AiSpawner.CurrentSpawnType == AiChaserSpawnerScript.AiType.Behemoth
                || EchoServiceLocator.singleton.AiSpawner.CurrentSpawnType == AiChaserSpawnerScript.AiType.Copter
