@@ -22,7 +22,7 @@ public class BulletColor : MonoBehaviour
             CarScript carScript = launcher.GetComponentInParent<CarScript>();
             if (carScript != null) {
                 if (carScript == EchoServiceLocator.singleton.PlayerCar) {
-                    PlayerDyn playerDyn = ((Component)carScript).gameObject.GetComponent<PlayerDyn>();
+                    PlayerDyn playerDyn = carScript.gameObject.GetComponent<PlayerDyn>();
 
                     for (int i = 0; i < m_colorize.Count; ++i) {
                         Renderer renderer   = m_colorize[i].GetComponent<Renderer>();
