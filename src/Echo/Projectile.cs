@@ -223,11 +223,10 @@ namespace Echo
                         {
                             launchingCarRoot = launcherCarScript.gameObject;
                         }
-                        CarScript launcherCarScriptRef = m_launcher != null ? m_launcher.GetComponentInParent<CarScript>() : null;
                         float computedDamage = m_damage;
-                        if (launcherCarScriptRef != null)
+                        if (launcherCarScript != null)
                         {
-                            float upgradePercentage = launcherCarScriptRef.GetWeaponUpgradePercentage(m_weaponUpgradeCategory);
+                            float upgradePercentage = launcherCarScript.GetWeaponUpgradePercentage(m_weaponUpgradeCategory);
                             // The launcher's weapon level; the weapon's modifiers below stack on it.
                             computedDamage = m_damage * (1 + upgradePercentage);
                         }
