@@ -136,7 +136,7 @@ namespace Echo
 			{
 				// Armor scales damage linearly: level 7 halves it, and level 0 keeps it whole;
 				// level 3.5 gives a factor of 0.75.
-				damage *= ( 1.0f - ( m_myCar.GetArmorLevel() / 7f ) * 0.5f );
+				damage *= ( 1.0f - ( m_myCar.GetArmorLevel() / (float)CarScript.kMaxArmorLevel ) * 0.5f );
 			}
 
             AddDelta( -damage, collision.contacts[0].point, fromCar, hitByType );
@@ -146,7 +146,7 @@ namespace Echo
 		{
 			if( m_myCar != null )
 			{
-				damage *= ( 1.0f - ( m_myCar.GetArmorLevel() / 7f ) * 0.5f );
+				damage *= ( 1.0f - ( m_myCar.GetArmorLevel() / (float)CarScript.kMaxArmorLevel ) * 0.5f );
 			}
 			
 			AddDelta( -damage, hitInfo.point, fromCar, hitByType );
@@ -156,7 +156,7 @@ namespace Echo
 		{
 			if( m_myCar != null )
 			{
-				damage *= ( 1.0f - ( m_myCar.GetArmorLevel() / 7f ) * 0.5f );
+				damage *= ( 1.0f - ( m_myCar.GetArmorLevel() / (float)CarScript.kMaxArmorLevel ) * 0.5f );
 			}
 
             AddDelta( -damage, impactPos, fromCar, hitByType );
@@ -166,7 +166,7 @@ namespace Echo
 		{
 			if( m_myCar != null )
 			{
-				dps *= ( 1.0f - ( m_myCar.GetArmorLevel() / 7f ) * 0.5f );
+				dps *= ( 1.0f - ( m_myCar.GetArmorLevel() / (float)CarScript.kMaxArmorLevel ) * 0.5f );
 			}
 
 			// Entries from every source stack and each runs out on its own timer.
