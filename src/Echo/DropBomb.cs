@@ -108,7 +108,7 @@ namespace Echo
 			if (_otherHealth)
 				_otherHealth.TakeDamage(m_damage, transform.position, null, "Drop Bomb");
 			
-			GameObject effect = Instantiate(m_hitSfx, transform.position, transform.rotation) as GameObject;
+			GameObject effect = Instantiate(m_hitSfx, transform.position, transform.rotation);
 
 			VelvaLia.Util.Impl.TALDEVANGameObject.Exterminate(effect, 2);
 

@@ -78,7 +78,7 @@ namespace Echo
 			{
 				return EchoServiceLocator.singleton.PoolableManager.Get(prefab, position, rotation);
 			}
-			GameObject obj = Object.Instantiate(prefab, position, rotation) as GameObject;
+			GameObject obj = Object.Instantiate(prefab, position, rotation);
 			obj.SetActive(true);
 			return obj;
 		}

@@ -210,7 +210,7 @@ namespace Echo
 			VelvaLia.Util.Impl.TALDEVANBulletTime.SetBlendCompleteCallbacks(BulletTimeBlendInCallback, BulletTimeBlendOutCallback);
 
 			//create the game info system and get the component
-			GameObject gameObj = GameObject.Instantiate(m_gameInfoPrefab) as GameObject;
+			GameObject gameObj = GameObject.Instantiate(m_gameInfoPrefab);
 			// Each manager is parented under this object so DontDestroyOnLoad on the root keeps
 			// all of them alive through LoadLevel. A prefab without the expected component leaves
 			// its field null here and fails later, not now.
@@ -218,7 +218,7 @@ namespace Echo
 			gameObj.transform.parent = transform;
 			
 			//localization manager
-			gameObj = GameObject.Instantiate(m_echoLocalizationManagerPrefab) as GameObject;
+			gameObj = GameObject.Instantiate(m_echoLocalizationManagerPrefab);
 			m_locMgr = gameObj.GetComponent<EchoLocalizationManager>();
 			gameObj.transform.parent = transform;
 			
@@ -227,106 +227,106 @@ namespace Echo
 			{
 				// Touch input is used on both iPhone and Android; every other platform, including
 				// the editor, gets the keyboard manager.
-				gameObj = GameObject.Instantiate(m_inputManagerIPhonePrefab) as GameObject;
+				gameObj = GameObject.Instantiate(m_inputManagerIPhonePrefab);
 				m_input = gameObj.GetComponent<InputManagerIPhone>();
 				gameObj.transform.parent = transform;
 			}
 			else 
 			{
-				gameObj = GameObject.Instantiate(m_inputManagerKeyboardPrefab) as GameObject;
+				gameObj = GameObject.Instantiate(m_inputManagerKeyboardPrefab);
 				m_input = gameObj.GetComponent<InputManagerKeyboard>();
 				gameObj.transform.parent = transform;
 			}
 			
 
-			PoolableManager = GameObject.Instantiate(m_PoolableManager) as TALDEVANPoolableManager;
+			PoolableManager = GameObject.Instantiate(m_PoolableManager);
 			PoolableManager.transform.parent = transform;
 			
 			//Debug
-			gameObj = GameObject.Instantiate (m_debugMenuPrefab) as GameObject;
+			gameObj = GameObject.Instantiate (m_debugMenuPrefab);
 			gameObj.transform.parent = transform;
 			
 			//AdManagerPrefab
-			gameObj = GameObject.Instantiate (m_adManagerPrefab) as GameObject;
+			gameObj = GameObject.Instantiate (m_adManagerPrefab);
 			m_adManager = gameObj.GetComponent<AdManager>();
 			gameObj.transform.parent = transform;
 			
 			//StatsManagerPrefab
-			gameObj = GameObject.Instantiate (m_statsManagerPrefab) as GameObject;
+			gameObj = GameObject.Instantiate (m_statsManagerPrefab);
 			m_statsManager = gameObj.GetComponent<StatsManager>();
 			gameObj.transform.parent = transform;
 			
 			//EchoAnalyticsManagerPrefab
-			gameObj = GameObject.Instantiate (m_echoAnalyticsManagerPrefab) as GameObject;
+			gameObj = GameObject.Instantiate (m_echoAnalyticsManagerPrefab);
 			gameObj.transform.parent = transform;
 			
 			//EchoCrashReportManagerPrefab
-			gameObj = GameObject.Instantiate (m_echoCrashReportManagerPrefab) as GameObject;
+			gameObj = GameObject.Instantiate (m_echoCrashReportManagerPrefab);
 			gameObj.transform.parent = transform;
 			
 			//InventoryManagerPrefab
-			gameObj = GameObject.Instantiate (m_inventoryManagerPrefab) as GameObject;
+			gameObj = GameObject.Instantiate (m_inventoryManagerPrefab);
 			m_inventoryManager = gameObj.GetComponent<InventoryManager>();
 			gameObj.transform.parent = transform;
 
 			//soundManagerPrefab
-			SoundManager = GameObject.Instantiate(m_soundManagerPrefab) as SoundManager;
+			SoundManager = GameObject.Instantiate(m_soundManagerPrefab);
 			SoundManager.transform.parent = transform;
 
 			//Authentication Manager Script
-			gameObj = GameObject.Instantiate(m_authenticationManagerPrefab) as GameObject;
+			gameObj = GameObject.Instantiate(m_authenticationManagerPrefab);
 			m_taldevanAuthenticationMgr = gameObj.GetComponent<VelvaLia.Authentication.TaldevanAuthenticationManager>();
 			gameObj.transform.parent = transform;
 
 			//Social Manager Script
-			SocialManager = GameObject.Instantiate(m_socialManagerPrefab) as EchoSocialManager;
+			SocialManager = GameObject.Instantiate(m_socialManagerPrefab);
 			SocialManager.transform.parent = transform;
 
 			//Performance Manager Script
-			gameObj = GameObject.Instantiate(m_performanceManagerPrefab) as GameObject;
+			gameObj = GameObject.Instantiate(m_performanceManagerPrefab);
 			m_performanceManager = gameObj.GetComponent<EchoPerformanceManager>();
 			gameObj.transform.parent = transform;
 			
 			//Asset Bundle Manager Script
-			gameObj = GameObject.Instantiate(m_assetBundleManagerPrefab) as GameObject;
+			gameObj = GameObject.Instantiate(m_assetBundleManagerPrefab);
 			m_assetBundleManager = gameObj.GetComponent<AssetBundleManager>();
 			gameObj.transform.parent = transform;
 
 			//resource manager
-			gameObj = GameObject.Instantiate(m_resourceManagerPrefab) as GameObject;
+			gameObj = GameObject.Instantiate(m_resourceManagerPrefab);
 			m_resourceManager = gameObj.GetComponent<ResourceManager>();
 			gameObj.transform.parent = transform;
 
 			//economy manager
-			EconomyManager = GameObject.Instantiate(m_economyManagerPrefab) as EchoEconomyManager;
+			EconomyManager = GameObject.Instantiate(m_economyManagerPrefab);
 			EconomyManager.transform.parent = transform;
 
-			NotificationManager = GameObject.Instantiate(m_notificationManagerPrefab) as EchoNotificationManager;
+			NotificationManager = GameObject.Instantiate(m_notificationManagerPrefab);
 			NotificationManager.transform.parent = transform;
 
-			MissionManager = GameObject.Instantiate(m_missionManagerPrefab) as MissionManager;
+			MissionManager = GameObject.Instantiate(m_missionManagerPrefab);
 			MissionManager.transform.parent = transform;
 
 			//gameplay prefabs
-			gameObj = GameObject.Instantiate(m_aiSpawnerPrefab) as GameObject;
+			gameObj = GameObject.Instantiate(m_aiSpawnerPrefab);
 			m_aiSpawner = gameObj.GetComponent<AiChaserSpawnerScript>();
 			gameObj.transform.parent = transform;
 
-			gameObj = GameObject.Instantiate(m_fodderSpawnerPrefab) as GameObject;
+			gameObj = GameObject.Instantiate(m_fodderSpawnerPrefab);
 			m_fodderSpawner = gameObj.GetComponent<EndlessFodderSpawner>();
 			gameObj.transform.parent = transform;
 
 			//lane builder
-			gameObj = GameObject.Instantiate(m_laneBuilderPrefab) as GameObject;
+			gameObj = GameObject.Instantiate(m_laneBuilderPrefab);
 			m_laneBuilder = gameObj.GetComponent<RoadBuilder>();
 			gameObj.transform.parent = transform;
 
 			//camera manager
-			gameObj = GameObject.Instantiate(m_cameraManagerPrefab) as GameObject;
+			gameObj = GameObject.Instantiate(m_cameraManagerPrefab);
 			m_cameraMgr = gameObj.GetComponent<CarCameraMgr>();
 			gameObj.transform.parent = transform;
 			
-			gameObj = GameObject.Instantiate(m_globalPrefabMapPrefab) as GameObject;
+			gameObj = GameObject.Instantiate(m_globalPrefabMapPrefab);
 			m_globalPrefabMap = gameObj.GetComponent<PrefabMap>();
 			gameObj.transform.parent = transform;
 			// The global factory is built from the global map and is separate from PrefabFactory,
@@ -334,7 +334,7 @@ namespace Echo
 			m_globalPrefabFactory = new EchoPrefabFactory (m_globalPrefabMap);
 
 			//ftue manager
-			FTUEManager = GameObject.Instantiate(m_ftueManagerPrefab) as FTUEManager;
+			FTUEManager = GameObject.Instantiate(m_ftueManagerPrefab);
 			FTUEManager.transform.parent = transform;
 
 			//set this up
@@ -423,25 +423,25 @@ namespace Echo
 			//kill off old stuff
 			//the AI spawner
 			TALDEVANGameObject.Exterminate(m_aiSpawner.gameObject, 0.0f);
-			GameObject gameObj = GameObject.Instantiate(m_aiSpawnerPrefab) as GameObject;
+			GameObject gameObj = GameObject.Instantiate(m_aiSpawnerPrefab);
 			m_aiSpawner = gameObj.GetComponent<AiChaserSpawnerScript>();
 			gameObj.transform.parent = transform;
 
 			//lane builder
 			TALDEVANGameObject.Exterminate(m_laneBuilder.gameObject, 0.0f);
-			gameObj = GameObject.Instantiate(m_laneBuilderPrefab) as GameObject;
+			gameObj = GameObject.Instantiate(m_laneBuilderPrefab);
 			m_laneBuilder = gameObj.GetComponent<RoadBuilder>();
 			gameObj.transform.parent = transform;
 
 			//fodder spawner
 			TALDEVANGameObject.Exterminate(m_fodderSpawner.gameObject, 0.0f);
-			gameObj = GameObject.Instantiate(m_fodderSpawnerPrefab) as GameObject;
+			gameObj = GameObject.Instantiate(m_fodderSpawnerPrefab);
 			m_fodderSpawner = gameObj.GetComponent<EndlessFodderSpawner>();
 			gameObj.transform.parent = transform;
 
 			//camera Manager
 			TALDEVANGameObject.Exterminate(m_cameraMgr.gameObject, 0.0f);
-			gameObj = GameObject.Instantiate(m_cameraManagerPrefab) as GameObject;
+			gameObj = GameObject.Instantiate(m_cameraManagerPrefab);
 			m_cameraMgr = gameObj.GetComponent<CarCameraMgr>();
 			gameObj.transform.parent = transform;
 		}
@@ -453,7 +453,7 @@ namespace Echo
 		/// </summary>
 		public GameObject InstantiateOneShotPrefab(GameObject _prefab, Transform _parent, Vector3 _position)
 		{
-			GameObject newObject = GameObject.Instantiate(_prefab) as GameObject;
+			GameObject newObject = GameObject.Instantiate(_prefab);
 			// Activated before parenting, so its Awake and OnEnable run while it still sits at the
 			// root.
 			newObject.SetActive(true);

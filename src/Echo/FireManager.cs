@@ -142,7 +142,7 @@ namespace Echo
 				SKSplineAnimator splineAnim = projectileObj.GetComponent<SKSplineAnimator>();
 				if (splineAnim != null && splineAnim.SplineGameObject != null)
 				{
-					splineAnim.SplineGameObject = Instantiate(splineAnim.SplineGameObject, muzzle.position, rotation) as GameObject;
+					splineAnim.SplineGameObject = Instantiate(splineAnim.SplineGameObject, muzzle.position, rotation);
 					splineAnim.tVal = 0f;
 				}
 			}

@@ -298,7 +298,7 @@ namespace Echo
 							explodePosition.y += 1f;
 						}
                         
-                        GameObject explosionObj = Instantiate(m_destroyFxPrefab, explodePosition, explodeRotation) as GameObject;
+                        GameObject explosionObj = Instantiate(m_destroyFxPrefab, explodePosition, explodeRotation);
 						explosionObj.SendMessage( "SetSpeed", _carScript != null ? _carScript.Speed : 0f, SendMessageOptions.DontRequireReceiver );
 					
                         if( gameObject == EchoServiceLocator.singleton.PlayerCar.gameObject )
@@ -358,7 +358,7 @@ namespace Echo
 						{
 							Vector3 HitPosition = _impactPos;
 							Quaternion HitRotation = transform.rotation;
-							GameObject hitObj = Instantiate( m_hitFxPrefab, HitPosition, HitRotation ) as GameObject;
+							GameObject hitObj = Instantiate( m_hitFxPrefab, HitPosition, HitRotation );
 							hitObj.transform.SetParent( transform );
 							ParticleSystem ps = hitObj.GetComponent<ParticleSystem>();
 							float selfdestructTime = ps != null ? ps.duration : 1f;

@@ -54,7 +54,7 @@ namespace Echo
 
                 if (m_lightningBoltScript == null)
                 {
-                    GameObject theLightningGo = Instantiate(projectile.LightningGeneratorPrefab, source.transform) as GameObject;
+                    GameObject theLightningGo = Instantiate(projectile.LightningGeneratorPrefab, source.transform);
                     m_lightningBoltScript = theLightningGo.GetComponent<LightningBoltScript>();
                     m_lightningBoltScript.transform.localPosition = Vector3.zero;
                     m_lightningBoltScript.transform.localRotation = Quaternion.identity;

@@ -80,7 +80,7 @@ namespace Echo
             {
                 // The shockwave is placed on the ground plane at y 0 below the projectile.
                 Vector3 spawnPosition = new Vector3(transform.position.x, 0.0f, transform.position.z);
-                m_shockwaveObj = Instantiate(m_shockwavePrefab, spawnPosition, m_shockwavePrefab.transform.rotation) as GameObject;
+                m_shockwaveObj = Instantiate(m_shockwavePrefab, spawnPosition, m_shockwavePrefab.transform.rotation);
                 Shockwave shockwaveScript = m_shockwaveObj.GetComponent<Shockwave>();
                 shockwaveScript.DamageAtCenter = m_damageAtCenter;
 

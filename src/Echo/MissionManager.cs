@@ -103,7 +103,7 @@ namespace Echo
                     // An id that no prefab in Manifests has any more leaves its slot open.
                     if (manifestPrefab == null)
                         continue;
-                    MissionManifest newManifest = Instantiate(manifestPrefab) as MissionManifest;
+                    MissionManifest newManifest = Instantiate(manifestPrefab);
                     newManifest.transform.SetParent(transform);
                     newManifest.Load();
                 }
@@ -232,7 +232,7 @@ namespace Echo
         /// </summary>
         public void AddMission(MissionManifest manifest, int index)
         {
-            MissionManifest newManifest = Instantiate(manifest) as MissionManifest;
+            MissionManifest newManifest = Instantiate(manifest);
             newManifest.transform.SetParent(transform);
             newManifest.transform.SetSiblingIndex(index);
             

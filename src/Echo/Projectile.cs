@@ -265,7 +265,7 @@ namespace Echo
                                 spawnPos.z -= 1;
                             }
                             Quaternion rot = transform.rotation;
-                            GameObject fx = Instantiate(m_hitFxPrefab, spawnPos, rot) as GameObject;
+                            GameObject fx = Instantiate(m_hitFxPrefab, spawnPos, rot);
                             if (hitCarScript != null)
                             {
                                 // Parented to the car so the effect moves with it.
