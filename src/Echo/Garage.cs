@@ -714,38 +714,38 @@ namespace Echo
             _color = Color.white;
             bool gotOne = false;
 
-            string i = EchoServiceLocator.singleton.GameInfo.GetInventoryValueForKey("CarColors", _key + "R");
-            if(i == null)
+            string channelValue = EchoServiceLocator.singleton.GameInfo.GetInventoryValueForKey("CarColors", _key + "R");
+            if(channelValue == null)
             {
                 return false;
             }
-            else if(i != string.Empty)
+            else if(channelValue != string.Empty)
             {
                 // Parsed with the current culture, the same culture ToString uses when the value
                 // is written.
-                _color.r = float.Parse(i);
+                _color.r = float.Parse(channelValue);
                 gotOne = true;
             }
 
-            i = EchoServiceLocator.singleton.GameInfo.GetInventoryValueForKey("CarColors", _key + "G");
-            if (i == null)
+            channelValue = EchoServiceLocator.singleton.GameInfo.GetInventoryValueForKey("CarColors", _key + "G");
+            if (channelValue == null)
             {
                 return false;
             }
-            else if (i != string.Empty)
+            else if (channelValue != string.Empty)
             {
-                _color.g = float.Parse(i);
+                _color.g = float.Parse(channelValue);
                 gotOne = true;
             }
 
-            i = EchoServiceLocator.singleton.GameInfo.GetInventoryValueForKey("CarColors", _key + "B");
-            if (i == null)
+            channelValue = EchoServiceLocator.singleton.GameInfo.GetInventoryValueForKey("CarColors", _key + "B");
+            if (channelValue == null)
             {
                 return false;
             }
-            else if (i != string.Empty)
+            else if (channelValue != string.Empty)
             {
-                _color.b = float.Parse(i);
+                _color.b = float.Parse(channelValue);
                 gotOne = true;
             }
 
