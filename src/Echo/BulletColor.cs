@@ -10,10 +10,6 @@ public class BulletColor : MonoBehaviour
 {
     public List<GameObject> m_colorize  = new List<GameObject>();
 
-    public BulletColor()
-    {
-    }
-
     public void Start()
     {
         Projectile p = GetComponent<Projectile>();

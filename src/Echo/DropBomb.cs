@@ -15,10 +15,6 @@ namespace Echo
 		float m_timeSinceStart;
 
 
-		public DropBomb()
-		{
-		}
-
 		public override void OnPoolGet()
 		{
 			InitializeForActivate();
